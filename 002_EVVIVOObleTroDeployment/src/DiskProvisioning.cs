@@ -1,0 +1,8 @@
+namespace EVVIVO.ObleTro.Deployment
+{
+    public enum DiskProvisioning 
+    {
+        Thick,
+        Thin
+    }
+}
