@@ -26,7 +26,10 @@ namespace EVVIVO.ObleTro.Gui
 
         public ProductInfoProvider()
         {
-            Type msiIntallerType = Type.GetTypeFromProgID("WindowsInstaller.Installer");
+            Type msiIntallerType;
+            try { msiIntallerType = Type.GetTypeFromProgID("WindowsInstaller.Installer"); }
+            // Without COM activation (Mono) the ProgID resolves to the stand-in class.
+            catch (NotImplementedException) { msiIntallerType = typeof(InstallerClass); }
             installer = Activator.CreateInstance(msiIntallerType) as Installer;
         }
 

@@ -50,7 +50,7 @@ namespace EVVIVO.ObleTro.Common
         /// <param name="objectSpec">Object specification.</param>
         /// <param name="propSpecs">Property specifications.</param>
         /// <returns>Newly created property loader instance.</returns>
-        protected PropertyLoader CreatePropertyLoader(ObjectSpec objectSpec, PropertySpec[] propSpecs)
+        protected PropertyLoader CreatePropertyLoader(ObjectSpec objectSpec, params PropertySpec[] propSpecs)
         {
             // All property specs share the one object spec, so they apply to the same starting
             // object and its traversals.

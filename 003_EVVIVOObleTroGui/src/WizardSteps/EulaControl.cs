@@ -3,12 +3,10 @@ using System.Text.RegularExpressions;
 using System.Windows.Forms;
 using EVVIVO.ObleTro.Common;
 using EVVIVO.ObleTro.Common.ErrorHandling;
-using EVVIVO.ObleTro.Core;
 using EVVIVO.ObleTro.Gui.WizardSteps.Deploy;
 using EVVIVO.ObleTro.Gui.Properties;
 using EVVIVO.ObleTro.Gui.WizardSteps.Removal;
 using EVVIVO.ObleTro.Gui.WizardSteps.NetExt;
-using EVVIVO.ObleTro.Gui.WizardSteps.UnRemoval;
 
 namespace EVVIVO.ObleTro.Gui.WizardSteps
 {

@@ -5,7 +5,6 @@ using EVVIVO.ObleTro.Common;
 using EVVIVO.ObleTro.Gui.VShieldApi;
 using EVVIVO.ObleTro.Gui.Properties;
 using EVVIVO.ObleTro.VCenterCommunication;
-using VimSoap;
 using Exception = System.Exception;
 
 namespace EVVIVO.ObleTro.Gui.WizardSteps

@@ -3,34 +3,16 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 using EVVIVO.ObleTro.Common;
 using EVVIVO.ObleTro.Common.ErrorHandling;
-using EVVIVO.ObleTro.Core;
-using EVVIVO.ObleTro.Gui.HostsSecurity;
 using EVVIVO.ObleTro.Gui.Properties;
 using EVVIVO.ObleTro.Gui.WizardSteps.Deploy;
 using EVVIVO.ObleTro.Gui.WizardSteps.Removal;
 using EVVIVO.ObleTro.Gui.WizardSteps.NetExt;
-using EVVIVO.ObleTro.Gui.WizardSteps.Update;
-using EVVIVO.ObleTro.Gui.WizardSteps.UnRemoval;
 using EVVIVO.ObleTro.HostsSecurity;
 using EVVIVO.ObleTro.MachineConfiguration;
 using EVVIVO.ObleTro.VCenterCommunication;
 
 namespace EVVIVO.ObleTro.Gui.WizardSteps
 {
-    /// <summary>
-    /// Действия, которые можно осуществлять в Мастере.
-    /// </summary>
-    public enum WizardAction
-    {
-        Deploy,
-        Update,
-        Remove,
-        ImportSecuritySettings,
-        DeployNetExtAgent,
-        RemoveNetExtAgent,
-        Repair 
-    }
-    
     /// <summary>
     /// Carries a message meant for display, with the underlying failure kept as the inner
     /// exception.

@@ -107,7 +107,7 @@ namespace EVVIVO.ObleTro.Common.CertificateValidation
          }
          else
          {
-            _certValidationResult = _validationLogic.CheckIfValid(new X509Certificate2(certificate));
+            _certValidationResult = _validationLogic.CheckIfValid(CertificateInfo.Construct(certificate, chain, sslPolicyErrors));
          }
          _certValidationCompleted = true;
          return _certValidationResult;

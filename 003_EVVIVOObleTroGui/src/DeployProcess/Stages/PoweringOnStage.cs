@@ -1,8 +1,5 @@
 using EVVIVO.ObleTro.Common;
 using EVVIVO.ObleTro.Common.ErrorHandling;
-using EVVIVO.ObleTro.Core;
-using EVVIVO.ObleTro.Core.Config;
-using EVVIVO.ObleTro.Gui.Core;
 using EVVIVO.ObleTro.Gui.Logging;
 using EVVIVO.ObleTro.Gui.Properties;
 using EVVIVO.ObleTro.Gui.VShieldApi;

@@ -188,7 +188,7 @@ namespace EVVIVO.ObleTro.Gui.WizardSteps.Deploy
 				message += entry.Key + Environment.NewLine;
 			}
 			Program.Log.WriteMessage(message, Logging.TraceLevel.Debug);
-			RaiseCompleteEvent();
+			RaiseCompleteEvent(new String[0]);
 		}
 
 	    protected override TableLayoutPanel ErrorPanel
@@ -276,11 +276,11 @@ namespace EVVIVO.ObleTro.Gui.WizardSteps.Deploy
 			{
 				case HostState.Disconnected:
 					return Resources.HostDisconnected;
-				case HostState.Maintenance:
+				case HostState.InMaintenanceMode:
 					return Resources.HostMaintenance;				
 				case HostState.PoweredOff:
 					return Resources.HostPoweredOff;
-                case HostState.Standby:
+                case HostState.StandBy:
                     return Resources.HostStandBy;                    
 				case HostState.Available:
 					return Resources.HostAvailable;
@@ -298,7 +298,7 @@ namespace EVVIVO.ObleTro.Gui.WizardSteps.Deploy
 			var propertyWorker = new HostObjectProperties(host.ServerObjectReference,
 				CommunicationObject.VCenter.Service,
 				CommunicationObject.VCenter.ServiceContent);
-			HostRuntimeProperties runtimeProperties = propertyWorker.GetRuntimeInfo();
+			VimApi.HostRuntimeInfo runtimeProperties = propertyWorker.GetRuntimeInfo();
 			var stateWorker = new HostStateChecker(runtimeProperties);
 			return stateWorker.GetState();
 		}

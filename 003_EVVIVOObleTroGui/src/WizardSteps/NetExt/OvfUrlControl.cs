@@ -99,7 +99,7 @@ namespace EVVIVO.ObleTro.Gui.WizardSteps.NetExt
       private void AnalyzeOvfUrlAsync(bool completeStepOnSuccess)
       {
          this.RaiseLongLoadStarted();
-         this.RaiseNavigationEvent(hasNext: false, hasPrevious: false, visible: true);
+         this.RaiseNavigationEvent(next: false, back: false, cancel: true);
 
          this._checkUrlButton.Enabled = false;
          this._ovfUrlTextBox.Enabled = false;
@@ -227,7 +227,7 @@ namespace EVVIVO.ObleTro.Gui.WizardSteps.NetExt
 
          this.DisplayProductInfo(result.Publisher ?? Resources.NoCertificatePresent);
 
-         this.RaiseNavigationEvent(hasNext: true, hasPrevious: true, visible: true);
+         this.RaiseNavigationEvent(next: true, back: true, cancel: true);
 
          if (result.CompleteStepOnSuccess)
          {
@@ -247,7 +247,7 @@ namespace EVVIVO.ObleTro.Gui.WizardSteps.NetExt
       private void OnTextChanged(object sender, EventArgs e)
       {
          this.ClearErrors();
-         this.RaiseNavigationEvent(hasNext: true, hasPrevious: true, visible: true);
+         this.RaiseNavigationEvent(next: true, back: true, cancel: true);
       }
 
       private void OnCheckUrlClicked(object sender, EventArgs e)
@@ -274,14 +274,14 @@ namespace EVVIVO.ObleTro.Gui.WizardSteps.NetExt
       {
          this._productInfoTable.Visible = false;
          this.DisplayError(errorMessage);
-         this.RaiseNavigationEvent(hasNext: true, hasPrevious: false, visible: true);
+         this.RaiseNavigationEvent(next: true, back: false, cancel: true);
       }
 
       private void DisplayErrorHideInfo(Exception error)
       {
          this._productInfoTable.Visible = false;
          this.DisplayError(error);
-         this.RaiseNavigationEvent(hasNext: true, hasPrevious: false, visible: true);
+         this.RaiseNavigationEvent(next: true, back: false, cancel: true);
       }
 
       private static bool IsValidUriScheme(Uri uri)

@@ -6,7 +6,6 @@ using System.Windows.Forms;
 using EVVIVO.ObleTro.Common.ErrorHandling;
 using EVVIVO.ObleTro.Gui.VShieldApi.NetExt;
 using EVVIVO.ObleTro.Gui.WizardSteps.Deploy.SvmConfiguration;
-using EVVIVO.ObleTro.Gui.WizardSteps.VShieldServerRegistration;
 using EVVIVO.ObleTro.Common.VSphere;
 
 namespace EVVIVO.ObleTro.Gui.WizardSteps.NetExt

@@ -44,9 +44,8 @@ namespace EVVIVO.ObleTro.Gui.WizardSteps.Reconfigure
 				_errorMessage.Text = Properties.Messages.PasswordNotSpecified;
 				_errorPanel.Visible = true;
 				RaiseNavigationEvent(
-						canMoveNext: true,
-						canMovePrevious: false,
-						setFocusToNext: true);
+						next: true,
+						back: false);
 				return false;
 			}
 			// Only the current klconfig password is filled in here; Passwords is created if no
@@ -108,9 +107,8 @@ namespace EVVIVO.ObleTro.Gui.WizardSteps.Reconfigure
 		{
 			_errorPanel.Visible = false;
 			RaiseNavigationEvent(
-				canMoveNext: true,
-				canMovePrevious: true,
-				setFocusToNext: true);
+				next: true,
+				back: true);
 		}
 
 		private void SetFunctionalityDisabled(bool disabled)

@@ -41,14 +41,14 @@ namespace EVVIVO.ObleTro.Gui.WizardSteps.Reconfigure
 		
 		internal class VimsWorkerResult
 		{
-			public CertificateValidation.CertificateInfo certificateInfo;
+			public EVVIVO.ObleTro.Common.CertificateValidation.CertificateInfo certificateInfo;
 		}
 
 		internal class VCenterWorkerResult
 		{
 			public PrivilegeCheckResult privilegeCheckResult;
 			public string vCenterUUID;
-			public CertificateValidation.CertificateInfo certificateInfo;
+			public EVVIVO.ObleTro.Common.CertificateValidation.CertificateInfo certificateInfo;
 		}
 		
 		private enum ConnType
@@ -93,7 +93,7 @@ namespace EVVIVO.ObleTro.Gui.WizardSteps.Reconfigure
 		private string _userName;
 		private string _password;
 		private bool _useVims;
-		private CertificateValidation.CertificateInfo _certificateInfo;
+		private EVVIVO.ObleTro.Common.CertificateValidation.CertificateInfo _certificateInfo;
 		private string _vCenterUUID;
 		private MachineConfiguration.SslErrorsStartegy _sslErrorsStrategy;
 		private PromptUserCertificateValidator _certificateValidator;
@@ -315,9 +315,9 @@ namespace EVVIVO.ObleTro.Gui.WizardSteps.Reconfigure
 			_connTypeBox.Items.Add(new CbItem<ConnType>(ConnType.ConnToViis, Gui.Properties.Resources.InventorySourceConnectionType_Viis));
 
 			_sslErrorsStrategyBox.Items.Add(new CbItem<MachineConfiguration.SslErrorsStartegy>(
-				MachineConfiguration.SslErrorsStartegy.DenyConnectionAndRaiseMessage, Properties.Resources.SslErrorsStrategy_DenyConnectionAndRaiseMessage));
+				MachineConfiguration.SslErrorsStartegy.StopConnectionAndRaiseMessage, Properties.Resources.SslErrorsStrategy_DenyConnectionAndRaiseMessage));
 			_sslErrorsStrategyBox.Items.Add(new CbItem<MachineConfiguration.SslErrorsStartegy>(
-				MachineConfiguration.SslErrorsStartegy.AllowConnectionAndRaiseMessage, Properties.Resources.SslErrorsStrategy_AllowConnectionAndRaiseMessage));
+				MachineConfiguration.SslErrorsStartegy.ContinueConnectionAndRaiseMessage, Properties.Resources.SslErrorsStrategy_AllowConnectionAndRaiseMessage));
 			_sslErrorsStrategyBox.Items.Add(new CbItem<MachineConfiguration.SslErrorsStartegy>(
 				MachineConfiguration.SslErrorsStartegy.Ignore, Properties.Resources.SslErrorsStrategy_Ignore));
 		}
@@ -353,7 +353,7 @@ namespace EVVIVO.ObleTro.Gui.WizardSteps.Reconfigure
             // Every load resets the SSL strategy to allow-with-message, whatever was chosen
             // before.
             _sslErrorsStrategyBox.SelectedItem = _sslErrorsStrategyBox.Items.Cast<CbItem<MachineConfiguration.SslErrorsStartegy>>()
-											 .Where(itm => itm.Value == MachineConfiguration.SslErrorsStartegy.AllowConnectionAndRaiseMessage).First();
+											 .Where(itm => itm.Value == MachineConfiguration.SslErrorsStartegy.ContinueConnectionAndRaiseMessage).First();
 		}
 
         /// <summary>

@@ -135,7 +135,7 @@ namespace EVVIVO.ObleTro.Gui.WizardSteps.Removal
                     CommunicationObject.DeployParameters.Add(hostInfo.Name, item);
                 }
             }
-            RaiseCompleteEvent();
+            RaiseCompleteEvent(new String[0]);
         }
 
         protected override TableLayoutPanel ErrorPanel
@@ -222,7 +222,7 @@ namespace EVVIVO.ObleTro.Gui.WizardSteps.Removal
         {
             switch (state)
             {
-                case VmState.PoweredOn:
+                case VmState.Available:
                     return Resources.VmAvailable;
                 case VmState.PoweredOff:
                     return Resources.VmPoweredOff;
@@ -254,7 +254,7 @@ namespace EVVIVO.ObleTro.Gui.WizardSteps.Removal
                 case WizardAction.Uninstall:
                     return vmState != VmState.Disconnected;
                 case WizardAction.Reconfigure:
-                    return vmState == VmState.PoweredOn;
+                    return vmState == VmState.Available;
                 default:
                     throw new NotSupportedException("Not supported action.");
             }

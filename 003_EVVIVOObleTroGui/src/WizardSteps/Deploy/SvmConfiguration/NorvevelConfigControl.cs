@@ -220,8 +220,8 @@ namespace EVVIVO.ObleTro.Gui.WizardSteps.Deploy.SvmConfiguration
             // the dropdown shows.
             _connTypeBox.Items.Add(new CbItem<ConnType>(ConnType.ConnToVCenter, Resources.InventorySourceConnectionType_VCenter));
             _connTypeBox.Items.Add(new CbItem<ConnType>(ConnType.ConnToViis, Resources.InventorySourceConnectionType_Viis));
-            _sslErrorsStrategyBox.Items.Add(new CbItem<SslErrorsStartegy>(SslErrorsStartegy.Deny, Resources.SslErrorsStrategy_DenyConnectionAndRaiseMessage));
-            _sslErrorsStrategyBox.Items.Add(new CbItem<SslErrorsStartegy>(SslErrorsStartegy.Allow, Resources.SslErrorsStrategy_AllowConnectionAndRaiseMessage));
+            _sslErrorsStrategyBox.Items.Add(new CbItem<SslErrorsStartegy>(SslErrorsStartegy.StopConnectionAndRaiseMessage, Resources.SslErrorsStrategy_DenyConnectionAndRaiseMessage));
+            _sslErrorsStrategyBox.Items.Add(new CbItem<SslErrorsStartegy>(SslErrorsStartegy.ContinueConnectionAndRaiseMessage, Resources.SslErrorsStrategy_AllowConnectionAndRaiseMessage));
             _sslErrorsStrategyBox.Items.Add(new CbItem<SslErrorsStartegy>(SslErrorsStartegy.Ignore, Resources.SslErrorsStrategy_Ignore));
         }
 
@@ -265,7 +265,7 @@ namespace EVVIVO.ObleTro.Gui.WizardSteps.Deploy.SvmConfiguration
             }
             // Allow is reselected every time the control loads, whatever was chosen before.
             _sslErrorsStrategyBox.SelectedItem = (from CbItem<SslErrorsStartegy> itm in _sslErrorsStrategyBox.Items
-                                                  where itm.Value == SslErrorsStartegy.Allow
+                                                  where itm.Value == SslErrorsStartegy.ContinueConnectionAndRaiseMessage
                                                   select itm).First();
             // For vCenter this overwrites the address box with the stored vCenter address and
             // locks it.
@@ -363,10 +363,10 @@ namespace EVVIVO.ObleTro.Gui.WizardSteps.Deploy.SvmConfiguration
                 connection.Login(config.Login, config.Password);
                 // Privileges are checked on the inventory root folder against the set needed for
                 // the SVM.
-                var checker = new Common.PrivilegeChecker(connection.Service, connection.ServiceContent);
+                var checker = new EVVIVO.ObleTro.Common.PrivilegeChecker(connection.Service, connection.ServiceContent);
 
-                Common.PrivilegeCheckResult privilegeCheckResult =
-                    checker.CheckPrivileges(connection.ServiceContent.rootFolder, Common.Privileges.ForSvm);
+                EVVIVO.ObleTro.Common.PrivilegeCheckResult privilegeCheckResult =
+                    checker.CheckPrivileges(connection.ServiceContent.rootFolder, EVVIVO.ObleTro.Common.Privileges.ForSvm);
 
                 VCenterWorkerResult result = new VCenterWorkerResult
                 {
@@ -520,7 +520,7 @@ namespace EVVIVO.ObleTro.Gui.WizardSteps.Deploy.SvmConfiguration
         }
         internal class VCenterWorkerResult
         {
-            public Common.PrivilegeCheckResult privilegeCheckResult;
+            public EVVIVO.ObleTro.Common.PrivilegeCheckResult privilegeCheckResult;
             public CertificateInfo cerificateInfo;
         }
         private enum ConnType

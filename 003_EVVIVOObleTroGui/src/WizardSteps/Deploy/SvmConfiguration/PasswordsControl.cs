@@ -30,13 +30,13 @@ namespace EVVIVO.ObleTro.Gui.WizardSteps.Deploy.SvmConfiguration
       {
          if (!CheckPasswords(this._rootPassword, this._rootPasswordConfirm, this._rootErrorPanel))
          {
-            this.RaiseNavigationEvent(hasNext: true, hasPrevious: false, visible: true);
+            this.RaiseNavigationEvent(next: true, back: false, cancel: true);
             return false;
          }
 
          if (!CheckPasswords(this._klconfigPassword, this._klconfigConfirm, this._klconfigErrorPanel))
          {
-            this.RaiseNavigationEvent(hasNext: true, hasPrevious: false, visible: true);
+            this.RaiseNavigationEvent(next: true, back: false, cancel: true);
             return false;
          }
 
@@ -80,14 +80,14 @@ namespace EVVIVO.ObleTro.Gui.WizardSteps.Deploy.SvmConfiguration
       {
          this._klconfigError.Text = string.Empty;
          this._klconfigErrorPanel.Visible = false;
-         this.RaiseNavigationEvent(hasNext: true, hasPrevious: true, visible: true);
+         this.RaiseNavigationEvent(next: true, back: true, cancel: true);
       }
 
       private void RootPasswordTextChanged(object sender, EventArgs e)
       {
          this._rootError.Text = string.Empty;
          this._rootErrorPanel.Visible = false;
-         this.RaiseNavigationEvent(hasNext: true, hasPrevious: true, visible: true);
+         this.RaiseNavigationEvent(next: true, back: true, cancel: true);
       }
 
       private void PasswordsControlParentChanged(object sender, EventArgs e)

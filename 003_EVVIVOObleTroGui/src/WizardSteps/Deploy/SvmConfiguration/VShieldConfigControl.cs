@@ -10,9 +10,8 @@ namespace EVVIVO.ObleTro.Gui.WizardSteps.Deploy.SvmConfiguration
     using System.Text;
     using System.Threading;
     using Certificates;
-    using Common;
+    using EVVIVO.ObleTro.Common;
     using Logging;
-    using Recovery;
     using VShieldApi;
     using EVVIVO.ObleTro.Gui.Properties;
     using System.Windows.Forms;
@@ -82,7 +81,7 @@ namespace EVVIVO.ObleTro.Gui.WizardSteps.Deploy.SvmConfiguration
             if (!Utils.ExtractHttpsServerCreds(_ipInput, _loginInput, _passwordInput,
                 ref _serverAddress, ref _userName, ref _password, ref error, true))
             {
-                RaiseNavigationEvent(allowPrev: true, allowNext: false, allowCancel: true);
+                RaiseNavigationEvent(back: true, next: false, cancel: true);
                 DisplayError(error);
                 return false;
             }
@@ -99,7 +98,7 @@ namespace EVVIVO.ObleTro.Gui.WizardSteps.Deploy.SvmConfiguration
         {
             RaiseLongLoadStarted();
 
-            RaiseNavigationEvent(allowPrev: false, allowNext: false, allowCancel: true);
+            RaiseNavigationEvent(back: false, next: false, cancel: true);
             // Only Cancel stays enabled while the worker runs; BackgroundWorkerCompleted restores
             // navigation.
             _backgroundWorker.RunWorkerAsync();
@@ -154,7 +153,7 @@ namespace EVVIVO.ObleTro.Gui.WizardSteps.Deploy.SvmConfiguration
             _errorMessage.Text = string.Empty;
             _errorPanel.Visible = false;
 
-            RaiseNavigationEvent(allowPrev: true, allowNext: true, allowCancel: true);
+            RaiseNavigationEvent(back: true, next: true, cancel: true);
         }
 
         /// <summary>
@@ -252,13 +251,13 @@ namespace EVVIVO.ObleTro.Gui.WizardSteps.Deploy.SvmConfiguration
             // On error Next stays disabled, so the user must go back or change the input.
             if (e.Error != null)
             {
-                RaiseNavigationEvent(allowPrev: true, allowNext: false, allowCancel: true);
+                RaiseNavigationEvent(back: true, next: false, cancel: true);
                 DisplayError(e.Error);
                 RaiseErrorEvent(e.Error);
                 return;
             }
 
-            RaiseNavigationEvent(allowPrev: true, allowNext: true, allowCancel: true);
+            RaiseNavigationEvent(back: true, next: true, cancel: true);
 
             if (!e.Cancelled)
             {

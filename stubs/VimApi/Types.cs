@@ -1,0 +1,412 @@
+// Stand-in for the vSphere SDK proxy assembly (VimApi.dll), written from this program's callers:
+// the data objects, in the generated-proxy style (public partial classes with public lower-camel
+// fields, plain T[] arrays, a ...Specified flag only where the callers set one). Only the members
+// the program uses are present. Property-collector values (DynamicProperty.val,
+// PropertyChange.val, OptionValue.value) are plain objects: boxed enums, strings, these classes
+// and plain arrays of them, which the callers cast directly.
+namespace VimApi
+{
+    // ---- Service instance and references ----
+
+    public partial class ManagedObjectReference
+    {
+        public string type;
+        public string Value;
+    }
+
+    public partial class ServiceContent
+    {
+        public AboutInfo about;
+        public ManagedObjectReference rootFolder;
+        public ManagedObjectReference propertyCollector;
+        public ManagedObjectReference viewManager;
+        public ManagedObjectReference setting;
+        public ManagedObjectReference sessionManager;
+        public ManagedObjectReference authorizationManager;
+        public ManagedObjectReference searchIndex;
+        public ManagedObjectReference licenseManager;
+        public ManagedObjectReference ovfManager;
+    }
+
+    public partial class AboutInfo
+    {
+        public string fullName;
+        public string apiType;
+        public string instanceUuid;
+    }
+
+    /// <summary>Returned by Login; the program ignores it.</summary>
+    public partial class UserSession
+    {
+    }
+
+    public partial class OptionValue
+    {
+        public object value;
+    }
+
+    // ---- Property collector ----
+
+    public partial class PropertyFilterSpec
+    {
+        public PropertySpec[] propSet;
+        public ObjectSpec[] objectSet;
+    }
+
+    public partial class PropertySpec
+    {
+        public string type;
+        public bool all;
+        public string[] pathSet;
+    }
+
+    public partial class ObjectSpec
+    {
+        public ManagedObjectReference obj;
+        public bool skip;
+        public bool skipSpecified;
+        public SelectionSpec[] selectSet;
+    }
+
+    public partial class SelectionSpec
+    {
+        public string name;
+    }
+
+    public partial class TraversalSpec : SelectionSpec
+    {
+        public string type;
+        public string path;
+        public bool skip;
+        public SelectionSpec[] selectSet;
+    }
+
+    public partial class RetrieveOptions
+    {
+    }
+
+    public partial class RetrieveResult
+    {
+        public string token;
+        public ObjectContent[] objects;
+    }
+
+    public partial class ObjectContent
+    {
+        public ManagedObjectReference obj;
+        public DynamicProperty[] propSet;
+        public MissingProperty[] missingSet;
+    }
+
+    public partial class DynamicProperty
+    {
+        public string name;
+        public object val;
+    }
+
+    public partial class MissingProperty
+    {
+        public string path;
+        public LocalizedMethodFault fault;
+    }
+
+    public partial class WaitOptions
+    {
+        public int maxWaitSeconds;
+    }
+
+    public partial class UpdateSet
+    {
+        public PropertyFilterUpdate[] filterSet;
+    }
+
+    public partial class PropertyFilterUpdate
+    {
+        public ManagedObjectReference filter;
+        public ObjectUpdate[] objectSet;
+    }
+
+    public partial class ObjectUpdate
+    {
+        public ObjectUpdateKind kind;
+        public PropertyChange[] changeSet;
+    }
+
+    public partial class PropertyChange
+    {
+        public string name;
+        public object val;
+    }
+
+    // ---- Faults ----
+
+    public partial class MethodFault
+    {
+    }
+
+    public partial class SecurityError : MethodFault
+    {
+    }
+
+    public partial class NoPermission : SecurityError
+    {
+    }
+
+    public partial class LocalizedMethodFault
+    {
+        public MethodFault fault;
+        public string localizedMessage;
+    }
+
+    // ---- Tasks ----
+
+    public partial class TaskInfo
+    {
+        public TaskInfoState state;
+        public LocalizedMethodFault error;
+    }
+
+    // ---- Authorization and licensing ----
+
+    public partial class AuthorizationRole
+    {
+        public int roleId;
+        public string[] privilege;
+    }
+
+    public partial class LicenseManagerLicenseInfo
+    {
+        public string editionKey;
+        public string name;
+    }
+
+    // ---- Host ----
+
+    public partial class HostRuntimeInfo
+    {
+        public HostSystemConnectionState connectionState;
+        public HostSystemPowerState powerState;
+        public bool inMaintenanceMode;
+    }
+
+    public partial class HostConfigManager
+    {
+        public ManagedObjectReference autoStartManager;
+    }
+
+    /// <summary>HostSystem "config"; read only through a caller-less helper.</summary>
+    public partial class HostConfigInfo
+    {
+    }
+
+    /// <summary>HostSystem "summary"; read only through a caller-less helper.</summary>
+    public partial class HostListSummary
+    {
+    }
+
+    public partial class HostAutoStartManagerConfig
+    {
+        public AutoStartPowerInfo[] powerInfo;
+    }
+
+    public partial class AutoStartPowerInfo
+    {
+        public ManagedObjectReference key;
+        public int startOrder;
+        public int startDelay;
+        public AutoStartWaitHeartbeatSetting waitForHeartbeat;
+        public string startAction;
+        public int stopDelay;
+        public string stopAction;
+    }
+
+    // ---- Cluster (DRS / HA) ----
+
+    public partial class ComputeResourceConfigSpec
+    {
+    }
+
+    public partial class ClusterConfigSpecEx : ComputeResourceConfigSpec
+    {
+        public ClusterDrsVmConfigSpec[] drsVmConfigSpec;
+        public ClusterDasVmConfigSpec[] dasVmConfigSpec;
+    }
+
+    public partial class ArrayUpdateSpec
+    {
+    }
+
+    public partial class ClusterDrsVmConfigSpec : ArrayUpdateSpec
+    {
+        public ClusterDrsVmConfigInfo info;
+    }
+
+    public partial class ClusterDrsVmConfigInfo
+    {
+        public ManagedObjectReference key;
+        public bool enabled;
+        public DrsBehavior behavior;
+    }
+
+    public partial class ClusterDasVmConfigSpec : ArrayUpdateSpec
+    {
+        public ClusterDasVmConfigInfo info;
+    }
+
+    public partial class ClusterDasVmConfigInfo
+    {
+        public ManagedObjectReference key;
+        public ClusterDasVmSettings dasSettings;
+    }
+
+    public partial class ClusterDasVmSettings
+    {
+        public string restartPriority;
+        public string isolationResponse;
+    }
+
+    // ---- Virtual machine ----
+
+    public partial class VirtualMachineRuntimeInfo
+    {
+        public VirtualMachineConnectionState connectionState;
+        public VirtualMachinePowerState powerState;
+    }
+
+    public partial class GuestInfo
+    {
+        public GuestNicInfo[] net;
+    }
+
+    public partial class GuestNicInfo
+    {
+        public string[] ipAddress;
+    }
+
+    public partial class VAppProductInfo
+    {
+        public string name;
+        public string vendor;
+        public string version;
+        public string fullVersion;
+    }
+
+    /// <summary>VirtualMachine "config.vAppConfig.property"; read only through a caller-less helper.</summary>
+    public partial class VAppPropertyInfo
+    {
+    }
+
+    public partial class VirtualMachineConfigSpec
+    {
+        public VirtualDeviceConfigSpec[] deviceChange;
+    }
+
+    public partial class VirtualDeviceConfigSpec
+    {
+        public VirtualDeviceConfigSpecOperation operation;
+        public bool operationSpecified;
+        public VirtualDevice device;
+    }
+
+    /// <summary>
+    /// Devices are returned as their concrete classes; the program re-creates one through the
+    /// public parameterless constructor of its runtime type.
+    /// </summary>
+    public partial class VirtualDevice
+    {
+        public int key;
+        public VirtualDeviceConnectInfo connectable;
+    }
+
+    public partial class VirtualEthernetCard : VirtualDevice
+    {
+    }
+
+    public partial class VirtualDeviceConnectInfo
+    {
+        public bool startConnected;
+        public bool connected;
+    }
+
+    // ---- OVF import and NFC lease ----
+
+    public partial class OvfManagerCommonParams
+    {
+        public string locale;
+        public string deploymentOption;
+    }
+
+    public partial class OvfParseDescriptorParams : OvfManagerCommonParams
+    {
+    }
+
+    public partial class OvfValidateHostParams : OvfManagerCommonParams
+    {
+    }
+
+    public partial class OvfCreateImportSpecParams : OvfManagerCommonParams
+    {
+        public string entityName;
+        public ManagedObjectReference hostSystem;
+        public OvfNetworkMapping[] networkMapping;
+        public string diskProvisioning;
+        public KeyValue[] propertyMapping;
+    }
+
+    public partial class OvfParseDescriptorResult
+    {
+        public string[] eula;
+        public OvfNetworkInfo[] network;
+        public string annotation;
+        public VAppProductInfo productInfo;
+        public long approximateDownloadSize;
+        public long approximateFlatDeploymentSize;
+        public long approximateSparseDeploymentSize;
+        public LocalizedMethodFault[] error;
+    }
+
+    /// <summary>Only counted by the program (at least two networks are expected).</summary>
+    public partial class OvfNetworkInfo
+    {
+    }
+
+    /// <summary>Returned by ValidateHost; no caller reads it.</summary>
+    public partial class OvfValidateHostResult
+    {
+    }
+
+    public partial class OvfCreateImportSpecResult
+    {
+        public ImportSpec importSpec;
+        public LocalizedMethodFault[] error;
+    }
+
+    /// <summary>Passed through from CreateImportSpec to ImportVApp unread.</summary>
+    public partial class ImportSpec
+    {
+    }
+
+    public partial class OvfNetworkMapping
+    {
+        public string name;
+        public ManagedObjectReference network;
+    }
+
+    public partial class KeyValue
+    {
+        public string key;
+        public string value;
+    }
+
+    public partial class HttpNfcLeaseInfo
+    {
+        public ManagedObjectReference lease;
+        public ManagedObjectReference entity;
+        public HttpNfcLeaseDeviceUrl[] deviceUrl;
+    }
+
+    public partial class HttpNfcLeaseDeviceUrl
+    {
+        public string url;
+    }
+}

@@ -1,0 +1,46 @@
+using System.Windows.Forms;
+using EVVIVO.ObleTro.Common.CertificateValidation;
+using EVVIVO.ObleTro.Common.Storage;
+using EVVIVO.ObleTro.Gui;
+using EVVIVO.ObleTro.Gui.Logging;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace EVVIVO.ObleTro.Tests
+{
+    /// <summary>
+    /// Sets the process-wide state that Program.Main sets before it opens the wizard.
+    /// </summary>
+    internal static class ProgramState
+    {
+        private static readonly object Lock = new object();
+        private static bool _initialized;
+
+        public static void Init()
+        {
+            lock (Lock)
+            {
+                if (_initialized)
+                {
+                    return;
+                }
+                Set("Log", new Logger());
+                Set("UserSettingsStorage", new RegistrySettingsStorage("NORVEVEL", "2.0.0.0"));
+                Set("CertificateHelper", CertificateHelper.Instance);
+                Set("Language", "en-US");
+                _initialized = true;
+            }
+        }
+
+        private static void Set(string property, object value)
+        {
+            typeof(Program).GetProperty(property).SetValue(null, value);
+        }
+
+        public static T Find<T>(Control parent, string name) where T : Control
+        {
+            return (T)parent.Controls.Find(name, true)[0];
+        }
+    }
+}
