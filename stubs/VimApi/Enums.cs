@@ -49,12 +49,16 @@ namespace VimApi
 
     public enum AutoStartWaitHeartbeatSetting
     {
+        yes,
+        no,
         systemDefault,
     }
 
     public enum DrsBehavior
     {
         manual,
+        partiallyAutomated,
+        fullyAutomated,
     }
 
     /// <summary>Sent as text: ClusterDasVmSettings.restartPriority = value.ToString().</summary>

@@ -1,7 +1,8 @@
 // Stand-in for the vSphere SDK proxy assembly (VimApi.dll), written from this program's callers:
 // the data objects, in the generated-proxy style (public partial classes with public lower-camel
 // fields, plain T[] arrays, a ...Specified flag only where the callers set one). Only the members
-// the program uses are present. Property-collector values (DynamicProperty.val,
+// the program uses are present, and the few the stand-in vCenter fills in besides (fault types,
+// network adapter types, OVF networks and properties). Property-collector values (DynamicProperty.val,
 // PropertyChange.val, OptionValue.value) are plain objects: boxed enums, strings, these classes
 // and plain arrays of them, which the callers cast directly.
 namespace VimApi
@@ -32,6 +33,7 @@ namespace VimApi
     {
         public string fullName;
         public string apiType;
+        public string version;
         public string instanceUuid;
     }
 
@@ -42,6 +44,7 @@ namespace VimApi
 
     public partial class OptionValue
     {
+        public string key;
         public object value;
     }
 
@@ -78,6 +81,7 @@ namespace VimApi
         public string type;
         public string path;
         public bool skip;
+        public bool skipSpecified;
         public SelectionSpec[] selectSet;
     }
 
@@ -117,6 +121,7 @@ namespace VimApi
 
     public partial class UpdateSet
     {
+        public string version;
         public PropertyFilterUpdate[] filterSet;
     }
 
@@ -129,6 +134,7 @@ namespace VimApi
     public partial class ObjectUpdate
     {
         public ObjectUpdateKind kind;
+        public ManagedObjectReference obj;
         public PropertyChange[] changeSet;
     }
 
@@ -151,6 +157,19 @@ namespace VimApi
     public partial class NoPermission : SecurityError
     {
     }
+
+    // Faults the stand-in vCenter reports in tasks, leases, OVF results and missing properties.
+    public partial class InvalidArgument : MethodFault { }
+    public partial class InvalidState : MethodFault { }
+    public partial class InvalidPowerState : InvalidState { }
+    public partial class InvalidHostState : InvalidState { }
+    public partial class DuplicateName : MethodFault { }
+    public partial class ManagedObjectNotFound : MethodFault { }
+    public partial class FileFault : MethodFault { }
+    public partial class FileNotFound : FileFault { }
+    public partial class InsufficientDiskSpace : MethodFault { }
+    public partial class OvfFault : MethodFault { }
+    public partial class RequestCanceled : MethodFault { }
 
     public partial class LocalizedMethodFault
     {
@@ -197,6 +216,7 @@ namespace VimApi
     /// <summary>HostSystem "config"; read only through a caller-less helper.</summary>
     public partial class HostConfigInfo
     {
+        public AboutInfo product;
     }
 
     /// <summary>HostSystem "summary"; read only through a caller-less helper.</summary>
@@ -269,12 +289,14 @@ namespace VimApi
 
     public partial class VirtualMachineRuntimeInfo
     {
+        public ManagedObjectReference host;
         public VirtualMachineConnectionState connectionState;
         public VirtualMachinePowerState powerState;
     }
 
     public partial class GuestInfo
     {
+        public string toolsRunningStatus;
         public GuestNicInfo[] net;
     }
 
@@ -289,11 +311,21 @@ namespace VimApi
         public string vendor;
         public string version;
         public string fullVersion;
+        public string productUrl;
+        public string vendorUrl;
     }
 
     /// <summary>VirtualMachine "config.vAppConfig.property"; read only through a caller-less helper.</summary>
     public partial class VAppPropertyInfo
     {
+        public int key;
+        public string id;
+        public string category;
+        public string label;
+        public string type;
+        public string defaultValue;
+        public string value;
+        public bool userConfigurable;
     }
 
     public partial class VirtualMachineConfigSpec
@@ -319,6 +351,22 @@ namespace VimApi
     }
 
     public partial class VirtualEthernetCard : VirtualDevice
+    {
+    }
+
+    public partial class VirtualE1000 : VirtualEthernetCard
+    {
+    }
+
+    public partial class VirtualE1000e : VirtualEthernetCard
+    {
+    }
+
+    public partial class VirtualVmxnet : VirtualEthernetCard
+    {
+    }
+
+    public partial class VirtualVmxnet3 : VirtualVmxnet
     {
     }
 
@@ -359,15 +407,19 @@ namespace VimApi
         public OvfNetworkInfo[] network;
         public string annotation;
         public VAppProductInfo productInfo;
+        public VAppPropertyInfo[] property;
         public long approximateDownloadSize;
         public long approximateFlatDeploymentSize;
         public long approximateSparseDeploymentSize;
         public LocalizedMethodFault[] error;
+        public LocalizedMethodFault[] warning;
     }
 
     /// <summary>Only counted by the program (at least two networks are expected).</summary>
     public partial class OvfNetworkInfo
     {
+        public string name;
+        public string description;
     }
 
     /// <summary>Returned by ValidateHost; no caller reads it.</summary>
@@ -379,6 +431,7 @@ namespace VimApi
     {
         public ImportSpec importSpec;
         public LocalizedMethodFault[] error;
+        public LocalizedMethodFault[] warning;
     }
 
     /// <summary>Passed through from CreateImportSpec to ImportVApp unread.</summary>

@@ -2,11 +2,16 @@
 // the service proxy. It keeps the SoapHttpClientProtocol base, whose Url, Timeout,
 // CookieContainer, RequestEncoding and Dispose the program uses, and has exactly the operations
 // the program calls. The first parameter of each is the managed object the operation runs on.
+// Instead of sending SOAP, each operation runs in process against a stand-in vCenter (the other
+// VimService files): the inventory file of the vCenter at Url, whose changes every later
+// connection sees. Another address fails as an unreachable server.
 using System;
 using System.Web.Services.Protocols;
 
 namespace VimApi
 {
+    /// <summary>The binding attribute Mono's SoapHttpClientProtocol requires of a proxy class.</summary>
+    [System.Web.Services.WebServiceBinding(Name = "VimBinding", Namespace = "urn:obletro-vcenter-standin")]
     public partial class VimService : SoapHttpClientProtocol
     {
         public VimService()
@@ -17,22 +22,22 @@ namespace VimApi
 
         public ServiceContent RetrieveServiceContent(ManagedObjectReference _this)
         {
-            throw new NotImplementedException();
+            return Run(() => { Get(_this, "ServiceInstance"); return ServiceContent(); }, false);
         }
 
         public UserSession Login(ManagedObjectReference _this, string userName, string password, string locale)
         {
-            throw new NotImplementedException();
+            return Run(() => { Get(_this, "SessionManager"); return Login(userName, password); }, false);
         }
 
         public void Logout(ManagedObjectReference _this)
         {
-            throw new NotImplementedException();
+            Run(() => EndSession());
         }
 
         public OptionValue[] QueryOptions(ManagedObjectReference _this, string name)
         {
-            throw new NotImplementedException();
+            return Run(() => Options(_this, name));
         }
 
         // ---- Property collector and views ----
@@ -40,33 +45,34 @@ namespace VimApi
         /// <summary>Null means nothing matched.</summary>
         public RetrieveResult RetrievePropertiesEx(ManagedObjectReference _this, PropertyFilterSpec[] specSet, RetrieveOptions options)
         {
-            throw new NotImplementedException();
+            return Run(() => { Get(_this, "PropertyCollector"); return Retrieve(specSet); });
         }
 
         public RetrieveResult ContinueRetrievePropertiesEx(ManagedObjectReference _this, string token)
         {
-            throw new NotImplementedException();
+            return Run(() => { Get(_this, "PropertyCollector"); return Continue(token); });
         }
 
         public ManagedObjectReference CreateFilter(ManagedObjectReference _this, PropertyFilterSpec spec, bool partialUpdates)
         {
-            throw new NotImplementedException();
+            return Run(() => { Get(_this, "PropertyCollector"); return NewFilter(spec); });
         }
 
         /// <summary>Null means the wait timed out.</summary>
         public UpdateSet WaitForUpdatesEx(ManagedObjectReference _this, string version, WaitOptions options)
         {
-            throw new NotImplementedException();
+            Run(() => Get(_this, "PropertyCollector"));
+            return WaitForUpdates();
         }
 
         public void DestroyPropertyFilter(ManagedObjectReference _this)
         {
-            throw new NotImplementedException();
+            Run(() => DestroyFilter(_this));
         }
 
         public ManagedObjectReference CreateContainerView(ManagedObjectReference _this, ManagedObjectReference container, string[] type, bool recursive)
         {
-            throw new NotImplementedException();
+            return Run(() => { Get(_this, "ViewManager"); return NewView(container, type, recursive); });
         }
 
         // ---- Search index ----
@@ -74,88 +80,96 @@ namespace VimApi
         /// <summary>Null when there is no child of that name.</summary>
         public ManagedObjectReference FindChild(ManagedObjectReference _this, ManagedObjectReference entity, string name)
         {
-            throw new NotImplementedException();
+            return Run(() => { Get(_this, "SearchIndex"); return FindChild(entity, name); });
         }
 
         /// <summary>Null when nothing has that address.</summary>
         public ManagedObjectReference[] FindAllByIp(ManagedObjectReference _this, ManagedObjectReference datacenter, string ip, bool vmSearch)
         {
-            throw new NotImplementedException();
+            return Run(() => { Get(_this, "SearchIndex"); return FindAllByIp(datacenter, ip, vmSearch); });
         }
 
         // ---- OVF import and NFC lease ----
 
         public OvfParseDescriptorResult ParseDescriptor(ManagedObjectReference _this, string ovfDescriptor, OvfParseDescriptorParams pdp)
         {
-            throw new NotImplementedException();
+            return Run(() => { Get(_this, "OvfManager"); return ParseDescriptor(ovfDescriptor); });
         }
 
         public OvfValidateHostResult ValidateHost(ManagedObjectReference _this, string ovfDescriptor, ManagedObjectReference host, OvfValidateHostParams vhp)
         {
-            throw new NotImplementedException();
+            return Run(() =>
+            {
+                Get(_this, "OvfManager");
+                Get(host, "HostSystem");
+                var ovf = ParseOvf(ovfDescriptor);
+                if (ovf.Error != null)
+                    throw Fault("OvfFault", ovf.Error.localizedMessage);
+                return new OvfValidateHostResult();
+            });
         }
 
         public OvfCreateImportSpecResult CreateImportSpec(ManagedObjectReference _this, string ovfDescriptor, ManagedObjectReference resourcePool, ManagedObjectReference datastore, OvfCreateImportSpecParams cisp)
         {
-            throw new NotImplementedException();
+            return Run(() => { Get(_this, "OvfManager"); return CreateImportSpec(ovfDescriptor, resourcePool, datastore, cisp); });
         }
 
         /// <summary>Returns the HttpNfcLease.</summary>
         public ManagedObjectReference ImportVApp(ManagedObjectReference _this, ImportSpec spec, ManagedObjectReference folder, ManagedObjectReference host)
         {
-            throw new NotImplementedException();
+            return Run(() => Import(_this, spec, folder, host));
         }
 
         public void HttpNfcLeaseProgress(ManagedObjectReference _this, int percent)
         {
-            throw new NotImplementedException();
+            Run(() => LeaseProgress(_this, percent));
         }
 
         public void HttpNfcLeaseComplete(ManagedObjectReference _this)
         {
-            throw new NotImplementedException();
+            Run(() => LeaseComplete(_this));
         }
 
         public void HttpNfcLeaseAbort(ManagedObjectReference _this, LocalizedMethodFault fault)
         {
-            throw new NotImplementedException();
+            Run(() => LeaseAbort(_this, fault));
         }
 
         // ---- Virtual machine and host configuration (the *_Task methods return the Task) ----
 
         public ManagedObjectReference PowerOnVM_Task(ManagedObjectReference _this, ManagedObjectReference host)
         {
-            throw new NotImplementedException();
+            return Run(() => PowerOn(_this));
         }
 
         public ManagedObjectReference PowerOffVM_Task(ManagedObjectReference _this)
         {
-            throw new NotImplementedException();
+            return Run(() => PowerOff(_this));
         }
 
         public ManagedObjectReference Destroy_Task(ManagedObjectReference _this)
         {
-            throw new NotImplementedException();
+            return Run(() => Destroy(_this));
         }
 
         public ManagedObjectReference Rename_Task(ManagedObjectReference _this, string newName)
         {
-            throw new NotImplementedException();
+            return Run(() => Rename(_this, newName));
         }
 
         public ManagedObjectReference ReconfigVM_Task(ManagedObjectReference _this, VirtualMachineConfigSpec spec)
         {
-            throw new NotImplementedException();
+            return Run(() => Reconfigure(_this, spec));
         }
 
         public ManagedObjectReference ReconfigureComputeResource_Task(ManagedObjectReference _this, ComputeResourceConfigSpec spec, bool modify)
         {
-            throw new NotImplementedException();
+            return Run(() => ReconfigureCluster(_this, spec, modify));
         }
 
         public void ReconfigureAutostart(ManagedObjectReference _this, HostAutoStartManagerConfig spec)
         {
-            throw new NotImplementedException();
+            Run(() => SetAutostart(_this, spec));
         }
     }
 }
