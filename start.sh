@@ -1,9 +1,12 @@
 #!/bin/bash
 # Starts the wizard as a user runs it: builds it when needed, seeds the host state that Mono lacks,
-# and runs the program under Mono. Arguments are passed on (e.g. /srv:<address> /ssl:<port>).
+# starts the stand-in server (vCenter and the ESXi hosts over HTTPS) unless it is running, and runs the
+# program under Mono. Arguments are passed on (e.g. /srv:<address> /ssl:<port>).
 set -e
 cd "$(dirname "$0")"
 EXE=003_EVVIVOObleTroGui/bin/Debug/net48/EVVIVO.ObleTro.Gui.exe
 [ -f "$EXE" ] || dotnet build EVVIVO.ObleTro.sln -nologo -v q
 scripts/seed-host-state.sh
+export OBLETRO_VCENTER_INVENTORY="${OBLETRO_VCENTER_INVENTORY:-$PWD/var/vcenter/inventory.xml}"
+scripts/start-standins.sh >/dev/null
 MONO_IOMAP=all exec mono "$EXE" "$@"

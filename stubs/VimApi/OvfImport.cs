@@ -317,6 +317,9 @@ namespace VimApi
             if (vm == null)
                 throw NotFound(Mor("VirtualMachine", lease.Vm));
             var upload = UploadFile(lease);
+            // The host records what arrived a moment after the client has sent the last byte.
+            for (int i = 0; i < 50 && !File.Exists(upload); i++)
+                System.Threading.Thread.Sleep(100);
             long received;
             if (!File.Exists(upload) || !long.TryParse(File.ReadAllText(upload).Trim(), out received) || received <= 0)
                 throw Fault("FileNotFound", "The disk of '" + Name(vm) + "' was not uploaded: no data arrived for disk-0.vmdk of lease " + lease.Id + ".");

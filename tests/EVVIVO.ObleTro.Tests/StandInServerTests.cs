@@ -1,0 +1,87 @@
+using System;
+using System.IO;
+using System.Net;
+using System.Net.Security;
+using System.Threading;
+using EVVIVO.ObleTro.Common.CertificateValidation;
+using EVVIVO.ObleTro.Deployment;
+using Xunit;
+
+namespace EVVIVO.ObleTro.Tests
+{
+    /// <summary>
+    /// The program's HTTPS requests reach the stand-in server that .ci/run (or start.sh) starts for the
+    /// inventory named by OBLETRO_VCENTER_INVENTORY: vCenter at 127.0.0.10, ESXi host 127.0.0.11.
+    /// </summary>
+    public class StandInServerTests
+    {
+        private static string InventoryDir()
+        {
+            var inventory = Environment.GetEnvironmentVariable("OBLETRO_VCENTER_INVENTORY");
+            Assert.False(string.IsNullOrEmpty(inventory), "OBLETRO_VCENTER_INVENTORY is not set: run the tests with .ci/run.");
+            return Path.GetDirectoryName(inventory);
+        }
+
+        private static void InitLikeProgram()
+        {
+            ProgramState.Init();
+            ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls;
+        }
+
+        [Fact]
+        public void DiskUploadReachesTheHostsNfcUrlWhoseCertificateIsTrusted()
+        {
+            InitLikeProgram();
+            var lease = "test-" + Guid.NewGuid().ToString("N");
+            var sizeFile = Path.Combine(InventoryDir(), "uploads", lease + ".size");
+            using (var disk = new MemoryStream(new byte[10123]))
+            {
+                // As UploadingStage does with the lease's device URL and the host it connected to.
+                var uploader = new DiskUploader(disk);
+                uploader.UploadVirtualDisk(("https://*:443/nfc/" + lease + "/disk-0.vmdk").Replace("*", "127.0.0.11"));
+                Assert.True(uploader.LoadError == null, "Upload failed: " + uploader.LoadError);
+                Assert.True(uploader.LoadCompletedEvent.WaitOne(0));
+                Assert.Equal(100, uploader.PercentLoaded);
+            }
+            // The uploader never reads the host's answer, so its connection stays taken; Mono, as .NET,
+            // allows two per host and port, and a third upload to this host would wait for ever.
+            var host = new Uri("https://127.0.0.11/");
+            ServicePointManager.FindServicePoint(host).CloseConnectionGroup(string.Empty);
+            // Nor does it wait for the answer, so the host may still be writing the size.
+            for (var i = 0; i < 100 && !File.Exists(sizeFile); i++)
+            {
+                Thread.Sleep(100);
+            }
+            Assert.Equal("10123", File.ReadAllText(sizeFile));
+            File.Delete(sizeFile);
+            var info = CertificateHelper.Instance.GetCertificateInfo(host);
+            Assert.Equal(SslPolicyErrors.None, info.SslPolicyErrors);
+        }
+
+        [Fact]
+        public void CertificateProbeReachesVCenterAndAsksAboutItsSelfSignedCertificate()
+        {
+            InitLikeProgram();
+            InventoryDir();
+            var address = new Uri("https://127.0.0.10/sdk");
+            // A connection kept from an earlier request would skip the handshake and so the question.
+            ServicePointManager.FindServicePoint(address).CloseConnectionGroup(string.Empty);
+            var logic = new RecordingLogic();
+            Assert.True(CertificateHelper.Instance.Validate(address, logic));
+            Assert.NotNull(logic.Asked);
+            Assert.Equal(SslPolicyErrors.RemoteCertificateChainErrors, logic.Asked.SslPolicyErrors);
+            Assert.Equal("CN=127.0.0.10", logic.Asked.Certificate.Subject);
+        }
+
+        private class RecordingLogic : ICertificateValidationLogic
+        {
+            public CertificateInfo Asked;
+
+            public bool CheckIfValid(CertificateInfo certificateInfo)
+            {
+                Asked = certificateInfo;
+                return true;
+            }
+        }
+    }
+}
