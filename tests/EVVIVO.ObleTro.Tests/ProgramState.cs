@@ -26,7 +26,8 @@ namespace EVVIVO.ObleTro.Tests
                     return;
                 }
                 Set("Log", new Logger());
-                Set("UserSettingsStorage", new RegistrySettingsStorage("NORVEVEL", "2.0.0.0"));
+                // Settings of their own, so that a certificate a user installed does not answer the tests' prompts.
+                Set("UserSettingsStorage", new RegistrySettingsStorage("NORVEVEL", "tests"));
                 Set("CertificateHelper", CertificateHelper.Instance);
                 Set("Language", "en-US");
                 _initialized = true;

@@ -23,17 +23,14 @@ namespace EVVIVO.ObleTro.Tests
     /// </summary>
     public class VCenterStandInTests
     {
-        private const string SdkUrl = "https://127.0.0.10/sdk";
-        private const string Admin = "administrator@vcenter.local";
-        private const string AdminPassword = "Admin!23";
         private const string IpKey = "vami.ip0.Daldario_Security_for_Virtualization";
         private const long DiskFileSize = 1048576;
 
         [Fact]
         public void CollectorTraversalsFindTheInventorysHostsAndTheirSurroundings()
         {
-            using (var vcenter = new StandInVCenter("inventory.xml"))
-            using (var connection = vcenter.Connect(Admin, AdminPassword))
+            using (var vcenter = new StandInVCenter("inventory-empty.xml"))
+            using (var connection = vcenter.Connect(StandInVCenter.Admin, StandInVCenter.AdminPassword))
             {
                 var security = new SecurityInfoRetrival().GetSecurityInfo(connection.Service, connection.ServiceContent);
                 Assert.Equal(new[] { "127.0.0.11", "127.0.0.12", "127.0.0.13" }, security.GetAllHosts().Select(h => h.Name).OrderBy(n => n));
@@ -54,14 +51,14 @@ namespace EVVIVO.ObleTro.Tests
         [Fact]
         public void RolePrivilegesDecideWhetherTheAccountMayDeploy()
         {
-            using (var vcenter = new StandInVCenter("inventory.xml"))
+            using (var vcenter = new StandInVCenter("inventory-empty.xml"))
             {
-                using (var connection = vcenter.Connect(Admin, AdminPassword))
+                using (var connection = vcenter.Connect(StandInVCenter.Admin, StandInVCenter.AdminPassword))
                 {
                     var checker = new PrivilegeChecker(connection.Service, connection.ServiceContent);
                     Assert.True(checker.CheckPrivileges(connection.ServiceContent.rootFolder, Privileges.ForUpdate).IsMinimal);
                 }
-                using (var connection = vcenter.Connect("reader@vcenter.local", "Reader!23"))
+                using (var connection = vcenter.Connect(StandInVCenter.Reader, StandInVCenter.ReaderPassword))
                 {
                     var checker = new PrivilegeChecker(connection.Service, connection.ServiceContent);
                     Assert.Contains("VApp.Import", checker.CheckPrivileges(connection.ServiceContent.rootFolder, Privileges.ForInstallation).Missing);
@@ -71,34 +68,11 @@ namespace EVVIVO.ObleTro.Tests
         }
 
         [Fact]
-        public void WrongPasswordIsRejectedWithTheLocalizedInvalidLoginMessage()
-        {
-            using (var vcenter = new StandInVCenter("inventory.xml"))
-            using (var connection = new VCenterConnection(SdkUrl, "en-US"))
-            {
-                var error = Assert.Throws<SoapException>(() => connection.Login(Admin, "wrong"));
-                Assert.Equal("InvalidLogin", Utils.GetFaultType(error));
-                Assert.Equal(Messages.InvalidCredentials, ExceptionLocalizer.Localize(error));
-            }
-        }
-
-        [Fact]
-        public void AnotherAddressIsAnUnreachableServer()
-        {
-            using (new StandInVCenter("inventory.xml"))
-            {
-                var error = Assert.Throws<WebException>(() => new VCenterConnection("https://127.0.0.99/sdk", "en-US"));
-                Assert.Equal(WebExceptionStatus.ConnectFailure, error.Status);
-                Assert.Equal(Messages.FailedToEstablishConnection, ExceptionLocalizer.Localize(error));
-            }
-        }
-
-        [Fact]
         public void ImportedVmIsSeenByALaterConnection()
         {
-            using (var vcenter = new StandInVCenter("inventory.xml"))
+            using (var vcenter = new StandInVCenter("inventory-empty.xml"))
             {
-                using (var connection = vcenter.Connect(Admin, AdminPassword))
+                using (var connection = vcenter.Connect(StandInVCenter.Admin, StandInVCenter.AdminPassword))
                 {
                     var host = new SecurityInfoRetrival().GetSecurityInfo(connection.Service, connection.ServiceContent).FindHostByName("127.0.0.11");
                     var traversal = new HostObjectTraversal(host.ServerObjectReference, connection.Service, connection.ServiceContent);
@@ -131,7 +105,7 @@ namespace EVVIVO.ObleTro.Tests
                     connection.Service.HttpNfcLeaseComplete(lease.lease);
                 }
 
-                using (var connection = vcenter.Connect(Admin, AdminPassword))
+                using (var connection = vcenter.Connect(StandInVCenter.Admin, StandInVCenter.AdminPassword))
                 {
                     var security = new SecurityInfoRetrival().GetSecurityInfo(connection.Service, connection.ServiceContent);
                     var host = security.FindHostByName("127.0.0.11");
@@ -144,8 +118,8 @@ namespace EVVIVO.ObleTro.Tests
         [Fact]
         public void PowerTasksFollowTheVmStateAndThePoweredOnGuestReportsItsAddress()
         {
-            using (var vcenter = new StandInVCenter("inventory-with-appliance.xml"))
-            using (var connection = vcenter.Connect(Admin, AdminPassword))
+            using (var vcenter = new StandInVCenter("inventory.xml"))
+            using (var connection = vcenter.Connect(StandInVCenter.Admin, StandInVCenter.AdminPassword))
             {
                 var security = new SecurityInfoRetrival().GetSecurityInfo(connection.Service, connection.ServiceContent);
                 var vm = security.GetEpSecSvm(security.FindHostByName("127.0.0.11")).ServerObject;
@@ -195,37 +169,5 @@ namespace EVVIVO.ObleTro.Tests
     </VirtualHardwareSection>
   </VirtualSystem>
 </Envelope>";
-
-        /// <summary>A fresh copy of a sample inventory in a temp folder, served while the object lives.</summary>
-        private sealed class StandInVCenter : IDisposable
-        {
-            private readonly string _previous = Environment.GetEnvironmentVariable("OBLETRO_VCENTER_INVENTORY");
-
-            public StandInVCenter(string sample)
-            {
-                var repo = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);
-                while (!File.Exists(Path.Combine(repo.FullName, "EVVIVO.ObleTro.sln")))
-                    repo = repo.Parent;
-                Directory = Path.Combine(Path.GetTempPath(), "obletro-vcenter-" + Guid.NewGuid().ToString("N"));
-                System.IO.Directory.CreateDirectory(Directory);
-                File.Copy(Path.Combine(repo.FullName, "stubs", "vcenter", sample), Path.Combine(Directory, "inventory.xml"));
-                Environment.SetEnvironmentVariable("OBLETRO_VCENTER_INVENTORY", Path.Combine(Directory, "inventory.xml"));
-            }
-
-            public string Directory { get; private set; }
-
-            public VCenterConnection Connect(string user, string password)
-            {
-                var connection = new VCenterConnection(SdkUrl, "en-US");
-                connection.Login(user, password);
-                return connection;
-            }
-
-            public void Dispose()
-            {
-                Environment.SetEnvironmentVariable("OBLETRO_VCENTER_INVENTORY", _previous);
-                System.IO.Directory.Delete(Directory, true);
-            }
-        }
     }
 }

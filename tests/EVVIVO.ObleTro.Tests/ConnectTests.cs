@@ -1,0 +1,124 @@
+using System;
+using System.Linq;
+using System.Net;
+using System.Threading;
+using System.Windows.Forms;
+using EVVIVO.ObleTro.Gui;
+using EVVIVO.ObleTro.Gui.Certificates;
+using EVVIVO.ObleTro.Gui.Properties;
+using EVVIVO.ObleTro.Gui.WizardSteps;
+using EVVIVO.ObleTro.Gui.WizardSteps.SvmList;
+using Xunit;
+
+namespace EVVIVO.ObleTro.Tests
+{
+    /// <summary>
+    /// The wizard's connect step against the stand-ins (the HTTPS server that .ci/run starts answers
+    /// the certificate probe), on the way to the appliance list.
+    /// </summary>
+    public class ConnectTests
+    {
+        [Fact]
+        public void ApplianceListShowsTheInventorysApplianceAndItsVersion()
+        {
+            using (new StandInVCenter("inventory.xml"))
+            using (var form = OpenConnectStep("_svmVersionsList"))
+            {
+                Assert.Equal(1, Connect(form, "127.0.0.10", StandInVCenter.Admin, StandInVCenter.AdminPassword, DialogResult.OK));
+
+                var list = Assert.IsType<SvmVersionListControl>(form.CurrentStep);
+                var table = ProgramState.Find<DataGridView>(list, "_svmTable");
+                Assert.Equal(1, table.Rows.Count);
+                Assert.Equal("127.0.0.11", table.Rows[0].Cells[0].Value.ToString());
+                Assert.Equal("3.1.0.400", table.Rows[0].Cells[1].Value);
+            }
+        }
+
+        [Fact]
+        public void ConnectStepStaysAndTellsWhyWhenTheConnectionFails()
+        {
+            using (new StandInVCenter("inventory.xml"))
+            using (var form = OpenConnectStep("_endpointProtection", "_deployChoice"))
+            {
+                var error = ProgramState.Find<Label>(form, "_errorText");
+
+                Assert.Equal(0, Connect(form, "127.0.0.99", StandInVCenter.Admin, StandInVCenter.AdminPassword, DialogResult.OK));
+                Assert.IsType<ConnectControl>(form.CurrentStep);
+                Assert.Equal(Messages.FailedToEstablishConnection, error.Text);
+
+                // A refused certificate ends the attempt before any login, with nothing to report.
+                Assert.Equal(1, Connect(form, "127.0.0.10", StandInVCenter.Admin, StandInVCenter.AdminPassword, DialogResult.Cancel));
+                Assert.IsType<ConnectControl>(form.CurrentStep);
+                Assert.Equal(string.Empty, error.Text);
+                Assert.True(ProgramState.Find<Button>(form, "_nextButton").Enabled);
+
+                Assert.Equal(1, Connect(form, "127.0.0.10", StandInVCenter.Admin, "wrong", DialogResult.OK));
+                Assert.IsType<ConnectControl>(form.CurrentStep);
+                Assert.Equal(Messages.InvalidCredentials, error.Text);
+
+                // The reader may view the appliance list but not deploy.
+                Assert.Equal(1, Connect(form, "127.0.0.10", StandInVCenter.Reader, StandInVCenter.ReaderPassword, DialogResult.OK));
+                Assert.IsType<ConnectControl>(form.CurrentStep);
+                Assert.Equal(Messages.NotEnoughPrivileges, error.Text);
+            }
+        }
+
+        /// <summary>Goes from the first step to the connect step through the given choices.</summary>
+        private static WizardForm OpenConnectStep(params string[] choices)
+        {
+            ProgramState.Init();
+            // What Application.Run installs: the steps' workers report back on this thread.
+            SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
+            var form = new WizardForm("", "");
+            form.Show();
+            foreach (var choice in choices)
+            {
+                ProgramState.Find<RadioButton>(form.CurrentStep, choice).Checked = true;
+                ProgramState.Find<Button>(form, "_nextButton").PerformClick();
+            }
+            Assert.IsType<ConnectControl>(form.CurrentStep);
+            return form;
+        }
+
+        /// <summary>
+        /// Enters the connection settings and presses Next; a certificate prompt is answered with
+        /// the given result. Returns how many prompts came up.
+        /// </summary>
+        private static int Connect(WizardForm form, string address, string user, string password, DialogResult answer)
+        {
+            ProgramState.Find<TextBox>(form, "_addrInput").Text = address;
+            ProgramState.Find<TextBox>(form, "_usernameInput").Text = user;
+            ProgramState.Find<TextBox>(form, "_passwordInput").Text = password;
+            // Each attempt starts a new TLS session, as a new run of the program does.
+            ServicePointManager.FindServicePoint(new Uri("https://" + address + "/sdk")).CloseConnectionGroup("");
+
+            int prompts = 0;
+            using (var answering = new System.Windows.Forms.Timer { Interval = 100 })
+            {
+                answering.Tick += delegate
+                {
+                    foreach (var open in Application.OpenForms.Cast<Form>().ToArray())
+                    {
+                        if (open is CertificateAlertForm && open.Visible)
+                        {
+                            prompts++;
+                            open.DialogResult = answer;
+                        }
+                    }
+                };
+                answering.Start();
+
+                var loader = ProgramState.Find<PictureBox>(form, "_loader");
+                ProgramState.Find<Button>(form, "_nextButton").PerformClick();
+                var deadline = DateTime.Now.AddSeconds(60);
+                while (loader.Visible && DateTime.Now < deadline)
+                {
+                    Application.DoEvents();
+                    Thread.Sleep(10);
+                }
+                Assert.False(loader.Visible, "The connect step did not finish.");
+            }
+            return prompts;
+        }
+    }
+}
