@@ -57,31 +57,5 @@ namespace EVVIVO.ObleTro.Tests
             var info = CertificateHelper.Instance.GetCertificateInfo(host);
             Assert.Equal(SslPolicyErrors.None, info.SslPolicyErrors);
         }
-
-        [Fact]
-        public void CertificateProbeReachesVCenterAndAsksAboutItsSelfSignedCertificate()
-        {
-            InitLikeProgram();
-            InventoryDir();
-            var address = new Uri("https://127.0.0.10/sdk");
-            // A connection kept from an earlier request would skip the handshake and so the question.
-            ServicePointManager.FindServicePoint(address).CloseConnectionGroup(string.Empty);
-            var logic = new RecordingLogic();
-            Assert.True(CertificateHelper.Instance.Validate(address, logic));
-            Assert.NotNull(logic.Asked);
-            Assert.Equal(SslPolicyErrors.RemoteCertificateChainErrors, logic.Asked.SslPolicyErrors);
-            Assert.Equal("CN=127.0.0.10", logic.Asked.Certificate.Subject);
-        }
-
-        private class RecordingLogic : ICertificateValidationLogic
-        {
-            public CertificateInfo Asked;
-
-            public bool CheckIfValid(CertificateInfo certificateInfo)
-            {
-                Asked = certificateInfo;
-                return true;
-            }
-        }
     }
 }

@@ -20,17 +20,8 @@ namespace EVVIVO.ObleTro.Gui.WizardSteps.Deploy.DeployStep
         {
             get
             {
-                switch (CommunicationObject.Action)
-                {
-                    case WizardAction.Update:
-                        return Resources.UpdateResult;
-                    case WizardAction.Uninstall:
-                        return Resources.RemoveResult;
-                    case WizardAction.Reconfigure:
-                        return Resources.ReconfigureResult;
-                    default:
-                        return Resources.DeployResult;
-                }
+                return Pick(CommunicationObject.Action, Resources.DeployResult, Resources.UpdateResult,
+                    Resources.RemoveResult, Resources.ReconfigureResult);
             }
         }
 
