@@ -89,24 +89,27 @@ namespace EVVIVO.ObleTro.Gui.WizardSteps
                 return;
             }
 
-            var vCenter = CommunicationObject.VCenter;
-            var importer = new VmImporter(vCenter.Service, vCenter.ServiceContent, analyzer.OvfContents, vCenter.Locale);
-            var parsed = importer.ParseDescription();
-
-            var productInfo = parsed.productInfo;
-            if (productInfo == null || !ProductSecurityChecker.IsEpSecProductInfo(productInfo))
+            VmImporter importer;
+            VimApi.OvfParseDescriptorResult parsed;
+            string error;
+            try
+            {
+                var vCenter = CommunicationObject.VCenter;
+                importer = new VmImporter(vCenter.Service, vCenter.ServiceContent, analyzer.OvfContents, vCenter.Locale);
+                parsed = importer.ParseDescription();
+                error = CheckProduct(parsed.productInfo);
+            }
+            catch
             {
                 analyzer.Dispose();
-                e.Result = Messages.EndpointSecurityComponentExpected;
-                return;
+                throw;
             }
 
-            if (ProductSecurityChecker.IsBetaProductInfo(productInfo) != Program.IsBeta)
+            // A package that is not taken is closed at once; the one taken stays open for the upload.
+            if (error != null)
             {
                 analyzer.Dispose();
-                e.Result = Program.IsBeta
-                    ? Messages.ReleaseProductImageIsNotSupportedInBeta
-                    : Messages.BetaProductImageIsNotSupportedInRelease;
+                e.Result = error;
                 return;
             }
 
@@ -117,6 +120,24 @@ namespace EVVIVO.ObleTro.Gui.WizardSteps
             CommunicationObject.OvaAnalyzer = analyzer;
             CommunicationObject.Importer = importer;
             CommunicationObject.OvfParsed = parsed;
+        }
+
+        /// <summary>Null when the image holds this build's endpoint protection, else the message why not.</summary>
+        private static string CheckProduct(VimApi.VAppProductInfo productInfo)
+        {
+            if (productInfo == null || !ProductSecurityChecker.IsEpSecProductInfo(productInfo))
+            {
+                return Messages.EndpointSecurityComponentExpected;
+            }
+
+            if (ProductSecurityChecker.IsBetaProductInfo(productInfo) != Program.IsBeta)
+            {
+                return Program.IsBeta
+                    ? Messages.ReleaseProductImageIsNotSupportedInBeta
+                    : Messages.BetaProductImageIsNotSupportedInRelease;
+            }
+
+            return null;
         }
 
         protected override bool OnWorkerCompletedSuccessfully(object result, out List<string> warnings)
