@@ -7,6 +7,7 @@ cd "$(dirname "$0")"
 EXE=003_EVVIVOObleTroGui/bin/Debug/net48/EVVIVO.ObleTro.Gui.exe
 [ -f "$EXE" ] || dotnet build EVVIVO.ObleTro.sln -nologo -v q
 scripts/seed-host-state.sh
+stubs/svm/pack.sh var/svm/packages
 export OBLETRO_VCENTER_INVENTORY="${OBLETRO_VCENTER_INVENTORY:-$PWD/var/vcenter/inventory.xml}"
 scripts/start-standins.sh >/dev/null
 MONO_IOMAP=all exec mono "$EXE" "$@"

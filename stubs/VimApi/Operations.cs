@@ -127,13 +127,28 @@ namespace VimApi
                     return Lmf(new FileNotFound(), "File [" + Name(Entity((string)vm.Attribute("datastore"))) + "] " + Name(vm) + "/" + Name(vm) + ".vmdk was not found");
                 vm.SetAttributeValue("powerState", "poweredOn");
                 var ip = vm.Elements("property").Where(p => ((string)p.Attribute("key")).StartsWith("vami.ip0.")).Select(p => (string)p.Attribute("value")).FirstOrDefault();
-                if (!string.IsNullOrEmpty(ip))
-                    vm.SetAttributeValue("guestIp", ip);
+                vm.SetAttributeValue("guestIp", string.IsNullOrEmpty(ip) ? DhcpAddress(vm) : ip);
                 foreach (var nic in vm.Elements("nic"))
                     nic.SetAttributeValue("connected", (bool?)nic.Attribute("startConnected") ?? false);
                 Save();
                 return null;
             });
+        }
+
+        /// <summary>
+        /// The first address of the pool of the VM's first network (dhcpPool="first-last") that no
+        /// other VM reports; null without a pool.
+        /// </summary>
+        private string DhcpAddress(XElement vm)
+        {
+            var nic = vm.Element("nic");
+            var pool = ((string)Entity((string)nic?.Attribute("network"))?.Attribute("dhcpPool"))?.Split('-');
+            if (pool == null)
+                return null;
+            var used = All("vm").Where(v => v != vm).Select(v => (string)v.Attribute("guestIp")).ToList();
+            var prefix = pool[0].Substring(0, pool[0].LastIndexOf('.') + 1);
+            int first = int.Parse(pool[0].Substring(prefix.Length)), last = int.Parse(pool[1].Substring(prefix.Length));
+            return Enumerable.Range(first, last - first + 1).Select(n => prefix + n).FirstOrDefault(a => !used.Contains(a));
         }
 
         private ManagedObjectReference PowerOff(ManagedObjectReference mor)

@@ -33,7 +33,7 @@ namespace EVVIVO.ObleTro.Tests
             using (var connection = vcenter.Connect(StandInVCenter.Admin, StandInVCenter.AdminPassword))
             {
                 var security = new SecurityInfoRetrival().GetSecurityInfo(connection.Service, connection.ServiceContent);
-                Assert.Equal(new[] { "127.0.0.11", "127.0.0.12", "127.0.0.13" }, security.GetAllHosts().Select(h => h.Name).OrderBy(n => n));
+                Assert.Equal(new[] { "127.0.0.11", "127.0.0.12", "127.0.0.13", "127.0.0.14" }, security.GetAllHosts().Select(h => h.Name).OrderBy(n => n));
                 Assert.Empty(security.GetEpSecProtectedHosts());
 
                 var host = security.FindHostByName("127.0.0.13").ServerObjectReference;

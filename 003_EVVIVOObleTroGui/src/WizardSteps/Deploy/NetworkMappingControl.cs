@@ -45,6 +45,7 @@ namespace EVVIVO.ObleTro.Gui.WizardSteps.Deploy
             : base(communication, previousStep)
         {
             this.InitializeComponent();
+            Gui.Controls.ComboBoxCellDisplay.Attach(this._mappingGrid);
             // The next step is created once, so moving back and forward reuses the same
             // IpDistributionControl.
             this.NextStep = new IpDistributionControl(communication, this);

@@ -81,7 +81,7 @@ namespace EVVIVO.ObleTro.Gui.WizardSteps.Deploy
                 var disposition = (VmDisposition)row.Tag;
                 var inputParams = CommunicationObject.DeployParameters[disposition.Host];
                 inputParams.SvmName = ((string)row.Cells[_vmNameColumn.Index].Value).Trim();
-                inputParams.Datastore = (VimApi.ManagedObjectReference)row.Cells[_datastoreColumn.Index].Value;
+                inputParams.Datastore = disposition.Datastores.First(d => d.Name == (string)row.Cells[_datastoreColumn.Index].Value).ServerObject;
                 Program.Log.WriteMessage(string.Format("Host {0}: SVM name \"{1}\", datastore {2}",
                     disposition.Host, inputParams.SvmName, row.Cells[_datastoreColumn.Index].FormattedValue), TraceLevel.Debug);
             }
@@ -116,13 +116,12 @@ namespace EVVIVO.ObleTro.Gui.WizardSteps.Deploy
                 row.Tag = disposition;
 
                 var datastore = (DataGridViewComboBoxCell)row.Cells[_datastoreColumn.Index];
-                datastore.DisplayMember = "Name";
-                datastore.ValueMember = "ServerObject";
-                datastore.DataSource = disposition.Datastores.ToList();
+                // Names, not references: a host's datastores have distinct names, and Mono's cell shows the value itself.
+                datastore.DataSource = disposition.Datastores.Select(d => d.Name).ToList();
 
                 var chosen = pair.Value.Datastore == null ? null
                     : disposition.Datastores.FirstOrDefault(d => d.ServerObject.Value == pair.Value.Datastore.Value);
-                datastore.Value = (chosen ?? disposition.Datastores.First()).ServerObject;
+                datastore.Value = (chosen ?? disposition.Datastores.First()).Name;
             }
         }
     }
