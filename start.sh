@@ -10,4 +10,6 @@ scripts/seed-host-state.sh
 stubs/svm/pack.sh var/svm/packages
 export OBLETRO_VCENTER_INVENTORY="${OBLETRO_VCENTER_INVENTORY:-$PWD/var/vcenter/inventory.xml}"
 scripts/start-standins.sh >/dev/null
-MONO_IOMAP=all exec mono "$EXE" "$@"
+scripts/start-appliances.sh >/dev/null
+# Mono then reports the zone as UTC, which the program maps to the tz id it sends the appliances.
+TZ=UTC MONO_IOMAP=all exec mono "$EXE" "$@"

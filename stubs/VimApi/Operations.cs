@@ -109,7 +109,8 @@ namespace VimApi
 
         /// <summary>
         /// The guest then reports its address: the vApp property vami.ip0.* of the VM (the address
-        /// the user gave the appliance); NICs that start connected connect.
+        /// the user gave the appliance), else one of its network's dhcpPool; NICs that start
+        /// connected connect.
         /// </summary>
         private ManagedObjectReference PowerOn(ManagedObjectReference mor)
         {
@@ -127,7 +128,13 @@ namespace VimApi
                     return Lmf(new FileNotFound(), "File [" + Name(Entity((string)vm.Attribute("datastore"))) + "] " + Name(vm) + "/" + Name(vm) + ".vmdk was not found");
                 vm.SetAttributeValue("powerState", "poweredOn");
                 var ip = vm.Elements("property").Where(p => ((string)p.Attribute("key")).StartsWith("vami.ip0.")).Select(p => (string)p.Attribute("value")).FirstOrDefault();
+                var fresh = vm.Attribute("guestIp") == null;
                 vm.SetAttributeValue("guestIp", string.IsNullOrEmpty(ip) ? DhcpAddress(vm) : ip);
+                // A VM's first boot: the appliance stand-in's state at that address (beside the
+                // inventory, see stubs/svm/ssh/klshell) starts anew.
+                var state = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(_file.Path), "appliances", (string)vm.Attribute("guestIp") ?? "-");
+                if (fresh && System.IO.Directory.Exists(state))
+                    System.IO.Directory.Delete(state, true);
                 foreach (var nic in vm.Elements("nic"))
                     nic.SetAttributeValue("connected", (bool?)nic.Attribute("startConnected") ?? false);
                 Save();

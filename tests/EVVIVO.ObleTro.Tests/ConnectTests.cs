@@ -1,10 +1,7 @@
 using System;
-using System.Linq;
 using System.Net;
-using System.Threading;
 using System.Windows.Forms;
 using EVVIVO.ObleTro.Gui;
-using EVVIVO.ObleTro.Gui.Certificates;
 using EVVIVO.ObleTro.Gui.Properties;
 using EVVIVO.ObleTro.Gui.WizardSteps;
 using EVVIVO.ObleTro.Gui.WizardSteps.SvmList;
@@ -63,62 +60,22 @@ namespace EVVIVO.ObleTro.Tests
             }
         }
 
-        /// <summary>Goes from the first step to the connect step through the given choices.</summary>
         private static WizardForm OpenConnectStep(params string[] choices)
         {
-            ProgramState.Init();
-            // What Application.Run installs: the steps' workers report back on this thread.
-            SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
-            var form = new WizardForm("", "");
-            form.Show();
-            foreach (var choice in choices)
-            {
-                ProgramState.Find<RadioButton>(form.CurrentStep, choice).Checked = true;
-                ProgramState.Find<Button>(form, "_nextButton").PerformClick();
-            }
+            var form = WizardDriver.Open(choices);
             Assert.IsType<ConnectControl>(form.CurrentStep);
             return form;
         }
 
-        /// <summary>
-        /// Enters the connection settings and presses Next; a certificate prompt is answered with
-        /// the given result. Returns how many prompts came up.
-        /// </summary>
+        /// <summary>Enters the connection settings and presses Next. Returns how many certificate prompts came up.</summary>
         private static int Connect(WizardForm form, string address, string user, string password, DialogResult answer)
         {
-            ProgramState.Find<TextBox>(form, "_addrInput").Text = address;
-            ProgramState.Find<TextBox>(form, "_usernameInput").Text = user;
-            ProgramState.Find<TextBox>(form, "_passwordInput").Text = password;
+            WizardDriver.Set(form, "_addrInput", address);
+            WizardDriver.Set(form, "_usernameInput", user);
+            WizardDriver.Set(form, "_passwordInput", password);
             // Each attempt starts a new TLS session, as a new run of the program does.
             ServicePointManager.FindServicePoint(new Uri("https://" + address + "/sdk")).CloseConnectionGroup("");
-
-            int prompts = 0;
-            using (var answering = new System.Windows.Forms.Timer { Interval = 100 })
-            {
-                answering.Tick += delegate
-                {
-                    foreach (var open in Application.OpenForms.Cast<Form>().ToArray())
-                    {
-                        if (open is CertificateAlertForm && open.Visible)
-                        {
-                            prompts++;
-                            open.DialogResult = answer;
-                        }
-                    }
-                };
-                answering.Start();
-
-                var loader = ProgramState.Find<PictureBox>(form, "_loader");
-                ProgramState.Find<Button>(form, "_nextButton").PerformClick();
-                var deadline = DateTime.Now.AddSeconds(60);
-                while (loader.Visible && DateTime.Now < deadline)
-                {
-                    Application.DoEvents();
-                    Thread.Sleep(10);
-                }
-                Assert.False(loader.Visible, "The connect step did not finish.");
-            }
-            return prompts;
+            return WizardDriver.Next(form, answer);
         }
     }
 }

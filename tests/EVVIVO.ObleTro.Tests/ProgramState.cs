@@ -41,7 +41,9 @@ namespace EVVIVO.ObleTro.Tests
 
         public static T Find<T>(Control parent, string name) where T : Control
         {
-            return (T)parent.Controls.Find(name, true)[0];
+            var found = parent.Controls.Find(name, true);
+            Assert.True(found.Length > 0, name + " is not on " + parent.GetType().Name);
+            return (T)found[0];
         }
     }
 }

@@ -15,14 +15,22 @@ namespace EVVIVO.ObleTro.Tests
 
         private readonly string _previous = Environment.GetEnvironmentVariable("OBLETRO_VCENTER_INVENTORY");
 
+        public static string Repo
+        {
+            get
+            {
+                var repo = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);
+                while (!File.Exists(Path.Combine(repo.FullName, "EVVIVO.ObleTro.sln")))
+                    repo = repo.Parent;
+                return repo.FullName;
+            }
+        }
+
         public StandInVCenter(string sample)
         {
-            var repo = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);
-            while (!File.Exists(Path.Combine(repo.FullName, "EVVIVO.ObleTro.sln")))
-                repo = repo.Parent;
             Directory = Path.Combine(Path.GetTempPath(), "obletro-vcenter-" + Guid.NewGuid().ToString("N"));
             System.IO.Directory.CreateDirectory(Directory);
-            File.Copy(Path.Combine(repo.FullName, "stubs", "vcenter", sample), Path.Combine(Directory, "inventory.xml"));
+            File.Copy(Path.Combine(Repo, "stubs", "vcenter", sample), Path.Combine(Directory, "inventory.xml"));
             Environment.SetEnvironmentVariable("OBLETRO_VCENTER_INVENTORY", Path.Combine(Directory, "inventory.xml"));
         }
 

@@ -1,0 +1,118 @@
+using System.IO;
+using System.Linq;
+using System.Text;
+using EVVIVO.ObleTro.Deployment;
+using System.Windows.Forms;
+using EVVIVO.ObleTro.Gui;
+using EVVIVO.ObleTro.Gui.Properties;
+using EVVIVO.ObleTro.Gui.WizardSteps;
+using EVVIVO.ObleTro.Gui.WizardSteps.Deploy;
+using EVVIVO.ObleTro.Gui.WizardSteps.Deploy.SvmConfiguration;
+using Xunit;
+
+namespace EVVIVO.ObleTro.Tests
+{
+    /// <summary>The Deploy job through the wizard's steps, against the stand-ins.</summary>
+    public class DeployTests
+    {
+        public const string VShield = "127.0.0.20", VShieldLogin = "admin", VShieldPassword = "Vshield!23";
+
+        /// <summary>
+        /// From the first step to ReadyToStart on the given hosts with the given appliance
+        /// addresses, making on the way the mistakes the steps refuse.
+        /// </summary>
+        public static WizardForm WalkToReadyToStart(string package, string[] hosts, string[] addresses)
+        {
+            var form = WizardDriver.Open("_endpointProtection", "_deployChoice");
+            WizardDriver.Set(form, "_addrInput", "127.0.0.10");
+            WizardDriver.Set(form, "_usernameInput", StandInVCenter.Admin);
+            WizardDriver.Set(form, "_passwordInput", StandInVCenter.AdminPassword);
+            WizardDriver.Next(form);
+            WizardDriver.Set(form.CurrentStep, "_solvenoAddressTextBox", "127.0.0.50");
+            WizardDriver.Next(form);
+            WizardDriver.Set(form.CurrentStep, "_ovaPathTextBox", Path.Combine(StandInVCenter.Repo, "var", "svm", "packages", package));
+            WizardDriver.Next(form);
+            ProgramState.Find<RadioButton>(form.CurrentStep, "_agreeOption").Checked = true;
+            WizardDriver.Next(form);
+
+            var rows = ProgramState.Find<DataGridView>(form.CurrentStep, "_hostsView").Rows.Cast<DataGridViewRow>().ToList();
+            // A host in maintenance mode is listed and cannot be chosen.
+            Assert.True(rows.Single(r => (string)r.Cells[1].Value == "127.0.0.14").ReadOnly);
+            rows.Where(r => hosts.Contains((string)r.Cells[1].Value)).ToList().ForEach(r => r.Cells[0].Value = true);
+            WizardDriver.Next(form);
+            ProgramState.Find<CheckBox>(form.CurrentStep, "_enableParallelDeploymentCheckBox").Checked = true;
+            WizardDriver.Next(form);
+            WizardDriver.Next(form);
+            WizardDriver.Next(form);
+            ProgramState.Find<RadioButton>(form.CurrentStep, "_mannualOption").Checked = true;
+            WizardDriver.Next(form);
+
+            // An address that a running VM of the inventory has (web-01) is refused.
+            var grid = ProgramState.Find<DataGridView>(form.CurrentStep, "_settingsGrid");
+            for (int i = 0; i < hosts.Length; i++)
+            {
+                var row = grid.Rows.Cast<DataGridViewRow>().Single(r => (string)r.Cells[0].Value == hosts[i]);
+                row.SetValues(hosts[i], i == 0 ? "127.0.1.30" : addresses[i], "255.0.0.0", "127.0.0.1", "127.0.0.1");
+            }
+            WizardDriver.Next(form);
+            Assert.IsType<NetworkParametersControl>(form.CurrentStep);
+            // As the user corrects it: an edit of the cell.
+            grid.CurrentCell = grid.Rows.Cast<DataGridViewRow>().Single(r => (string)r.Cells[0].Value == hosts[0]).Cells[1];
+            grid.BeginEdit(true);
+            grid.EditingControl.Text = addresses[0];
+            grid.EndEdit();
+            WizardDriver.Next(form);
+
+            foreach (var box in new[] { "_rootPassword", "_rootPasswordConfirm", "_klconfigPassword", "_klconfigConfirm" })
+                WizardDriver.Set(form.CurrentStep, box, box == "_rootPasswordConfirm" ? "Root!24" : box.StartsWith("_root") ? "Root!23" : "Kl!23456");
+            WizardDriver.Next(form);
+            Assert.Equal(Messages.PasswordsMismatch, ProgramState.Find<Label>(form.CurrentStep, "_rootError").Text);
+            WizardDriver.Set(form.CurrentStep, "_rootPasswordConfirm", "Root!23");
+            WizardDriver.Next(form);
+
+            WizardDriver.Set(form.CurrentStep, "_ipInput", VShield);
+            WizardDriver.Set(form.CurrentStep, "_loginInput", VShieldLogin);
+            WizardDriver.Set(form.CurrentStep, "_passwordInput", "wrong");
+            WizardDriver.Next(form);
+            Assert.Equal(Messages.InvalidCredentials, ProgramState.Find<Label>(form.CurrentStep, "_errorMessage").Text);
+            WizardDriver.Set(form.CurrentStep, "_passwordInput", VShieldPassword);
+            WizardDriver.Next(form);
+
+            WizardDriver.Set(form.CurrentStep, "_loginInput", StandInVCenter.Admin);
+            WizardDriver.Set(form.CurrentStep, "_passwordInput", StandInVCenter.AdminPassword);
+            WizardDriver.Next(form);
+            // The administrator has more privileges than the appliance needs: a warning to read.
+            Assert.IsType<WarningsControl>(form.CurrentStep);
+            WizardDriver.Next(form);
+            return form;
+        }
+
+        [Fact]
+        public void DeployStepsLeadToReadyToStartOnTwoHosts()
+        {
+            using (new StandInVCenter("inventory-empty.xml"))
+            using (var form = WalkToReadyToStart("svm-3.1.0.500.ova", new[] { "127.0.0.11", "127.0.0.12" }, new[] { "127.0.0.21", "127.0.0.22" }))
+            {
+                Assert.IsType<ReadyToStartControl>(form.CurrentStep);
+            }
+        }
+
+        [Fact]
+        public void OvaWhoseDiskDoesNotMatchTheManifestIsRefused()
+        {
+            var ova = File.ReadAllBytes(Path.Combine(StandInVCenter.Repo, "var", "svm", "packages", "svm-3.1.0.500.ova"));
+            var disk = Encoding.ASCII.GetString(ova).IndexOf("Stand-in disk");
+            ova[disk] ^= 1;
+            var copy = Path.GetTempFileName();
+            File.WriteAllBytes(copy, ova);
+            try
+            {
+                Assert.Throws<OvaCorruptedException>(() => new OvaAnalyzer(copy));
+            }
+            finally
+            {
+                File.Delete(copy);
+            }
+        }
+    }
+}
