@@ -1,7 +1,8 @@
 #!/bin/bash
 # Starts the wizard as a user runs it: builds it when needed, seeds the host state that Mono lacks,
-# starts the stand-in server (vCenter and the ESXi hosts over HTTPS) unless it is running, and runs the
-# program under Mono. Arguments are passed on (e.g. /srv:<address> /ssl:<port>).
+# packs the appliance packages, starts the stand-ins (vCenter, the ESXi hosts, vShield Manager, VIMS
+# and the package web server; the appliances' sshd) unless they run, and runs the program under Mono.
+# Arguments are passed on (e.g. /srv:<address> /ssl:<port>).
 set -e
 cd "$(dirname "$0")"
 EXE=003_EVVIVOObleTroGui/bin/Debug/net48/EVVIVO.ObleTro.Gui.exe

@@ -6,7 +6,7 @@
 # "started" or "running"; `start-appliances.sh stop` stops it. Configs, host keys, pids and the log
 # (sshd.log) in var/svm/. var/svm/inventory names the vCenter inventory ($OBLETRO_VCENTER_INVENTORY,
 # default var/vcenter/inventory.xml) whose accounts the appliances accept; each appliance's state is
-# in appliances/<ip>/ beside it (see klshell), where the vCenter stand-in resets it when a new VM boots.
+# in appliances/<ip>/ beside it (see klshell), where the vCenter stand-in deletes its state file when a new VM boots.
 set -euo pipefail
 cd "$(dirname "$0")/.."
 S=$PWD/var/svm

@@ -122,6 +122,9 @@ namespace EVVIVO.ObleTro.Deployment
                 try
                 {
                     _requestStream.Close();
+                    // The host's answer frees the connection: unread, it stays taken, and with two per
+                    // host a third upload to the host would wait for ever.
+                    _postRequest.GetResponse().Close();
                 }
                 catch (WebException)
                 {

@@ -130,11 +130,11 @@ namespace VimApi
                 var ip = vm.Elements("property").Where(p => ((string)p.Attribute("key")).StartsWith("vami.ip0.")).Select(p => (string)p.Attribute("value")).FirstOrDefault();
                 var fresh = vm.Attribute("guestIp") == null;
                 vm.SetAttributeValue("guestIp", string.IsNullOrEmpty(ip) ? DhcpAddress(vm) : ip);
-                // A VM's first boot: the appliance stand-in's state at that address (beside the
-                // inventory, see stubs/svm/ssh/klshell) starts anew.
-                var state = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(_file.Path), "appliances", (string)vm.Attribute("guestIp") ?? "-");
-                if (fresh && System.IO.Directory.Exists(state))
-                    System.IO.Directory.Delete(state, true);
+                // A VM's first boot: the appliance stand-in at that address (beside the inventory,
+                // see stubs/svm/ssh/klshell) starts from factory state.
+                var state = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(_file.Path), "appliances", (string)vm.Attribute("guestIp") ?? "-", "state");
+                if (fresh && System.IO.File.Exists(state))
+                    System.IO.File.Delete(state);
                 foreach (var nic in vm.Elements("nic"))
                     nic.SetAttributeValue("connected", (bool?)nic.Attribute("startConnected") ?? false);
                 Save();

@@ -1,12 +1,14 @@
 using System.IO;
 using System.Linq;
 using System.Text;
+using System.Xml.Linq;
 using EVVIVO.ObleTro.Deployment;
 using System.Windows.Forms;
 using EVVIVO.ObleTro.Gui;
 using EVVIVO.ObleTro.Gui.Properties;
 using EVVIVO.ObleTro.Gui.WizardSteps;
 using EVVIVO.ObleTro.Gui.WizardSteps.Deploy;
+using EVVIVO.ObleTro.Gui.WizardSteps.Deploy.DeployStep;
 using EVVIVO.ObleTro.Gui.WizardSteps.Deploy.SvmConfiguration;
 using Xunit;
 
@@ -94,6 +96,84 @@ namespace EVVIVO.ObleTro.Tests
             using (var form = WalkToReadyToStart("svm-3.1.0.500.ova", new[] { "127.0.0.11", "127.0.0.12" }, new[] { "127.0.0.21", "127.0.0.22" }))
             {
                 Assert.IsType<ReadyToStartControl>(form.CurrentStep);
+            }
+        }
+
+        /// <summary>Runs the deployment from ReadyToStart to the result step.</summary>
+        public static DeployResultControl Deploy(WizardForm form)
+        {
+            WizardDriver.Next(form, seconds: 600);
+            WizardDriver.Next(form);
+            return Assert.IsType<DeployResultControl>(form.CurrentStep);
+        }
+
+        /// <summary>The inventory's VM that reports the address, if any.</summary>
+        public static XElement Vm(string folder, string address)
+        {
+            return XDocument.Load(Path.Combine(folder, "inventory.xml")).Descendants("vm").SingleOrDefault(v => (string)v.Attribute("guestIp") == address);
+        }
+
+        public static void SetRollbackOnError(bool value)
+        {
+            typeof(Program).Assembly.GetType("EVVIVO.ObleTro.Gui.AppSettings").GetProperty("RollbackOnError").SetValue(null, value);
+        }
+
+        [Fact]
+        public void DeploymentConfiguresTheApplianceAndRegistersItWithVShield()
+        {
+            var folder = StandInVCenter.Serve("inventory-empty.xml");
+            SetRollbackOnError(true);
+            using (var form = WalkToReadyToStart("svm-3.1.0.500.ova", new[] { "127.0.0.11" }, new[] { "127.0.0.23" }))
+            {
+                Deploy(form);
+                var vm = Vm(folder, "127.0.0.23");
+                Assert.Equal("poweredOn", (string)vm.Attribute("powerState"));
+                Assert.Equal("Daldario Security for Virtualization (127.0.0.11)", (string)vm.Attribute("name"));
+                var state = File.ReadAllLines(Path.Combine(folder, "appliances", "127.0.0.23", "state"));
+                foreach (var setting in new[] { "password=Kl!23456", "root_password=Root!23", "nagent_address=127.0.0.50", "vcenter_login=" + StandInVCenter.Admin, "timezone=Etc/UTC" })
+                    Assert.Contains(setting, state);
+                Assert.Contains("<moid>" + vm.Attribute("id").Value + "</moid>", File.ReadAllText(Path.Combine(folder, "vshield.xml")));
+            }
+        }
+
+        /// <summary>
+        /// A critical stage that fails (the appliance answers FAILED to a configuration verb) ends the
+        /// host's deployment in an error, and its machine is rolled back only when RollbackOnError says so;
+        /// a failed time zone is only counted.
+        /// </summary>
+        [Theory]
+        [InlineData("storage", true)]
+        [InlineData("storage", false)]
+        [InlineData("timezone", true)]
+        public void FailingApplianceVerb(string verb, bool rollbackOnError)
+        {
+            var folder = StandInVCenter.Serve("inventory-empty.xml");
+            Directory.CreateDirectory(Path.Combine(folder, "appliances", "127.0.0.24"));
+            File.WriteAllText(Path.Combine(folder, "appliances", "127.0.0.24", "fail"), verb + "\n");
+            SetRollbackOnError(rollbackOnError);
+            try
+            {
+                using (var form = WalkToReadyToStart("svm-3.1.0.500.ova", new[] { "127.0.0.12" }, new[] { "127.0.0.24" }))
+                {
+                    var result = Deploy(form);
+                    var communication = (StepsCommunicationObject)typeof(WizardStepControl).GetProperty("CommunicationObject", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public).GetValue(result);
+                    var vm = Vm(folder, "127.0.0.24");
+                    if (verb == "timezone")
+                    {
+                        Assert.Equal(0, communication.ActionErrors);
+                        Assert.Equal(1, communication.TimeZoneConfiguringErrorCount);
+                        Assert.Equal("poweredOn", (string)vm.Attribute("powerState"));
+                    }
+                    else
+                    {
+                        Assert.Equal(1, communication.ActionErrors);
+                        Assert.Equal(rollbackOnError, vm == null);
+                    }
+                }
+            }
+            finally
+            {
+                File.Delete(Path.Combine(folder, "appliances", "127.0.0.24", "fail"));
             }
         }
 

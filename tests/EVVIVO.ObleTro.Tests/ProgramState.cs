@@ -30,6 +30,8 @@ namespace EVVIVO.ObleTro.Tests
                 Set("UserSettingsStorage", new RegistrySettingsStorage("NORVEVEL", "tests"));
                 Set("CertificateHelper", CertificateHelper.Instance);
                 Set("Language", "en-US");
+                Set("TzId", EVVIVO.ObleTro.MachineConfiguration.TimeZoneConfigure.GetOlsenTzid(System.TimeZoneInfo.Local.Id,
+                    System.Globalization.RegionInfo.CurrentRegion.Name, EVVIVO.ObleTro.Gui.Properties.Resources.WindowsTimeZones));
                 _initialized = true;
             }
         }

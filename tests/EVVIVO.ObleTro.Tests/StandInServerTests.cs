@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Net;
 using System.Net.Security;
-using System.Threading;
 using EVVIVO.ObleTro.Common.CertificateValidation;
 using EVVIVO.ObleTro.Deployment;
 using Xunit;
@@ -43,15 +42,7 @@ namespace EVVIVO.ObleTro.Tests
                 Assert.True(uploader.LoadCompletedEvent.WaitOne(0));
                 Assert.Equal(100, uploader.PercentLoaded);
             }
-            // The uploader never reads the host's answer, so its connection stays taken; Mono, as .NET,
-            // allows two per host and port, and a third upload to this host would wait for ever.
             var host = new Uri("https://127.0.0.11/");
-            ServicePointManager.FindServicePoint(host).CloseConnectionGroup(string.Empty);
-            // Nor does it wait for the answer, so the host may still be writing the size.
-            for (var i = 0; i < 100 && !File.Exists(sizeFile); i++)
-            {
-                Thread.Sleep(100);
-            }
             Assert.Equal("10123", File.ReadAllText(sizeFile));
             File.Delete(sizeFile);
             var info = CertificateHelper.Instance.GetCertificateInfo(host);

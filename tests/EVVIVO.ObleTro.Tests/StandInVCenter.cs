@@ -26,6 +26,20 @@ namespace EVVIVO.ObleTro.Tests
             }
         }
 
+        /// <summary>
+        /// Puts a sample in place of the inventory that the stand-in server serves, for tests whose
+        /// appliances its vShield Manager and SSH side must see, with a fresh vShield Manager.
+        /// Returns the inventory's folder.
+        /// </summary>
+        public static string Serve(string sample)
+        {
+            var served = Environment.GetEnvironmentVariable("OBLETRO_VCENTER_INVENTORY");
+            var folder = Path.GetDirectoryName(served);
+            File.Copy(Path.Combine(Repo, "stubs", "vcenter", sample), served, true);
+            File.Delete(Path.Combine(folder, "vshield.xml"));
+            return folder;
+        }
+
         public StandInVCenter(string sample)
         {
             Directory = Path.Combine(Path.GetTempPath(), "obletro-vcenter-" + Guid.NewGuid().ToString("N"));

@@ -20,7 +20,7 @@ namespace EVVIVO.ObleTro.Common.CertificateValidation
                                  Certificate = new X509Certificate2(certificate),
                                  ChainElements = chain != null && chain.ChainElements != null
                                                      ? chain.ChainElements.Cast<X509ChainElement>()
-                                                           .Select(chainElement => new X509Certificate2(chainElement.Certificate.RawData))
+                                                           .Select(chainElement => new X509Certificate2(chainElement.Certificate.RawData)).ToArray()
                                                      : null,
                                  ChainStatus =
                                      chain != null
