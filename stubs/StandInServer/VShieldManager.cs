@@ -132,13 +132,17 @@ namespace StandInServer
                 return null;
             }
             var solution = c.Args[1];
-            var solutionInfo = Of(s, "SolutionInfo", vendor, solution);
+            // The program names the solution of its activations by two ids (the Deploy and Update steps
+            // by a redacted placeholder, the removal step by VShieldConfig.Altitude), so an activation
+            // call takes any solution of the vendor.
+            var key = Regex.IsMatch(c.Path, "^" + Ep + "activation/") ? null : solution;
+            var solutionInfo = Of(s, "SolutionInfo", vendor, key);
             if (!solutionInfo.Any())
             {
                 return EpError(602, "Solution " + solution + " is not registered");
             }
             var location = Of(s, "LocationInfo", vendor, solution);
-            var activations = Of(s, "ActivationInfo", vendor, solution);
+            var activations = Of(s, "ActivationInfo", vendor, key);
             if (c.Is("GET", Ep + "registration/{}/{}"))
             {
                 return Xml(solutionInfo.First());

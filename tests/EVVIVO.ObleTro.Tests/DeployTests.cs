@@ -113,6 +113,11 @@ namespace EVVIVO.ObleTro.Tests
             return XDocument.Load(Path.Combine(folder, "inventory.xml")).Descendants("vm").SingleOrDefault(v => (string)v.Attribute("guestIp") == address);
         }
 
+        public static StepsCommunicationObject Communication(WizardStepControl step)
+        {
+            return (StepsCommunicationObject)typeof(WizardStepControl).GetProperty("CommunicationObject", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(step);
+        }
+
         public static void SetRollbackOnError(bool value)
         {
             typeof(Program).Assembly.GetType("EVVIVO.ObleTro.Gui.AppSettings").GetProperty("RollbackOnError").SetValue(null, value);
@@ -156,7 +161,7 @@ namespace EVVIVO.ObleTro.Tests
                 using (var form = WalkToReadyToStart("svm-3.1.0.500.ova", new[] { "127.0.0.12" }, new[] { "127.0.0.24" }))
                 {
                     var result = Deploy(form);
-                    var communication = (StepsCommunicationObject)typeof(WizardStepControl).GetProperty("CommunicationObject", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public).GetValue(result);
+                    var communication = Communication(result);
                     var vm = Vm(folder, "127.0.0.24");
                     if (verb == "timezone")
                     {
