@@ -21,11 +21,12 @@ namespace EVVIVO.ObleTro.Tests
 
         /// <summary>
         /// From the first step to ReadyToStart on the given hosts with the given appliance
-        /// addresses, making on the way the mistakes the steps refuse.
+        /// addresses, making on the way the mistakes the steps refuse; for Update (the choice
+        /// "_updateChoice"), to the step after the vCenter settings of the appliances.
         /// </summary>
-        public static WizardForm WalkToReadyToStart(string package, string[] hosts, string[] addresses)
+        public static WizardForm WalkToReadyToStart(string package, string[] hosts, string[] addresses, string choice = "_deployChoice")
         {
-            var form = WizardDriver.Open("_endpointProtection", "_deployChoice");
+            var form = WizardDriver.Open("_endpointProtection", choice);
             WizardDriver.Set(form, "_addrInput", "127.0.0.10");
             WizardDriver.Set(form, "_usernameInput", StandInVCenter.Admin);
             WizardDriver.Set(form, "_passwordInput", StandInVCenter.AdminPassword);
@@ -39,7 +40,7 @@ namespace EVVIVO.ObleTro.Tests
 
             var rows = ProgramState.Find<DataGridView>(form.CurrentStep, "_hostsView").Rows.Cast<DataGridViewRow>().ToList();
             // A host in maintenance mode is listed and cannot be chosen.
-            Assert.True(rows.Single(r => (string)r.Cells[1].Value == "127.0.0.14").ReadOnly);
+            Assert.True(choice != "_deployChoice" || rows.Single(r => (string)r.Cells[1].Value == "127.0.0.14").ReadOnly);
             rows.Where(r => hosts.Contains((string)r.Cells[1].Value)).ToList().ForEach(r => r.Cells[0].Value = true);
             WizardDriver.Next(form);
             ProgramState.Find<CheckBox>(form.CurrentStep, "_enableParallelDeploymentCheckBox").Checked = true;
