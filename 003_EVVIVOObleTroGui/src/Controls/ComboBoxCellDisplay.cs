@@ -4,8 +4,9 @@ using System.Windows.Forms;
 namespace EVVIVO.ObleTro.Gui.Controls
 {
     /// <summary>
-    /// Shows in a combo box cell with a DataSource the DisplayMember of the item whose ValueMember is
-    /// the cell's value, as the .NET Framework does; Mono's cell shows the value itself.
+    /// Makes a combo box cell with a DataSource work under Mono as under the .NET Framework: it shows
+    /// the DisplayMember of the item whose ValueMember is the cell's value (Mono shows the value
+    /// itself), and a choice made in it stores the chosen item's ValueMember.
     /// </summary>
     internal static class ComboBoxCellDisplay
     {
@@ -18,6 +19,17 @@ namespace EVVIVO.ObleTro.Gui.Controls
                 {
                     e.Value = Member(item, ((DataGridViewComboBoxCell)grid[e.ColumnIndex, e.RowIndex]).DisplayMember);
                     e.FormattingApplied = true;
+                }
+            };
+            // A choice made in the cell: Mono stores the editing control's text, the item's type name.
+            ComboBox editor = null;
+            grid.ControlAdded += (sender, e) => editor = e.Control as ComboBox ?? editor;
+            grid.CellValueChanged += (sender, e) =>
+            {
+                var cell = e.RowIndex < 0 ? null : grid[e.ColumnIndex, e.RowIndex] as DataGridViewComboBoxCell;
+                if (cell != null && cell.Value is string && editor != null && editor.SelectedItem != null && !string.IsNullOrEmpty(cell.ValueMember))
+                {
+                    cell.Value = Member(editor.SelectedItem, cell.ValueMember);
                 }
             };
         }
