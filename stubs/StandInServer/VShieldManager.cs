@@ -135,7 +135,7 @@ namespace StandInServer
             // The program names the solution of its activations by two ids (the Deploy and Update steps
             // by a redacted placeholder, the removal step by VShieldConfig.Altitude), so an activation
             // call takes any solution of the vendor.
-            var key = Regex.IsMatch(c.Path, "^" + Ep + "activation/") ? null : solution;
+            var key = c.Path.StartsWith(Ep + "activation/") ? null : solution;
             var solutionInfo = Of(s, "SolutionInfo", vendor, key);
             if (!solutionInfo.Any())
             {

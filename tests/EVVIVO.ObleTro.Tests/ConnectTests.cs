@@ -67,15 +67,12 @@ namespace EVVIVO.ObleTro.Tests
             return form;
         }
 
-        /// <summary>Enters the connection settings and presses Next. Returns how many certificate prompts came up.</summary>
+        /// <summary>Connects in a new TLS session. Returns how many certificate prompts came up.</summary>
         private static int Connect(WizardForm form, string address, string user, string password, DialogResult answer)
         {
-            WizardDriver.Set(form, "_addrInput", address);
-            WizardDriver.Set(form, "_usernameInput", user);
-            WizardDriver.Set(form, "_passwordInput", password);
             // Each attempt starts a new TLS session, as a new run of the program does.
             ServicePointManager.FindServicePoint(new Uri("https://" + address + "/sdk")).CloseConnectionGroup("");
-            return WizardDriver.Next(form, answer);
+            return WizardDriver.Connect(form, address, user, password, answer);
         }
     }
 }

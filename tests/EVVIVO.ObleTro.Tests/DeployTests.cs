@@ -27,10 +27,7 @@ namespace EVVIVO.ObleTro.Tests
         public static WizardForm WalkToReadyToStart(string package, string[] hosts, string[] addresses, string choice = "_deployChoice")
         {
             var form = WizardDriver.Open("_endpointProtection", choice);
-            WizardDriver.Set(form, "_addrInput", "127.0.0.10");
-            WizardDriver.Set(form, "_usernameInput", StandInVCenter.Admin);
-            WizardDriver.Set(form, "_passwordInput", StandInVCenter.AdminPassword);
-            WizardDriver.Next(form);
+            WizardDriver.Connect(form);
             WizardDriver.Set(form.CurrentStep, "_solvenoAddressTextBox", "127.0.0.50");
             WizardDriver.Next(form);
             WizardDriver.Set(form.CurrentStep, "_ovaPathTextBox", Path.Combine(StandInVCenter.Repo, "var", "svm", "packages", package));
@@ -119,6 +116,17 @@ namespace EVVIVO.ObleTro.Tests
             return (StepsCommunicationObject)typeof(WizardStepControl).GetProperty("CommunicationObject", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(step);
         }
 
+        /// <summary>Deploys the older package on 127.0.0.11 at the address and returns the appliance's VM.</summary>
+        public static XElement DeployOne(string folder, string address)
+        {
+            SetRollbackOnError(true);
+            using (var form = WalkToReadyToStart("svm-3.1.0.500.ova", new[] { "127.0.0.11" }, new[] { address }))
+            {
+                Deploy(form);
+            }
+            return Vm(folder, address);
+        }
+
         public static void SetRollbackOnError(bool value)
         {
             typeof(Program).Assembly.GetType("EVVIVO.ObleTro.Gui.AppSettings").GetProperty("RollbackOnError").SetValue(null, value);
@@ -128,18 +136,13 @@ namespace EVVIVO.ObleTro.Tests
         public void DeploymentConfiguresTheApplianceAndRegistersItWithVShield()
         {
             var folder = StandInVCenter.Serve("inventory-empty.xml");
-            SetRollbackOnError(true);
-            using (var form = WalkToReadyToStart("svm-3.1.0.500.ova", new[] { "127.0.0.11" }, new[] { "127.0.0.23" }))
-            {
-                Deploy(form);
-                var vm = Vm(folder, "127.0.0.23");
-                Assert.Equal("poweredOn", (string)vm.Attribute("powerState"));
-                Assert.Equal("Daldario Security for Virtualization (127.0.0.11)", (string)vm.Attribute("name"));
-                var state = File.ReadAllLines(Path.Combine(folder, "appliances", "127.0.0.23", "state"));
-                foreach (var setting in new[] { "password=Kl!23456", "root_password=Root!23", "nagent_address=127.0.0.50", "vcenter_login=" + StandInVCenter.Admin, "timezone=Etc/UTC" })
-                    Assert.Contains(setting, state);
-                Assert.Contains("<moid>" + vm.Attribute("id").Value + "</moid>", File.ReadAllText(Path.Combine(folder, "vshield.xml")));
-            }
+            var vm = DeployOne(folder, "127.0.0.23");
+            Assert.Equal("poweredOn", (string)vm.Attribute("powerState"));
+            Assert.Equal("Daldario Security for Virtualization (127.0.0.11)", (string)vm.Attribute("name"));
+            var state = File.ReadAllLines(Path.Combine(folder, "appliances", "127.0.0.23", "state"));
+            foreach (var setting in new[] { "password=Kl!23456", "root_password=Root!23", "nagent_address=127.0.0.50", "vcenter_login=" + StandInVCenter.Admin, "timezone=Etc/UTC" })
+                Assert.Contains(setting, state);
+            Assert.Contains("<moid>" + vm.Attribute("id").Value + "</moid>", File.ReadAllText(Path.Combine(folder, "vshield.xml")));
         }
 
         /// <summary>

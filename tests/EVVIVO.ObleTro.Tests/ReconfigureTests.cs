@@ -22,16 +22,9 @@ namespace EVVIVO.ObleTro.Tests
         /// </summary>
         private static WizardForm WalkToPasswordStep(string folder, string klconfig, bool changeAccount)
         {
-            DeployTests.SetRollbackOnError(true);
-            using (var deploy = DeployTests.WalkToReadyToStart("svm-3.1.0.500.ova", new[] { "127.0.0.11" }, new[] { Appliance }))
-            {
-                DeployTests.Deploy(deploy);
-            }
+            DeployTests.DeployOne(folder, Appliance);
             var form = WizardDriver.Open("_endpointProtection", "_reconfigureChoice");
-            WizardDriver.Set(form, "_addrInput", "127.0.0.10");
-            WizardDriver.Set(form, "_usernameInput", StandInVCenter.Admin);
-            WizardDriver.Set(form, "_passwordInput", StandInVCenter.AdminPassword);
-            WizardDriver.Next(form);
+            WizardDriver.Connect(form);
             ProgramState.Find<DataGridView>(form.CurrentStep, "_hostsView").Rows[0].Cells[0].Value = true;
             WizardDriver.Next(form);
             WizardDriver.Set(form.CurrentStep, "_passwordInput", klconfig);

@@ -15,26 +15,12 @@ namespace EVVIVO.ObleTro.Tests
     /// <summary>The Uninstall job after a deployment on one host, through the wizard's steps.</summary>
     public class UninstallTests
     {
-        /// <summary>Deploys an appliance on 127.0.0.11 at 127.0.0.23 and returns its VM's id.</summary>
-        private static string DeployOne(string folder)
-        {
-            DeployTests.SetRollbackOnError(true);
-            using (var form = DeployTests.WalkToReadyToStart("svm-3.1.0.500.ova", new[] { "127.0.0.11" }, new[] { "127.0.0.23" }))
-            {
-                DeployTests.Deploy(form);
-            }
-            return DeployTests.Vm(folder, "127.0.0.23").Attribute("id").Value;
-        }
-
         /// <summary>Goes through the removal steps for 127.0.0.11 up to the confirmation, then runs the removal.</summary>
         private static StepsCommunicationObject Uninstall(bool vShieldCertificateChanges = false)
         {
             using (var form = WizardDriver.Open("_endpointProtection", "_uninstallChoice"))
             {
-                WizardDriver.Set(form, "_addrInput", "127.0.0.10");
-                WizardDriver.Set(form, "_usernameInput", StandInVCenter.Admin);
-                WizardDriver.Set(form, "_passwordInput", StandInVCenter.AdminPassword);
-                WizardDriver.Next(form);
+                WizardDriver.Connect(form);
                 // Only the hosts that carry an appliance are offered.
                 var rows = ProgramState.Find<DataGridView>(form.CurrentStep, "_hostsView").Rows.Cast<DataGridViewRow>().ToList();
                 Assert.Equal(new[] { "127.0.0.11" }, rows.Select(r => (string)r.Cells[1].Value));
@@ -59,7 +45,7 @@ namespace EVVIVO.ObleTro.Tests
         public void UninstallRemovesTheApplianceAndItsActivation()
         {
             var folder = StandInVCenter.Serve("inventory-empty.xml");
-            var moid = DeployOne(folder);
+            var moid = DeployTests.DeployOne(folder, "127.0.0.23").Attribute("id").Value;
 
             Assert.Equal(0, Uninstall().ActionErrors);
             Assert.Null(DeployTests.Vm(folder, "127.0.0.23"));
@@ -76,7 +62,7 @@ namespace EVVIVO.ObleTro.Tests
         public void UninstallOf(bool poweredOff, bool vShieldRefused)
         {
             var folder = StandInVCenter.Serve("inventory-empty.xml");
-            DeployOne(folder);
+            DeployTests.DeployOne(folder, "127.0.0.23");
             if (poweredOff)
             {
                 var inventory = XDocument.Load(Path.Combine(folder, "inventory.xml"));

@@ -16,12 +16,7 @@ namespace EVVIVO.ObleTro.Tests
         /// </summary>
         private static int Update(string folder, out XElement old, params string[] failing)
         {
-            DeployTests.SetRollbackOnError(true);
-            using (var deploy = DeployTests.WalkToReadyToStart("svm-3.1.0.500.ova", new[] { "127.0.0.11" }, new[] { "127.0.0.23" }))
-            {
-                DeployTests.Deploy(deploy);
-            }
-            old = DeployTests.Vm(folder, "127.0.0.23");
+            old = DeployTests.DeployOne(folder, "127.0.0.23");
             var appliance = Path.Combine(folder, "appliances", "127.0.0.24");
             Directory.CreateDirectory(appliance);
             File.WriteAllLines(Path.Combine(appliance, "fail"), failing);

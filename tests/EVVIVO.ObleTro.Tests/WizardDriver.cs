@@ -33,6 +33,19 @@ namespace EVVIVO.ObleTro.Tests
         }
 
         /// <summary>
+        /// On the connect step, enters vCenter's address and an account and presses Next. Returns how
+        /// many certificate prompts came up.
+        /// </summary>
+        public static int Connect(WizardForm form, string address = "127.0.0.10", string user = StandInVCenter.Admin,
+            string password = StandInVCenter.AdminPassword, DialogResult answer = DialogResult.OK)
+        {
+            Set(form, "_addrInput", address);
+            Set(form, "_usernameInput", user);
+            Set(form, "_passwordInput", password);
+            return Next(form, answer);
+        }
+
+        /// <summary>
         /// Presses Next and waits until the step's work ends; a certificate prompt is answered with
         /// the given result. Returns how many prompts came up.
         /// </summary>
