@@ -3,8 +3,10 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Net;
 using System.Reflection;
+using System.Threading;
 using System.Windows.Forms;
 using EVVIVO.ObleTro.Common.CertificateValidation;
+using EVVIVO.ObleTro.Common.VSphere;
 using EVVIVO.ObleTro.Gui;
 using EVVIVO.ObleTro.Gui.Properties;
 using EVVIVO.ObleTro.Gui.VShieldApi.NetExt;
@@ -46,8 +48,14 @@ namespace EVVIVO.ObleTro.Tests
             }
         }
 
-        [Fact]
-        public void UnregisterLeavesNoServiceProfileTemplateOrServiceManager()
+        /// <summary>
+        /// Unregistering removes all a registration made, also one whose profile is already gone,
+        /// and the manager that did it then finds nothing registered.
+        /// </summary>
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void UnregisterLeavesNoServiceProfileTemplateOrServiceManager(bool profileGone)
         {
             Unregistered();
             var client = new NetExtClient(VShield, 443, Login, Password);
@@ -59,10 +67,16 @@ namespace EVVIVO.ObleTro.Tests
             };
             var before = counts();
 
-            Register().Unregister();
+            var manager = Register();
+            Assert.Equal(ConfigurationState.Registered, manager.GetNorvevelConfigurationState());
+            if (profileGone)
+            {
+                client.DeleteServiceProfile(client.GetAllServiceProfiles().ProfileCollection.Last().ObjectId);
+            }
+            manager.Unregister();
 
             Assert.Equal(before, counts());
-            Assert.Equal(ConfigurationState.NotRegistered, Manager().GetNorvevelConfigurationState());
+            Assert.Equal(ConfigurationState.NotRegistered, manager.GetNorvevelConfigurationState());
         }
 
         [Fact]
@@ -78,6 +92,42 @@ namespace EVVIVO.ObleTro.Tests
             finally
             {
                 manager.Unregister();
+            }
+
+            // With only a refused version there is none to drop: the registration fails and is undone.
+            Assert.Equal(1802, Assert.Throws<NetExtException>(() => Register("9.9")).ErrorCode);
+            Assert.Equal(ConfigurationState.NotRegistered, Manager().GetNorvevelConfigurationState());
+        }
+
+        [Fact]
+        public void ClusterListLoadsOnceWhenShownAgainWhileItLoads()
+        {
+            ProgramState.Init();
+            SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
+            using (var vcenter = new StandInVCenter("inventory.xml"))
+            using (var form = new Form())
+            {
+                var communication = new StepsCommunicationObject(h => { })
+                {
+                    VCenter = vcenter.Connect(StandInVCenter.Admin, StandInVCenter.AdminPassword), ServiceInsertionManager = Manager()
+                };
+                var step = new ClusterListControl(communication, null);
+                var table = ProgramState.Find<DataGridView>(step, "_managedObjectTable");
+                form.Controls.Add(step);
+                form.Controls.Remove(step);
+                form.Controls.Add(step);
+                // Until the list is filled, and a second longer, as long as a second load would take.
+                var deadline = DateTime.Now.AddSeconds(30);
+                while (DateTime.Now < deadline)
+                {
+                    Application.DoEvents();
+                    Thread.Sleep(10);
+                    if (table.Rows.Count > 0 && deadline > DateTime.Now.AddSeconds(1))
+                    {
+                        deadline = DateTime.Now.AddSeconds(1);
+                    }
+                }
+                Assert.Equal(new[] { "domain-c7" }, table.Rows.Cast<DataGridViewRow>().Select(r => ((ManagedObjectInfo)r.Cells[1].Value).Reference.Value));
             }
         }
 
@@ -98,12 +148,14 @@ namespace EVVIVO.ObleTro.Tests
                 Assert.Equal(refusal.Value, ProgramState.Find<Label>(step, "_errorMessage").Text);
             }
 
-            // The publisher comes from the .cert beside the .ovf; a 404 for it means there is none.
+            // The publisher comes from the .cert beside the .ovf, when this machine trusts it; a 404
+            // for it means there is none.
             var publisher = typeof(OvfUrlControl).GetMethod("TryGetCertificatePublisher", BindingFlags.NonPublic | BindingFlags.Static);
             var found = new object[] { OvfUrl, null };
             Assert.True((bool)publisher.Invoke(null, found));
             Assert.Equal("Daldario Lab Stand-in", found[1]);
             Assert.False((bool)publisher.Invoke(null, new object[] { "http://127.0.0.30/none.ovf", null }));
+            Assert.False((bool)publisher.Invoke(null, new object[] { "http://127.0.0.30/self-signed.ovf", null }));
         }
 
         [Fact]

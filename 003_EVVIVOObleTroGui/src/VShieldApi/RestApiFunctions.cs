@@ -94,7 +94,7 @@ namespace EVVIVO.ObleTro.Gui.VShieldApi
             string responseData = null;
 
             var httpReq = (HttpWebRequest) WebRequest.Create(
-                "https://" + Host + '/' + req.uri);
+                "https://" + Host + ':' + Port + '/' + req.uri);
 
             httpReq.Timeout = Timeout;
             httpReq.Method = req.method;
@@ -112,7 +112,10 @@ namespace EVVIVO.ObleTro.Gui.VShieldApi
 
             if (requestData != null)
             {
-                httpReq.GetRequestStream().Write(requestData, 0, requestDataLen);
+                using (var requestStream = httpReq.GetRequestStream())
+                {
+                    requestStream.Write(requestData, 0, requestDataLen);
+                }
             }
 
             HttpWebResponse httpResp = null;
@@ -150,6 +153,7 @@ namespace EVVIVO.ObleTro.Gui.VShieldApi
                 }
             }
 
+            httpResp.Close();
             return new RestResponse(req, statusCode, statusDescription, responseData);
         }
 

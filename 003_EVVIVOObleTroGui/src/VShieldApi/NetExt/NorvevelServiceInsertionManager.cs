@@ -44,8 +44,8 @@ namespace EVVIVO.ObleTro.Gui.VShieldApi.NetExt {
         };
 
         /// <summary>
-        /// Holds the service once it has been found; a failed lookup leaves it null so the next
-        /// call asks the server again.
+        /// Holds the service once it has been found; a failed lookup or the service's deletion
+        /// leaves it null so the next call asks the server again.
         /// </summary>
         private Service _norvevelService;
 
@@ -107,9 +107,9 @@ namespace EVVIVO.ObleTro.Gui.VShieldApi.NetExt {
                 try {
                     InstallProductService(service.ObjectId);
                 } catch (NetExtException e) {
-                    // Only error code 1802 triggers the retry with fewer host versions; any other
-                    // failure goes straight to the rollback.
-                    if (e.ErrorCode == 1802) {
+                    // Only error code 1802 with more than one host version triggers the retry with
+                    // fewer host versions; any other failure goes straight to the rollback.
+                    if (e.ErrorCode == 1802 && SupportedHostVersions.Length > 1) {
                         Program.Log.WriteMessage("Trying to repair versioned deployment specs and install service", Logging.TraceLevel.Warning);
                         RepairVersionedDeploymentSpecsAndInstallService(ovfUrl, SupportedHostVersions, service);
                     } else {
@@ -135,6 +135,7 @@ namespace EVVIVO.ObleTro.Gui.VShieldApi.NetExt {
                 }
                 if (service != null) {
                     _netExtClient.DeleteService(service.ObjectId);
+                    _norvevelService = null;
                 }
                 if (serviceManager != null) {
                     _netExtClient.DeleteServiceManager(serviceManager.ObjectId);
@@ -187,6 +188,8 @@ namespace EVVIVO.ObleTro.Gui.VShieldApi.NetExt {
                 serviceProfileId = norvevelServiceProfile.ObjectId;
             } catch (WebException e) {
                 exceptions.Add(e);
+            } catch (InvalidOperationException) {
+                // The service has no profile: there is none to delete.
             }
 
             try {
@@ -223,6 +226,7 @@ namespace EVVIVO.ObleTro.Gui.VShieldApi.NetExt {
 
             try {
                 _netExtClient.DeleteService(norvevelServiceId);
+                _norvevelService = null;
             } catch (WebException e) {
                 exceptions.Add(e);
             }

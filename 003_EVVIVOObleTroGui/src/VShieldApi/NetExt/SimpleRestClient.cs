@@ -145,7 +145,10 @@ namespace EVVIVO.ObleTro.Gui.VShieldApi.NetExt
                 // ContentLength counts UTF-8 bytes, not characters, e.g. "é" is 1 character but 2
                 // bytes.
                 httpRequest.ContentLength = bodyBytes.Length;
-                httpRequest.GetRequestStream().Write(bodyBytes, 0, bodyBytes.Length);
+                using (var requestStream = httpRequest.GetRequestStream())
+                {
+                    requestStream.Write(bodyBytes, 0, bodyBytes.Length);
+                }
             }
         }
 

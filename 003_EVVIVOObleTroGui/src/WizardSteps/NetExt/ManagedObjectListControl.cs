@@ -153,6 +153,13 @@ namespace EVVIVO.ObleTro.Gui.WizardSteps.NetExt
 
             _managedObjectTable.Visible = false;
 
+            if (_loading)
+            {
+                // The load still running fills the table and enables Next.
+                return;
+            }
+            _loading = true;
+
             // Completion is marshalled back to the UI thread because the worker is created there.
             var loadingWorker = new BackgroundWorker();
             loadingWorker.DoWork += LoadManagedObjectList;
@@ -186,6 +193,7 @@ namespace EVVIVO.ObleTro.Gui.WizardSteps.NetExt
         /// <param name="e">Additional event parameters.</param>
         private void OnLoadingCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
+            _loading = false;
             // Check if an exception has occurred while loading managed objects.
             if (e.Error != null)
             {
@@ -354,6 +362,11 @@ namespace EVVIVO.ObleTro.Gui.WizardSteps.NetExt
         /// Managed objects that were initially selected.
         /// </summary>
         private HashSet<ManagedObjectInfo> _objectsSelectedInitially;
+
+        /// <summary>
+        /// True while a load runs, so that showing the step again does not start a second one.
+        /// </summary>
+        private bool _loading;
 
         /// <summary>
         /// A container for UI controls.
