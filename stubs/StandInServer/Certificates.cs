@@ -1,7 +1,8 @@
 // Stands in for the certificates of vCenter and of the ESXi hosts, made with openssl at first start:
 // vCenter's is self-signed (the program asks the user about it); the hosts' are signed by a local CA
 // that is added to the current user's Mono trust store, as a managed Windows machine trusts its
-// vCenter's CA (the program's disk upload does not ask).
+// vCenter's CA (the program's disk upload does not ask). The network agent package's code-signing
+// certificate is signed by the same CA.
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -55,6 +56,28 @@ namespace StandInServer
                 Program.Log("Made the certificate of {0} ({1})", address, caSigned ? "signed by the local CA" : "self-signed");
             }
             return new X509Certificate2(pfx, Password);
+        }
+
+        /// <summary>
+        /// A code-signing certificate of the given subject in the state folder, made once and signed by
+        /// the local CA, as the maker's is signed by a CA that Windows trusts. Returns its PEM file.
+        /// </summary>
+        public string CodeSigning(string file, string subject)
+        {
+            var pem = Path.Combine(_dir, file);
+            lock (this)
+            {
+                EnsureCa();
+                if (!File.Exists(pem) || File.GetLastWriteTimeUtc(pem) < File.GetLastWriteTimeUtc(CaPem))
+                {
+                    Run("openssl", "req", "-new", "-newkey", "rsa:2048", "-nodes", "-keyout", pem + ".key", "-out", pem + ".csr",
+                        "-subj", "/CN=" + subject);
+                    Run("openssl", "x509", "-req", "-in", pem + ".csr", "-CA", CaPem, "-CAkey", CaKey, "-CAcreateserial", "-days", "3650",
+                        "-out", pem);
+                    Program.Log("Made the code-signing certificate {0} (signed by the local CA)", pem);
+                }
+            }
+            return pem;
         }
 
         private void EnsureCa()

@@ -103,20 +103,26 @@ namespace StandInServer
         }
     }
 
-    /// <summary>The package web server: GET of a file of its folder (or below), 404 for any other.</summary>
+    /// <summary>
+    /// The package web server: GET of a file of its folder (or below), 404 for any other; and the
+    /// package's certificate, network-agent.cert, which the local CA signs.
+    /// </summary>
     sealed class Packages
     {
+        private const string Certificate = "network-agent.cert";
         private readonly string _dir;
+        private readonly Certificates _certificates;
 
-        public Packages(string dir)
+        public Packages(string dir, Certificates certificates)
         {
             _dir = dir;
+            _certificates = certificates;
         }
 
         public HttpResponse Handle(HttpRequest request)
         {
             var path = System.Uri.UnescapeDataString(request.Path).TrimStart('/');
-            var file = Path.Combine(_dir, path);
+            var file = path == Certificate ? _certificates.CodeSigning(Certificate, "Daldario Lab Stand-in") : Path.Combine(_dir, path);
             if (request.Method != "GET" || path.Split('/').Contains("..") || !File.Exists(file))
             {
                 return new HttpResponse(404, "text/plain", "Not found\n");

@@ -23,8 +23,8 @@ namespace StandInServer
                 var inventory = Path.GetFullPath(args[0]);
                 var stateDir = Path.GetFullPath(args[1]);
                 Directory.CreateDirectory(stateDir);
-                var endpoints = Settings.Load(inventory, args.Length > 2 ? Path.GetFullPath(args[2]) : null);
                 var certificates = new Certificates(stateDir);
+                var endpoints = Settings.Load(inventory, args.Length > 2 ? Path.GetFullPath(args[2]) : null, certificates);
                 foreach (var endpoint in endpoints)
                 {
                     var certificate = endpoint.Plain ? null : certificates.For(endpoint.Address, endpoint.CaSigned);

@@ -27,7 +27,7 @@ namespace StandInServer
     static class Settings
     {
         /// <param name="packagesDir">The folder the package web server serves; null: no package web server.</param>
-        public static List<Endpoint> Load(string inventoryPath, string packagesDir)
+        public static List<Endpoint> Load(string inventoryPath, string packagesDir, Certificates certificates)
         {
             var doc = new XmlDocument();
             doc.Load(inventoryPath);
@@ -52,7 +52,7 @@ namespace StandInServer
             }
             if (packagesDir != null)
             {
-                endpoints.Add(new Endpoint { Name = "Package web server", Address = "127.0.0.30", Port = 80, Plain = true, Handle = new Packages(packagesDir).Handle });
+                endpoints.Add(new Endpoint { Name = "Package web server", Address = "127.0.0.30", Port = 80, Plain = true, Handle = new Packages(packagesDir, certificates).Handle });
             }
             var nfcPort = int.Parse(root.GetAttribute("nfcPort"));
             var seen = new HashSet<string>();

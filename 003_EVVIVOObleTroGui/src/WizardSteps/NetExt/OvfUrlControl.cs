@@ -299,7 +299,7 @@ namespace EVVIVO.ObleTro.Gui.WizardSteps.NetExt
       {
          publisher = null;
          Invariant.IsTrue(IsValidFileType(new Uri(uri)), "URI points to invalid file type.");
-         var certUri = uri.Replace(OvfFileExtension, CertFileExtension);
+         var certUri = uri.Substring(0, uri.Length - OvfFileExtension.Length) + CertFileExtension;
          string cert;
          if (!TryDownloadFile(certUri, out cert))
          {
@@ -309,7 +309,8 @@ namespace EVVIVO.ObleTro.Gui.WizardSteps.NetExt
          var certBlob = Encoding.UTF8.GetBytes(cert);
          var certInstance = new X509Certificate2(certBlob);
 
-         publisher = certInstance.GetNameInfo(X509NameType.SimpleName, forIssuer: false);
+         // Only a certificate whose chain this machine trusts names the publisher.
+         publisher = certInstance.Verify() ? certInstance.GetNameInfo(X509NameType.SimpleName, forIssuer: false) : null;
          return publisher != null;
       }
 
