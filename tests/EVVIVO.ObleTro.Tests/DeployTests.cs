@@ -2,6 +2,7 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using System.Xml.Linq;
+using EVVIVO.ObleTro.Common.CertificateValidation;
 using EVVIVO.ObleTro.Deployment;
 using System.Windows.Forms;
 using EVVIVO.ObleTro.Gui;
@@ -15,7 +16,7 @@ using Xunit;
 namespace EVVIVO.ObleTro.Tests
 {
     /// <summary>The Deploy job through the wizard's steps, against the stand-ins.</summary>
-    public class DeployTests
+    public class DeployTests : ICertificateValidationLogic
     {
         public const string VShield = "127.0.0.20", VShieldLogin = "admin", VShieldPassword = "Vshield!23";
 
@@ -43,6 +44,9 @@ namespace EVVIVO.ObleTro.Tests
             ProgramState.Find<CheckBox>(form.CurrentStep, "_enableParallelDeploymentCheckBox").Checked = true;
             WizardDriver.Next(form);
             WizardDriver.Next(form);
+            WizardDriver.Next(form);
+            // Back to the network mapping and on again, which maps the networks anew.
+            ProgramState.Find<Button>(form, "_backButton").PerformClick();
             WizardDriver.Next(form);
             ProgramState.Find<RadioButton>(form.CurrentStep, "_mannualOption").Checked = true;
             WizardDriver.Next(form);
@@ -94,7 +98,32 @@ namespace EVVIVO.ObleTro.Tests
             using (var form = WalkToReadyToStart("svm-3.1.0.500.ova", new[] { "127.0.0.11", "127.0.0.12" }, new[] { "127.0.0.21", "127.0.0.22" }))
             {
                 Assert.IsType<ReadyToStartControl>(form.CurrentStep);
+                Assert.All(Communication(form.CurrentStep).DeployParameters.Values, p => Assert.Equal(2, p.NetworkMaping.Count));
             }
+        }
+
+        /// <summary>The VIIS choice: VIMS must list the vCenter the wizard is connected to.</summary>
+        [Fact]
+        public void VimsThatDoesNotListThisVCenterIsRefused()
+        {
+            ProgramState.Init();
+            var vims = new System.Uri("https://127.0.0.10:7271");
+            CertificateHelper.Instance.Validate(vims, this);
+            var inventory = XDocument.Load(System.Environment.GetEnvironmentVariable("OBLETRO_VCENTER_INVENTORY"));
+            var config = new VCenterConfig
+            {
+                Uri = vims, Login = StandInVCenter.Admin, Password = StandInVCenter.AdminPassword,
+                UUID = (string)inventory.Root.Element("about").Attribute("instanceUuid"),
+            };
+            VimsUtils.CheckVimsConnection(config);
+            config.UUID = "another";
+            Assert.Equal(Messages.CurrentVCenterNotFoundInVims, Assert.Throws<VimsConnectException>(() => VimsUtils.CheckVimsConnection(config)).Message);
+        }
+
+        /// <summary>The user's answer to VIMS's certificate: accepted.</summary>
+        public bool CheckIfValid(CertificateInfo certificateInfo)
+        {
+            return true;
         }
 
         /// <summary>Runs the deployment from ReadyToStart to the result step.</summary>

@@ -42,6 +42,15 @@ namespace EVVIVO.ObleTro.Tests
             return form;
         }
 
+        /// <summary>An appliance may use VIIS from version 3.1 on, a later major version included.</summary>
+        [Fact]
+        public void ApplianceVersionsBefore31AreTooOldForVims()
+        {
+            var isOld = typeof(ReconfigureNorvevelControl).GetMethod("IsOldProductVersion", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
+            Assert.Equal(true, isOld.Invoke(null, new object[] { "3.0.4" }));
+            Assert.Equal(false, isOld.Invoke(null, new object[] { "4.0" }));
+        }
+
         private static void NewPassword(WizardForm form, string password, string confirmation)
         {
             ProgramState.Find<RadioButton>(form.CurrentStep, "_changeChoice").Checked = true;

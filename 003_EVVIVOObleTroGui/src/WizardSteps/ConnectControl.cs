@@ -179,6 +179,7 @@ namespace EVVIVO.ObleTro.Gui.WizardSteps
             if (privilegeCheckResult.Missing.Length > 0)
             {
                 Program.Log.WriteMessage("Missed privileges: " + string.Join(", ", privilegeCheckResult.Missing), TraceLevel.Warning);
+                connection.Logout();
                 throw new VCenterException(Messages.NotEnoughPrivileges);
             }
 
@@ -239,6 +240,10 @@ namespace EVVIVO.ObleTro.Gui.WizardSteps
                 case WizardAction.DeployNetExtAgent:
                     requireSolvenoAddress = true;
                     NextStep = new VShieldNetExtDeployControl(CommunicationObject, this);
+                    break;
+
+                case WizardAction.RemoveNetExtAgent:
+                    NextStep = new VShieldNetExtRemovalControl(CommunicationObject, this);
                     break;
 
                 case WizardAction.ViewSvmList:

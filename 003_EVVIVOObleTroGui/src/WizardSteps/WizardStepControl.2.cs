@@ -118,7 +118,7 @@ namespace EVVIVO.ObleTro.Gui.WizardSteps
                         var managedVCenters = new System.Xml.XmlDocument();
                         managedVCenters.Load(response.GetResponseStream());
                         var xpath = String.Format(
-                            "infrastructure[serverId['{0}']]",
+                            "infrastructure[serverId='{0}']",
                             vc.UUID
                             );
                         // If no node is found, KeyNotFoundException is thrown so the catch below
@@ -154,6 +154,7 @@ namespace EVVIVO.ObleTro.Gui.WizardSteps
                             eVCenterInfo);
                     if (credentials != null)
                         throw new VimsConnectException(Messages.InvalidVimsCredentials);
+                    http.Response.Close();
                     // The value is base64 of "login:password" in UTF-8. For example, "a:b" gives
                     // "Basic YTpi".
                     credentials = "Basic " + Convert.ToBase64String(

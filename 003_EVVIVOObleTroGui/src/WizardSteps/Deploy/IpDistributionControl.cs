@@ -23,6 +23,7 @@ namespace EVVIVO.ObleTro.Gui.WizardSteps.Deploy
         public IpDistributionControl(StepsCommunicationObject communication)
             : base(communication, null)
         {
+            InitializeComponent();
         }
 
         public override string Instructions

@@ -86,6 +86,8 @@ namespace EVVIVO.ObleTro.Gui.WizardSteps.Deploy
                 {
                     inputParams.NetworkMaping = new System.Collections.Generic.List<VimApi.OvfNetworkMapping>();
                 }
+                // A second pass, after Back, replaces the mappings of the first.
+                inputParams.NetworkMaping.Clear();
 
                 // The cell value is the ManagedObjectReference itself, because the combo
                 // ValueMember is ServerObject.

@@ -371,7 +371,7 @@ namespace EVVIVO.ObleTro.Gui.WizardSteps.Reconfigure
                 if (numbers[0] < FirstMajorVersionWithVIIS)
                     return true;
 
-                if (numbers[1] < FirstMinorVersionWithVIIS)
+                if (numbers[0] == FirstMajorVersionWithVIIS && numbers[1] < FirstMinorVersionWithVIIS)
                     return true;
 
                 return false;

@@ -507,6 +507,7 @@ namespace EVVIVO.ObleTro.Gui.WizardSteps.Deploy.SvmConfiguration
                     width = newWidth;
                 }
             }
+            g.Dispose();
             senderComboBox.DropDownWidth = width;
         }
 
