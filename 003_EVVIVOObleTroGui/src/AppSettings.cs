@@ -1,5 +1,6 @@
 using System;
 using System.Configuration;
+using System.Globalization;
 using System.Linq;
 using EVVIVO.ObleTro.Common.ErrorHandling;
 
@@ -29,15 +30,16 @@ namespace EVVIVO.ObleTro.Gui
             Invariant.IsValidString(UiLanguage, LanguageKey);
             String waitPolicyTimeoutStr = ConfigurationManager.AppSettings[WaitPolicyTimeoutKey];
             // A missing key falls back to the default, but a present value that is not a number
-            // makes Double.Parse throw, e.g. "1.5" gives 90 seconds under an invariant culture.
-            WaitPolicyTimeout = (waitPolicyTimeoutStr == null ? DefaultWaitPolicyTimeout : TimeSpan.FromMinutes(Double.Parse(waitPolicyTimeoutStr)));
+            // makes Double.Parse throw. The dot separates decimals in every culture, e.g. "1.5"
+            // gives 90 seconds.
+            WaitPolicyTimeout = (waitPolicyTimeoutStr == null ? DefaultWaitPolicyTimeout : TimeSpan.FromMinutes(Double.Parse(waitPolicyTimeoutStr, CultureInfo.InvariantCulture)));
             // Zero or negative minutes is rejected rather than clamped.
             Invariant.IsTrue(WaitPolicyTimeout.TotalMinutes > 0, "Invalid WaitPolicyTimeoutMinutes value: " + WaitPolicyTimeout);
             waitPolicyTimeoutStr = ConfigurationManager.AppSettings[WaitStartupTimeoutKey];
-            WaitStartupTimeout = (waitPolicyTimeoutStr == null ? DefaultWaitStartupTimeout : TimeSpan.FromMinutes(Double.Parse(waitPolicyTimeoutStr)));
+            WaitStartupTimeout = (waitPolicyTimeoutStr == null ? DefaultWaitStartupTimeout : TimeSpan.FromMinutes(Double.Parse(waitPolicyTimeoutStr, CultureInfo.InvariantCulture)));
             Invariant.IsTrue(WaitStartupTimeout.TotalMinutes > 0, "Invalid WaitStartupTimeout value: " + WaitStartupTimeout);
             waitPolicyTimeoutStr = ConfigurationManager.AppSettings[WaitBasesUpdateTimeoutKey];
-            WaitBasesUpdateTimeout = (waitPolicyTimeoutStr == null ? DefaultWaitBasesUpdateTimeout : TimeSpan.FromMinutes(Double.Parse(waitPolicyTimeoutStr)));
+            WaitBasesUpdateTimeout = (waitPolicyTimeoutStr == null ? DefaultWaitBasesUpdateTimeout : TimeSpan.FromMinutes(Double.Parse(waitPolicyTimeoutStr, CultureInfo.InvariantCulture)));
             Invariant.IsTrue(WaitBasesUpdateTimeout.TotalMinutes > 0, "Invalid WaitBasesUpdateTimeout value: " + WaitBasesUpdateTimeout);
             bool rollbackOnError;
             // Anything other than "true" or "false", including a missing key, leaves rollback on.

@@ -36,14 +36,16 @@ namespace EVVIVO.ObleTro.Gui
         private readonly string _entrySeparator = new string('-', 80) + Environment.NewLine;
 
         /// <summary>
-        /// Defaults that apply until Configure runs: enabled, a subfolder of the current directory,
-        /// level 800.
+        /// Defaults that apply until Configure runs: enabled, a file in a subfolder of the current
+        /// directory, level 800.
         /// </summary>
         public Logger()
         {
             Enabled = true;
             LogFolder = Path.Combine(Directory.GetCurrentDirectory(), DeploymentSubfolder);
             LogLevel = 800;
+            Directory.CreateDirectory(LogFolder);
+            LogFile = FormFileName();
         }
 
         public void Configure()

@@ -26,7 +26,7 @@ namespace EVVIVO.ObleTro.Gui
             try
             {
                 AppDomain.CurrentDomain.UnhandledException += OnUnhandledException;
-                ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls;
+                ServicePointManager.SecurityProtocol = SecurityProtocolType.SystemDefault;
 
                 // Logger initialization
                 Log = new Logger();

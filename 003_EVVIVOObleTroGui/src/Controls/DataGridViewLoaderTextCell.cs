@@ -84,8 +84,12 @@ namespace EVVIVO.ObleTro.Gui.Controls
 
         private void OnImageFrameChanged(object sender, EventArgs e)
         {
-            // Kick off a repaint
-            RaiseCellValueChanged(new DataGridViewCellEventArgs(this.ColumnIndex, this.RowIndex));
+            // The animator calls from its own thread; the repaint is kicked off on the grid's thread.
+            var grid = this.DataGridView;
+            if (grid != null && grid.IsHandleCreated)
+            {
+                grid.BeginInvoke((MethodInvoker)(() => RaiseCellValueChanged(new DataGridViewCellEventArgs(this.ColumnIndex, this.RowIndex))));
+            }
         }
     }
 }

@@ -45,7 +45,11 @@ namespace EVVIVO.ObleTro.Gui.Logging
                 try
                 {
                     _builder.Append(message);
-                    _logger.WriteMessage(_builder.ToString(), _level);
+                    // An empty line has nothing to log, and the logger refuses empty messages.
+                    if (_builder.Length > 0)
+                    {
+                        _logger.WriteMessage(_builder.ToString(), _level);
+                    }
                 }
                 finally
                 {
@@ -97,8 +101,10 @@ namespace EVVIVO.ObleTro.Gui.Logging
         public void OpenWithDefaultTextEditor()
         {
             var startInfo = new ProcessStartInfo(_logFilePath);
-            var process = new Process {StartInfo = startInfo};
-            process.Start();
+            using (var process = new Process {StartInfo = startInfo})
+            {
+                process.Start();
+            }
         }
 
         public void AttachToGlobalDiagnostics()

@@ -59,10 +59,9 @@ namespace EVVIVO.ObleTro.Gui.WizardSteps
 
 		public static bool CheckPort(string portStr)
 		{
-			uint portValue;
-			// Accepts any value that fits in uint, including 0; empty, negative or non-numeric
-			// text fails.
-			return uint.TryParse(portStr, out portValue);
+			ushort portValue;
+			// Accepts a TCP port, 1 to 65535; 0, empty, negative or non-numeric text fails.
+			return ushort.TryParse(portStr, out portValue) && portValue != 0;
 		}
 
 		/// <summary>
@@ -266,8 +265,10 @@ namespace EVVIVO.ObleTro.Gui.WizardSteps
 				// Starts through the shell, so the URL opens in its default handler; a failure is
 				// only logged.
 				ProcessStartInfo startInfo = new ProcessStartInfo(url);
-				Process process = new Process { StartInfo = startInfo};
-				process.Start();
+				using (Process process = new Process { StartInfo = startInfo})
+				{
+					process.Start();
+				}
 			}
 			catch (Exception ex)
 			{

@@ -69,10 +69,20 @@ namespace EVVIVO.ObleTro.Gui.DeployProcess.Stages
                         // Every two seconds without an outcome, progress is sent to the server so
                         // the lease does not lapse, and the UI is updated.
                         case WaitHandle.WaitTimeout:
-                            var uploadPercent = uploader.PercentLoaded;
-                            Invariant.IsTrue(uploadPercent >= 0 && uploadPercent <= 100, "Invalid percent value: " + uploadPercent);
-                            vimService.HttpNfcLeaseProgress(mor, uploadPercent);
-                            Context.ReportProgressCallback(FormatUploadProcess(uploadPercent));
+                            try
+                            {
+                                var uploadPercent = uploader.PercentLoaded;
+                                Invariant.IsTrue(uploadPercent >= 0 && uploadPercent <= 100, "Invalid percent value: " + uploadPercent);
+                                vimService.HttpNfcLeaseProgress(mor, uploadPercent);
+                                Context.ReportProgressCallback(FormatUploadProcess(uploadPercent));
+                            }
+                            catch
+                            {
+                                // The lease is released, which also ends the upload, before the
+                                // stream is closed.
+                                vimService.HttpNfcLeaseAbort(mor, null);
+                                throw;
+                            }
                             break;
                         default:
                             throw new VCenterException("Unknown eventIndex.");

@@ -107,6 +107,7 @@ namespace EVVIVO.ObleTro.Gui.DeployProcess.Stages
                     {
                         Program.Log.WriteException(ex);
                         Program.Log.WriteMessage("Failed to connect through ssh. Trying to reconnect", TraceLevel.Information);
+                        vmConfigurator.Dispose();
                         Thread.Sleep(WaitSshMiliseconds);
                         // The refreshed address is used on the next pass.
                         ip = vmInteraction.GetManagementIp();

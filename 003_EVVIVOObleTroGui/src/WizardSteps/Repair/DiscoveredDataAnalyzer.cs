@@ -103,10 +103,10 @@ namespace EVVIVO.ObleTro.Gui.WizardSteps.Repair
                     {
                         result.unknownActivations.Add(new RepairTask(acMoid, RepairTaskType.DeactivateSvm));
                     }
-
-                    ++itemsProcessed;
-                    worker.ReportProgress(100 * itemsProcessed / itemsCount);
                 }
+
+                ++itemsProcessed;
+                worker.ReportProgress(100 * itemsProcessed / itemsCount);
             }
         }
     }

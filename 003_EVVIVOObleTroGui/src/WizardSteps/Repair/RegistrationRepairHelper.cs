@@ -157,7 +157,7 @@ namespace EVVIVO.ObleTro.Gui.WizardSteps.Repair
         private void BeginFixNorvevelNotRegistered(RepairData data)
         {
             RaiseProgressChanged(data, Operation.Repair, 0);
-            RaiseStageChanged(data, Operation.Prepare, OperationStage.ActivatingNorvevel);
+            RaiseStageChanged(data, Operation.Repair, OperationStage.ActivatingNorvevel);
             var repairer = new NotActivatedNorvevelRepairer(data)
             {
                 resultHandler = EndFixNorvevelNotRegistered,
@@ -186,7 +186,7 @@ namespace EVVIVO.ObleTro.Gui.WizardSteps.Repair
         private void BeginDeactivateOthers(RepairData data)
         {
             RaiseProgressChanged(data, Operation.Repair, 0);
-            RaiseStageChanged(data, Operation.Prepare, OperationStage.DeactivatingOtherAppliances);
+            RaiseStageChanged(data, Operation.Repair, OperationStage.DeactivatingOtherAppliances);
             var deactivator = new NotNorvevelSolutionsRepairer(data)
             {
                 resultHandler = EndDeactivateOthers,
@@ -212,7 +212,7 @@ namespace EVVIVO.ObleTro.Gui.WizardSteps.Repair
         private void BeginDeactivateInvalidRegistrations(RepairData data)
         {
             RaiseProgressChanged(data, Operation.Repair, 0);
-            RaiseStageChanged(data, Operation.Prepare, OperationStage.DeactivatingUnknownAppliances);
+            RaiseStageChanged(data, Operation.Repair, OperationStage.DeactivatingUnknownAppliances);
             var deactivator = new UnknownActivationsRepairer(data)
             {
                 resultHandler = EndDeactivateInvalidRegistrations,

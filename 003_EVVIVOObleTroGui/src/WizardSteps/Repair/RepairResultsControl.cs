@@ -79,8 +79,10 @@ namespace EVVIVO.ObleTro.Gui.WizardSteps.Repair
             // Notepad opens empty.
             string viewer = string.IsNullOrEmpty(Program.Log.LogFile) ? "notepad.exe" : Program.Log.LogFile;
             var startInfo = new System.Diagnostics.ProcessStartInfo(viewer);
-            var openViewer = new System.Diagnostics.Process { StartInfo = startInfo };
-            openViewer.Start();
+            using (var openViewer = new System.Diagnostics.Process { StartInfo = startInfo })
+            {
+                openViewer.Start();
+            }
         }
     }
 }

@@ -43,7 +43,7 @@ namespace EVVIVO.ObleTro.Gui.WizardSteps.Repair
         public int Completed { get; private set; }
 
         /// <summary>
-        /// Only enabled tasks are enumerated, but Total counts every task in the collection.
+        /// Only enabled tasks are enumerated and counted in Total.
         /// </summary>
         public RepairerBase(RepairData data, ICollection<RepairTask> tasks)
         {
@@ -53,7 +53,7 @@ namespace EVVIVO.ObleTro.Gui.WizardSteps.Repair
             // The enumerator is shared by every worker, so a restarted worker resumes after the
             // task that failed instead of starting over.
             _enumerator = tasks.Where(t => t.enabled).GetEnumerator();
-            Total = tasks.Count;
+            Total = tasks.Count(t => t.enabled);
             Completed = 0;
         }
 
