@@ -69,8 +69,8 @@ namespace EVVIVO.ObleTro.MachineConfiguration
 		{
 			get
 			{
-			    // Valid only after Connect has created the client.
-			    return _sshClient.IsConnected;
+			    // False before Connect has created the client and after Dispose has dropped it.
+			    return _sshClient != null && _sshClient.IsConnected;
 			}
 		}
 
@@ -93,6 +93,10 @@ namespace EVVIVO.ObleTro.MachineConfiguration
 			// Password authentication only. Connect must succeed before any configuration method,
 			// because RunCommand refuses to run without a live connection.
 			var connectionInfo = new PasswordConnectionInfo(_machineIp, login, password);
+			if (_sshClient != null)
+			{
+				_sshClient.Dispose();
+			}
 			_sshClient = new SshClient(connectionInfo);
 			_sshClient.Connect();
 		}
@@ -295,7 +299,11 @@ namespace EVVIVO.ObleTro.MachineConfiguration
 
             // Runs synchronously and reads only standard output; the script reports its status
             // there.
-            string commandResult = _sshClient.RunCommand(command).Result;
+            string commandResult;
+            using (var sshCommand = _sshClient.RunCommand(command))
+            {
+                commandResult = sshCommand.Result;
+            }
 			
 			// The marker may follow other output, so it is searched for anywhere and the first
 			// occurrence is used.
@@ -334,10 +342,11 @@ namespace EVVIVO.ObleTro.MachineConfiguration
 				_sshClient.Disconnect();
 			}
 
-			// Only an explicit Dispose drops the client reference; a second Dispose then returns
-			// early.
+			// Only an explicit Dispose disposes the client and drops the reference; a second Dispose
+			// then returns early.
 			if (disposing)
 			{
+				_sshClient.Dispose();
 				_sshClient = null;
 			}
 		}

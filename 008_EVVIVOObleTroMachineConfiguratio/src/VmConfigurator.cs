@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using EVVIVO.ObleTro.Common.CertificateValidation;
@@ -79,7 +80,7 @@ namespace EVVIVO.ObleTro.MachineConfiguration
 
     public bool IsConnected
     {
-      get { return _sshClient.IsConnected; }
+      get { return _sshClient != null && _sshClient.IsConnected; }
     }
 
     private readonly string _machineIp;
@@ -94,6 +95,11 @@ namespace EVVIVO.ObleTro.MachineConfiguration
     {
       var connectionInfo =
         new PasswordConnectionInfo(_machineIp, login, password);
+
+      if (_sshClient != null)
+      {
+        _sshClient.Dispose();
+      }
 
       _sshClient = new SshClient(connectionInfo);
       _sshClient.Connect();
@@ -396,13 +402,14 @@ namespace EVVIVO.ObleTro.MachineConfiguration
     }
 
     /// <summary>
-    /// Parameters are turned into text with ToString, so a null parameter throws. With no
-    /// parameters the result is the command plus one trailing space. Example: ("hostname", "svm 1")
-    /// at protocol 1 gives hostname 'svm 1'.
+    /// Parameters are turned into text with ToString, numbers in the invariant culture (1.5 gives
+    /// "1.5" under any locale); a null parameter throws. With no parameters the result is the
+    /// command plus one trailing space. Example: ("hostname", "svm 1") at protocol 1 gives
+    /// hostname 'svm 1'.
     /// </summary>
     private static string CreateCommand(int? protocolVersion, string command, params object[] parameters)
    {
-      var paramsAsStrings = parameters.Select(p => p.ToString());
+      var paramsAsStrings = parameters.Select(p => p is IFormattable ? ((IFormattable)p).ToString(null, CultureInfo.InvariantCulture) : p.ToString());
       var escapedParams = paramsAsStrings.Select(s => EscapeParamStr(s, protocolVersion));
 
       string paramsString = string.Join(" ", escapedParams.ToArray());
@@ -438,7 +445,11 @@ namespace EVVIVO.ObleTro.MachineConfiguration
         throw new SshConfigureException(NoConnectionMessage);
       }
 
-      string answer = client.RunCommand(command).Result;
+      string answer;
+      using (var sshCommand = client.RunCommand(command))
+      {
+        answer = sshCommand.Result;
+      }
 
       answer = answer.Replace("\n", "\r\n"); // NORVEVEL returns not normalized 'newline' sequence
 
@@ -479,6 +490,7 @@ namespace EVVIVO.ObleTro.MachineConfiguration
 
       if (disposing)
       {
+        _sshClient.Dispose();
         _sshClient = null;
       }
     }

@@ -68,8 +68,11 @@ namespace EVVIVO.ObleTro.Tests
             Assert.Contains("vcenter_login=" + StandInVCenter.Reader, State(folder));
             Assert.ThrowsAny<System.Exception>(() => new VmConfigurator(Appliance).Connect("klconfig", Klconfig));
             var configurator = new VmConfigurator(Appliance);
+            Assert.False(configurator.IsConnected);
             configurator.Connect("klconfig", "N3w!pass");
             Assert.True(configurator.IsConnected);
+            configurator.Dispose();
+            Assert.False(configurator.IsConnected);
         }
 
         /// <summary>

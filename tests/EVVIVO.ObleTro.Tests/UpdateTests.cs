@@ -1,8 +1,12 @@
+using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using System.Xml.Linq;
 using EVVIVO.ObleTro.Gui.WizardSteps.Reconfigure;
 using EVVIVO.ObleTro.Gui.WizardSteps.Removal;
+using EVVIVO.ObleTro.MachineConfiguration;
 using Xunit;
 
 namespace EVVIVO.ObleTro.Tests
@@ -52,6 +56,23 @@ namespace EVVIVO.ObleTro.Tests
             var vshield = File.ReadAllText(Path.Combine(folder, "vshield.xml"));
             Assert.Contains("<moid>" + updated.Attribute("id").Value + "</moid>", vshield);
             Assert.DoesNotContain("<moid>" + old.Attribute("id").Value + "</moid>", vshield);
+
+            // The policy wait's seconds reach the appliance with a dot also where the decimal separator is a comma.
+            var culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = CultureInfo.GetCultureInfo("de-DE");
+            try
+            {
+                using (var configurator = new VmConfigurator("127.0.0.24"))
+                {
+                    configurator.Connect("klconfig", "Kl!23456");
+                    configurator.WaitForSolvenoPolicy(TimeSpan.FromSeconds(1.5), TimeSpan.FromSeconds(5));
+                }
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+            }
+            Assert.Contains("waitpolicy=1.5 5", File.ReadAllLines(Path.Combine(folder, "appliances", "127.0.0.24", "state")));
         }
 
         /// <summary>A failure before the new appliance is registered leaves the old one running and registered.</summary>
