@@ -48,9 +48,9 @@ namespace EVVIVO.ObleTro.MachineConfiguration
                         continue;
                     }
 
-                    // The first node that matches the Windows id is kept as the fallback, even
-                    // when its territory differs.
-                    candidateId = candidateId ?? current.GetAttribute(TzIdAttribute, "");
+                    // The first id of the first node that matches the Windows id is kept as the
+                    // fallback, even when its territory differs.
+                    candidateId = candidateId ?? current.GetAttribute(TzIdAttribute, "").Split(' ')[0];
 
                     if (current.GetAttribute(TerritoryAttribute, "") != region)
                     {

@@ -16,8 +16,8 @@ namespace EVVIVO.ObleTro.MachineConfiguration
 
     /// <summary>
     /// Maps a Windows zone id to a tz database id using CLDR windowsZones data. A match on both
-    /// zone and territory wins; otherwise the first entry for the zone is used; null if the zone is
-    /// absent.
+    /// zone and territory wins; otherwise the first id of the first entry for the zone is used; null
+    /// if the zone is absent.
     /// </summary>
     public static string GetOlsenTzid(string winZoneId, string region, string mappingXml)
     {
@@ -40,7 +40,7 @@ namespace EVVIVO.ObleTro.MachineConfiguration
           if (node == null || node.GetAttribute(WinIdAttribute, string.Empty) != winZoneId)
             continue;
 
-          fallbackMatch = fallbackMatch ?? node.GetAttribute(TzIdAttribute, string.Empty);
+          fallbackMatch = fallbackMatch ?? node.GetAttribute(TzIdAttribute, string.Empty).Split(' ')[0];
 
           if (node.GetAttribute(TerritoryAttribute, string.Empty) != region)
             continue;
