@@ -32,9 +32,11 @@ namespace EVVIVO.ObleTro.MachineConfiguration
       AutoStartPowerInfo[] powerInfos;
       if (config.powerInfo != null)
       {
-        powerInfos = new AutoStartPowerInfo[config.powerInfo.Length + 1];
+        // An entry the machine already has is replaced, not repeated.
+        var otherInfos = Array.FindAll(config.powerInfo, info => info.key.Value != machine.Value);
+        powerInfos = new AutoStartPowerInfo[otherInfos.Length + 1];
         // Existing entries shift one slot right, leaving slot 0 for the new machine.
-        Array.Copy(config.powerInfo, 0, powerInfos, 1, config.powerInfo.Length);
+        Array.Copy(otherInfos, 0, powerInfos, 1, otherInfos.Length);
       }
       else
       {
