@@ -30,23 +30,23 @@ namespace EVVIVO.ObleTro.HostsSecurity
 
 		public static bool IsNetExtProductInfo(VAppProductInfo product)
 		{
-			// Throws when the product name is null.
-			return ContainsNetExtKeywords(product.name.ToLower());
+			// A product without a name (optional) is checked as an empty one.
+			return ContainsNetExtKeywords((product.name ?? string.Empty).ToLower());
 		}
 
 		public static bool IsEpSecProductInfo(VAppProductInfo product)
 		{
-			string name = product.name.ToLower();
-			string info = product.fullVersion.ToLower();
+			string name = (product.name ?? string.Empty).ToLower();
+			string info = (product.fullVersion ?? string.Empty).ToLower();
 			// A name carrying both keyword sets counts as network protection, not endpoint, and a
-			// light agent (checked in fullVersion) is never an endpoint-protection appliance.
-			// Throws when name or fullVersion is null.
+			// light agent (checked in fullVersion) is never an endpoint-protection appliance. A
+			// missing name or fullVersion (both optional) is checked as an empty one.
 			return (ContainsEpSecKeywords(name) && !ContainsNetExtKeywords(name)) && !(ContainsLightAgentKeywords(info));
 		}
 
 		public static bool IsBetaProductInfo(VAppProductInfo product)
 		{
-			var info = product.fullVersion.ToLower();
+			var info = (product.fullVersion ?? string.Empty).ToLower();
 			return ContainsBetaKeywords(info);
 		}
 

@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Web.Services.Protocols;
+using System.Xml.Linq;
 using EVVIVO.ObleTro.Common;
 using EVVIVO.ObleTro.Common.VSphere;
 using EVVIVO.ObleTro.Deployment;
@@ -32,6 +33,12 @@ namespace EVVIVO.ObleTro.Tests
             using (var vcenter = new StandInVCenter("inventory-empty.xml"))
             using (var connection = vcenter.Connect(StandInVCenter.Admin, StandInVCenter.AdminPassword))
             {
+                // A vApp product without its optional name and full version, on web-01.
+                var file = Path.Combine(vcenter.Directory, "inventory.xml");
+                var inventory = XDocument.Load(file);
+                inventory.Descendants("vm").Single(v => (string)v.Attribute("name") == "web-01").Add(new XElement("product", new XAttribute("vendor", "Web")));
+                inventory.Save(file);
+
                 var security = new SecurityInfoRetrival().GetSecurityInfo(connection.Service, connection.ServiceContent);
                 Assert.Equal(new[] { "127.0.0.11", "127.0.0.12", "127.0.0.13", "127.0.0.14" }, security.GetAllHosts().Select(h => h.Name).OrderBy(n => n));
                 Assert.Empty(security.GetEpSecProtectedHosts());
