@@ -126,12 +126,18 @@ namespace EVVIVO.ObleTro.Deployment
                     // host a third upload to the host would wait for ever.
                     _postRequest.GetResponse().Close();
                 }
-                catch (WebException)
+                catch (WebException ex)
                 {
+                    // A host that refuses or fails the disk answers with an error status: its answer
+                    // is closed as well, and the upload has failed unless it already had.
+                    if (ex.Response != null)
+                        ex.Response.Close();
+                    if (LoadError == null)
+                        LoadError = ex;
                 }
             }
 
-            return true;
+            return LoadError == null;
         }
     }
 }

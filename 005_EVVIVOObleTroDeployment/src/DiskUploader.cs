@@ -212,13 +212,27 @@ namespace EVVIVO.ObleTro.Deployment
 				try
 				{
 					this._requestStream.Close();
+					// The host's answer tells whether it took the disk, and reading it frees the
+					// connection.
+					this._postRequest.GetResponse().Close();
 				}
-				catch (WebException)
+				catch (WebException ex)
 				{
+					// A host that refuses or fails the disk answers with an error: its answer is
+					// closed as well, and the upload has failed unless it already had.
+					if (ex.Response != null)
+					{
+						ex.Response.Close();
+					}
+
+					if (this.LoadError == null)
+					{
+						this.LoadError = ex;
+					}
 				}
 			}
 
-			return true;
+			return this.LoadError == null;
 		}
 
 		#endregion

@@ -1,5 +1,7 @@
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Text;
 using System.Xml.Linq;
 using EVVIVO.ObleTro.Deployment;
@@ -183,6 +185,32 @@ namespace EVVIVO.ObleTro.Tests
             finally
             {
                 File.Delete(Path.Combine(folder, "appliances", "127.0.0.24", "fail"));
+            }
+        }
+
+        /// <summary>A host that fails the disk upload (an error status) fails the upload.</summary>
+        [Fact]
+        public void DiskUploadThatTheHostFailsIsAnError()
+        {
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            var host = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port + "/";
+            probe.Stop();
+            using (var listener = new HttpListener())
+            {
+                listener.Prefixes.Add(host);
+                listener.Start();
+                listener.BeginGetContext(r =>
+                {
+                    var context = listener.EndGetContext(r);
+                    context.Request.InputStream.CopyTo(Stream.Null);
+                    context.Response.StatusCode = 500;
+                    context.Response.Close();
+                }, null);
+                var uploader = new DiskUploader(new MemoryStream(new byte[8192]));
+                uploader.UploadVirtualDisk(host + "nfc/lease-1/disk-0.vmdk");
+                Assert.True(uploader.LoadErrorEvent.WaitOne(0));
+                Assert.False(uploader.LoadCompletedEvent.WaitOne(0));
             }
         }
 
