@@ -31,7 +31,15 @@ namespace EVVIVO.ObleTro.HostsSecurity
             // All object contents are loaded before processing, so hosts and VMs may arrive in any
             // order; a VM's defender entry is keyed by host moid, not by a host already added.
             var loader = new PropertyLoader(service, serviceInfo, filterSpec);
-            loader.LoadAll();
+            try
+            {
+                loader.LoadAll();
+            }
+            finally
+            {
+                // The view lives in the session until destroyed; the loaded objects no longer need it.
+                service.DestroyView(containerView);
+            }
 
             foreach (var objectContent in loader.Objects)
             {

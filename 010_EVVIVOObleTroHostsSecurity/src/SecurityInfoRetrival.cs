@@ -23,7 +23,15 @@ namespace EVVIVO.ObleTro.HostsSecurity
 			var hostsSecurityInfo = new HostsSecurityInfo();
 
 			var loader = new PropertyLoader(service, serviceInfo, filterSpec);
-			loader.LoadAll();
+			try
+			{
+				loader.LoadAll();
+			}
+			finally
+			{
+				// The view lives in the session until destroyed; the loaded objects no longer need it.
+				service.DestroyView(containerView);
+			}
 
 			// Objects arrive in no guaranteed order, so a virtual machine can come before its
 			// host; the result keys appliances by host moid, so order does not matter.

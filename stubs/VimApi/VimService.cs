@@ -75,6 +75,11 @@ namespace VimApi
             return Run(() => { Get(_this, "ViewManager"); return NewView(container, type, recursive); });
         }
 
+        public void DestroyView(ManagedObjectReference _this)
+        {
+            Run(() => { Get(_this, "View"); _objects.Remove(_this.Value); });
+        }
+
         // ---- Search index ----
 
         /// <summary>Null when there is no child of that name.</summary>
