@@ -87,7 +87,6 @@ namespace EVVIVO.ObleTro.VCenterCommunication {
 
 		protected virtual void Dispose(bool disposing) {
 			if (_state == CommunicationState.Disposed) return;
-			if (disposing) Service.Dispose();
 			if (_state == CommunicationState.LoggedIn) {
 				try {
 					// Logout failures are ignored so the state always ends as Disposed.
@@ -96,6 +95,7 @@ namespace EVVIVO.ObleTro.VCenterCommunication {
 					//ignored
 				}
 			}
+			if (disposing) Service.Dispose();
 			_state = CommunicationState.Disposed;
 		}
 
