@@ -35,29 +35,38 @@ namespace EVVIVO.ObleTro.Deployment
             _ovaFilePath = ovaFilePath;
             _tarReader = new TarReader(_ovaFilePath);
 
-            var tarFiles = _tarReader.NestedFiles.ToList();
-            if (tarFiles.Count != NumberOfNestedFiles && tarFiles.Count != NumberOfNestedFiles+1)
-                throw new OvaFormatException();
-
-            NestedFileInfo manifestFile = tarFiles.FirstOrDefault(file => HasExtension(file.FileName, MfExtension));
-            _ovfFile = tarFiles.FirstOrDefault(file => HasExtension(file.FileName, OvfExtension));
-            _diskFile = tarFiles.FirstOrDefault(file => HasExtension(file.FileName, VmdkExtension));
-            _certFile = tarFiles.FirstOrDefault(file => HasExtension(file.FileName, CertExtension));
-            
-            if (manifestFile == null || _ovfFile == null || _diskFile == null)
-                throw new OvaFormatException();   
-
-            CheckMfFileHashes(manifestFile, _ovfFile, _diskFile);
-
-            if (_certFile != null)
+            try
             {
-                using (Stream certStream = _certFile.CreateStream())
+                var tarFiles = _tarReader.NestedFiles.ToList();
+                if (tarFiles.Count != NumberOfNestedFiles && tarFiles.Count != NumberOfNestedFiles+1)
+                    throw new OvaFormatException();
+
+                NestedFileInfo manifestFile = tarFiles.FirstOrDefault(file => HasExtension(file.FileName, MfExtension));
+                _ovfFile = tarFiles.FirstOrDefault(file => HasExtension(file.FileName, OvfExtension));
+                _diskFile = tarFiles.FirstOrDefault(file => HasExtension(file.FileName, VmdkExtension));
+                _certFile = tarFiles.FirstOrDefault(file => HasExtension(file.FileName, CertExtension));
+            
+                if (manifestFile == null || _ovfFile == null || _diskFile == null)
+                    throw new OvaFormatException();   
+
+                CheckMfFileHashes(manifestFile, _ovfFile, _diskFile);
+
+                if (_certFile != null)
                 {
-                    var certAnalyzer = new CertFileAnalyzer(certStream);
-                    certAnalyzer.Analyze();
-                    _certPublisher = certAnalyzer.Publisher;
-                    ContainsCertificate = true; 
+                    using (Stream certStream = _certFile.CreateStream())
+                    {
+                        var certAnalyzer = new CertFileAnalyzer(certStream);
+                        certAnalyzer.Analyze();
+                        _certPublisher = certAnalyzer.Publisher;
+                        ContainsCertificate = true; 
+                    }
                 }
+            }
+            catch
+            {
+                // The caller never gets an analyzer that failed its checks, so the archive is closed here.
+                _tarReader.Dispose();
+                throw;
             }
         }
 
