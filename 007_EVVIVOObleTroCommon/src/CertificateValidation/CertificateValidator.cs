@@ -10,7 +10,6 @@ namespace EVVIVO.ObleTro.Common.CertificateValidation
    {
       private const int DefaultHttpsPort = 443;
       private readonly ICertificateValidationLogic _validationLogic;
-      private static bool _trustAllEnabled = false;
       private static bool _certValidationCompleted = false;
       private static bool _certValidationResult = false;
       private static readonly object Locker = new object();
@@ -27,8 +26,10 @@ namespace EVVIVO.ObleTro.Common.CertificateValidation
       public bool Validate(Uri serverAddress)
       {
          Invariant.IsNotNull(serverAddress, "serverAddress");
-         CheckIfTrustAllEnabled();
-         return ValidateImpl(serverAddress);
+         lock (Locker)
+         {
+            return ValidateImpl(serverAddress);
+         }
       }
 
       public static void TrustAll()
@@ -36,7 +37,6 @@ namespace EVVIVO.ObleTro.Common.CertificateValidation
          lock (Locker)
          {
             ServicePointManager.ServerCertificateValidationCallback += TrustAllCallback;
-            _trustAllEnabled = true;
          }
       }
 
@@ -44,7 +44,6 @@ namespace EVVIVO.ObleTro.Common.CertificateValidation
       {
          lock (Locker)
          {
-            _trustAllEnabled = false;
             ServicePointManager.ServerCertificateValidationCallback -= TrustAllCallback;
          }
       }
@@ -57,6 +56,8 @@ namespace EVVIVO.ObleTro.Common.CertificateValidation
             ServicePointManager.ServerCertificateValidationCallback += ValidateCallback;
             _certValidationCompleted = false;
             var connectionRequest = (HttpWebRequest) WebRequest.Create(serverUri);
+            connectionRequest.ConnectionGroupName = Guid.NewGuid().ToString();
+            connectionRequest.KeepAlive = false;
             connectionRequest.GetResponse().Close();
             return true;
          }
@@ -66,7 +67,8 @@ namespace EVVIVO.ObleTro.Common.CertificateValidation
             {
                return false;
             }
-            if (webException.Status == WebExceptionStatus.Timeout && _certValidationCompleted)
+            if ((webException.Status == WebExceptionStatus.Timeout || webException.Status == WebExceptionStatus.ProtocolError)
+               && _certValidationCompleted)
             {
                return _certValidationResult;
             }
@@ -75,20 +77,6 @@ namespace EVVIVO.ObleTro.Common.CertificateValidation
          finally
          {
             ServicePointManager.ServerCertificateValidationCallback -= ValidateCallback;
-            TrustAll();
-         }
-      }
-
-      private static void CheckIfTrustAllEnabled()
-      {
-         var enabled = false;
-         lock (Locker)
-         {
-            enabled = _trustAllEnabled;
-         }
-         if (!enabled)
-         {
-            throw new InvalidOperationException("TrustAll() must be called first.");
          }
       }
 
