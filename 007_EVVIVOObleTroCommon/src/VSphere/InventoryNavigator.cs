@@ -46,8 +46,8 @@ namespace EVVIVO.ObleTro.Common.VSphere
         private ManagedObjectInfo LoadObject(PropertyFilterSpec propertyFilterSpec)
         {
             IEnumerable<ManagedObjectInfo> loadedObjects = LoadObjects(propertyFilterSpec);
-            // Single throws when the search finds no match or more than one match.
-            return loadedObjects.Single();
+            // First throws when the search finds no match; of several matches the first is taken.
+            return loadedObjects.First();
         }
 
         private IEnumerable<ManagedObjectInfo> LoadObjects(PropertyFilterSpec propertyFilterSpec)
