@@ -40,6 +40,7 @@ namespace EVVIVO.ObleTro.Common
             // specify another traversal routine
             var tSpec = new VimApi.TraversalSpec
                             {
+                                name = "resourcePoolTraversal",
                                 type = "ResourcePool",
                                 path = "parent",
                                 skip = true
@@ -65,8 +66,9 @@ namespace EVVIVO.ObleTro.Common
                                };
 
             // Both compute resource kinds are listed because the pool may sit under either a
-            // cluster or a standalone host.
-            tSpec.selectSet = new VimApi.SelectionSpec[] { ccrTSpec, crTSpec };
+            // cluster or a standalone host; the traversal refers back to itself by name, so a pool
+            // inside other pools is followed up through them.
+            tSpec.selectSet = new VimApi.SelectionSpec[] { new VimApi.SelectionSpec { name = "resourcePoolTraversal" }, ccrTSpec, crTSpec };
 
             // up to Datacenter
             var fTSpec = new VimApi.TraversalSpec

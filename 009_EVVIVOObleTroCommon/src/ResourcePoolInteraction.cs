@@ -25,12 +25,13 @@ namespace EVVIVO.ObleTro.Common
         public ManagedObjectReference GetVmFolder()
         {
             var objectSpec = new ObjectSpec {obj = ServerObject, skip = true};
-            var rpTraversalSpec = new TraversalSpec() {type = "ResourcePool", path = "parent", skip = true};
+            var rpTraversalSpec = new TraversalSpec() {name = "resourcePoolTraversal", type = "ResourcePool", path = "parent", skip = true};
             objectSpec.selectSet = new SelectionSpec[] {rpTraversalSpec};
 
             var ccrTraversalSpec = new TraversalSpec {type = "ClusterComputeResource", path = "parent", skip = true};
             var crTraversalSpec = new TraversalSpec {type = "ComputeResource", path = "parent", skip = true};
-            rpTraversalSpec.selectSet = new SelectionSpec[] {ccrTraversalSpec, crTraversalSpec};
+            // The named spec refers to itself, so pools nested to any depth are followed.
+            rpTraversalSpec.selectSet = new SelectionSpec[] {new SelectionSpec {name = "resourcePoolTraversal"}, ccrTraversalSpec, crTraversalSpec};
 
             // The named spec refers to itself, so folders nested to any depth are followed.
             var folderTraversalSpec = new TraversalSpec {name = "folderTraversal", type = "Folder", path="parent", skip=true, 

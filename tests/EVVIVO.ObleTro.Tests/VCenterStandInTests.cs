@@ -39,12 +39,30 @@ namespace EVVIVO.ObleTro.Tests
                 var host = security.FindHostByName("127.0.0.13").ServerObjectReference;
                 var navigator = new InventoryNavigator(connection.Service, connection.ServiceContent);
                 Assert.Equal("Datacenter", navigator.FindParentByType(host, "Datacenter").Name);
+                Assert.Equal("host", navigator.FindParentByType(host, "Folder").Name);
 
                 var traversal = new HostObjectTraversal(host, connection.Service, connection.ServiceContent);
                 Assert.Equal(new[] { "VM Network", "vmservice-vshield-pg" }, traversal.GetHostNetworks().Select(n => n.Name).OrderBy(n => n));
                 Assert.Equal("datastore1 (2)", traversal.GetDatastores().Single().Name);
                 Assert.NotNull(traversal.FindMachine("web-01"));
                 Assert.Null(traversal.FindMachine("no-such-vm"));
+            }
+        }
+
+        [Fact]
+        public void ResourcePoolInsideAnotherLeadsToItsDatacentersVmFolder()
+        {
+            using (var vcenter = new StandInVCenter("inventory-empty.xml"))
+            {
+                var inventory = Path.Combine(vcenter.Directory, "inventory.xml");
+                File.WriteAllText(inventory, File.ReadAllText(inventory).Replace(
+                    "<resourcePool id=\"resgroup-8\" name=\"Resources\" />",
+                    "<resourcePool id=\"resgroup-8\" name=\"Resources\"><resourcePool id=\"resgroup-90\" name=\"Child\" /></resourcePool>"));
+                using (var connection = vcenter.Connect(StandInVCenter.Admin, StandInVCenter.AdminPassword))
+                {
+                    var pool = new ManagedObjectReference { type = "ResourcePool", Value = "resgroup-90" };
+                    Assert.Equal("group-v3", new ResourcePoolInteraction(pool, connection.Service, connection.ServiceContent).GetVmFolder().Value);
+                }
             }
         }
 
