@@ -130,9 +130,8 @@ namespace EVVIVO.ObleTro.Common
                 return null;
             }
 
-            // First throws when the name is absent from the change set, so the null check below is
-            // never reached that way.
-            PropertyChange pc = _propertyChanges.First(pch => pch.name == propertyName);
+            // Null when the name is absent from the change set.
+            PropertyChange pc = _propertyChanges.FirstOrDefault(pch => pch.name == propertyName);
 
             if (pc == null)
             {

@@ -85,10 +85,10 @@ namespace EVVIVO.ObleTro.Common
                         return string.Empty;
                     }
 
-                    // Returns null when the last update carried no changes, which makes
-                    // GetManagementIp throw ArgumentNullException.
+                    // Returns null when the last update carried no guest value; then there is no
+                    // address yet either.
                     GuestInfo guestInfo = tracer.GetProperty<GuestInfo>(GuestInfoProperty);
-                    string ip = GetManagementIp(guestInfo);
+                    string ip = guestInfo != null ? GetManagementIp(guestInfo) : null;
 
                     // No address yet, for example only IPv6 is reported so far, so wait for the
                     // next change.
