@@ -1,7 +1,9 @@
+using System;
 using System.IO;
 using System.Linq;
 using System.Text;
 using System.Xml.Linq;
+using EVVIVO.ObleTro.Common.Tar;
 using EVVIVO.ObleTro.Deployment;
 using System.Windows.Forms;
 using EVVIVO.ObleTro.Gui;
@@ -202,6 +204,37 @@ namespace EVVIVO.ObleTro.Tests
             {
                 File.Delete(copy);
             }
+        }
+
+        [Fact]
+        public void OvaWithTheOldRegularFileFlagIsReadAndLeftClosed()
+        {
+            var ova = File.ReadAllBytes(Path.Combine(StandInVCenter.Repo, "var", "svm", "packages", "svm-3.1.0.500.ova"));
+            var copy = Path.GetTempFileName();
+            try
+            {
+                // Older archives mark a regular file with NUL instead of '0'; 'L' (a long name) is not supported.
+                File.WriteAllBytes(copy, WithTypeFlag(ova, 0));
+                new OvaAnalyzer(copy).Dispose();
+                File.Open(copy, FileMode.Open, FileAccess.ReadWrite, FileShare.None).Dispose();
+                File.WriteAllBytes(copy, WithTypeFlag(ova, (byte)'L'));
+                Assert.Throws<TarFormatException>(() => new OvaAnalyzer(copy));
+            }
+            finally
+            {
+                File.Delete(copy);
+            }
+        }
+
+        /// <summary>The archive with the type flag of its first entry set, and that header's checksum made anew.</summary>
+        private static byte[] WithTypeFlag(byte[] ova, byte flag)
+        {
+            var tar = (byte[])ova.Clone();
+            tar[156] = flag;
+            Array.Copy(Encoding.ASCII.GetBytes("        "), 0, tar, 148, 8);
+            var checkSum = Convert.ToString(tar.Take(512).Sum(b => b), 8).PadLeft(6, '0') + "\0 ";
+            Array.Copy(Encoding.ASCII.GetBytes(checkSum), 0, tar, 148, 8);
+            return tar;
         }
     }
 }

@@ -96,5 +96,14 @@ namespace EVVIVO.ObleTro.Common.Tar
         {
             throw new System.NotSupportedException();
         }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                _fileStream.Dispose();
+            }
+            base.Dispose(disposing);
+        }
     }
 }

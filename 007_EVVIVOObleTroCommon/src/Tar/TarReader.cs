@@ -235,9 +235,18 @@ namespace EVVIVO.ObleTro.Common.Tar
         {
             var typeFlagBytes = GetBuffer(TypeFlagFieldLength);
             Read(typeFlagBytes, headerOffset + TypeFlagFieldOffset, TypeFlagFieldLength);  // calculate additional offset
-            // int.Parse accepts only a digit, so a letter flag such as 'L' raises FormatException
-            // here instead of TarFormatException.
-            return int.Parse(((char)typeFlagBytes[0]).ToString());
+            // A NUL flag is the older form of the regular file flag '0'; a letter flag such as 'L'
+            // is an entry type this reader does not support.
+            if (typeFlagBytes[0] == NormalTypeFlag)
+            {
+                return NormalTypeFlag;
+            }
+            int typeFlag;
+            if (!int.TryParse(((char)typeFlagBytes[0]).ToString(), out typeFlag))
+            {
+                throw new TarFormatException();
+            }
+            return typeFlag;
         }
 
         /// <exception cref="EndOfStreamException">Unexpected end of file.</exception>
