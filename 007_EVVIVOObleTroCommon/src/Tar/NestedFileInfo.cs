@@ -30,9 +30,7 @@ namespace EVVIVO.ObleTro.Common.Tar
          // empty.
          Invariant.IsValidString(outerFilePath, "outerFilePath");
          Invariant.IsValidString(fileName, "fileName");
-         // Zero-length entries are refused, so every instance describes at least one byte of
-         // content.
-         Invariant.IsTrue(sizeInBytes > 0, "invalid sizeInBytes");
+         Invariant.IsTrue(sizeInBytes >= 0, "invalid sizeInBytes");
          Invariant.IsTrue(fileContentsOffset >= 0, "invalid fileContentsOffset");
 
          _outerFilePath = outerFilePath;

@@ -18,7 +18,7 @@ namespace EVVIVO.ObleTro.Common.Tar
         {
             Invariant.IsValidString(filePath, "filePath");
             Invariant.IsTrue(baseOffset >= 0, "invalid base offset");
-            Invariant.IsTrue(size > 0, "invalid stream size");
+            Invariant.IsTrue(size >= 0, "invalid stream size");
 
             _filePath = filePath;
             // FileShare.ReadWrite lets several views of the same file be open at once, and other

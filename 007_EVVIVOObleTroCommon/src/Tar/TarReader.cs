@@ -73,7 +73,7 @@ namespace EVVIVO.ObleTro.Common.Tar
             get
             {
                 // An empty list stands for "not loaded yet"; if loading throws partway through,
-                // the entries read so far stay in the list and later calls return them.
+                // the entries read so far are dropped, so a later call loads again and fails alike.
                 if (_nestedFiles.Count != 0)
                 {
                     return _nestedFiles;
@@ -85,7 +85,13 @@ namespace EVVIVO.ObleTro.Common.Tar
                 }
                 catch (EndOfStreamException ex)
                 {
+                    _nestedFiles.Clear();
                     throw new TarCorruptedException("Unexpected end of file.", ex);
+                }
+                catch
+                {
+                    _nestedFiles.Clear();
+                    throw;
                 }
 
                 return _nestedFiles;
@@ -261,6 +267,7 @@ namespace EVVIVO.ObleTro.Common.Tar
 
             _fileStream.Position = offset;
             var totalByteReaded = 0;
+            var bufferOffset = 0;
 
             // The underlying System.IO.FileStream.Read(byte [], int, int) will block until the 
             // requested number of bytes are read, the end of the stream is reached, 
@@ -270,9 +277,9 @@ namespace EVVIVO.ObleTro.Common.Tar
             do
             {
                 count -= totalByteReaded;
-                // Each pass writes at index 0 of the buffer, so the loop fills the buffer
-                // correctly only when the first Read returns the full count.
-                totalByteReaded = _fileStream.Read(buffer, 0, count);
+                // Each pass writes after the bytes that the passes before it read.
+                bufferOffset += totalByteReaded;
+                totalByteReaded = _fileStream.Read(buffer, bufferOffset, count);
             }
             while (totalByteReaded < count && _fileStream.Position != _fileStream.Length);
         }
