@@ -35,9 +35,8 @@ namespace EVVIVO.ObleTro.Common.Storage
 
         public byte[] Crypt(byte[] data)
         {
-            // Bytes are turned into uppercase hex text without dashes before encryption, e.g.
-            // {0x0A,0xFF} becomes "0AFF", so decrypting yields that text, not the original bytes.
-            return Crypt(System.BitConverter.ToString(data).Replace("-",string.Empty));
+            // The bytes themselves are encrypted, so the byte overload of Decrypt gives them back.
+            return CryptData(data);
         }
 
         public byte[] Crypt(string inString)
