@@ -67,9 +67,9 @@ namespace EVVIVO.ObleTro.Common
 
                     VimApi.GuestInfo guestInfo = stc.GetProperty<VimApi.GuestInfo>(GuestInfoProperty);
 
-                    // Guest info can arrive before any address is reported, so a null or empty
-                    // address means wait for the next change.
-                    ip = GetManagementIp(guestInfo);
+                    // Guest info can arrive before any address is reported, or with no value at
+                    // all, so a null or empty address means wait for the next change.
+                    ip = guestInfo != null ? GetManagementIp(guestInfo) : null;
                 }
                 while(String.IsNullOrEmpty(ip));
                 
