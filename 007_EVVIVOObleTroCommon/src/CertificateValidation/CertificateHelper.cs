@@ -109,6 +109,11 @@ namespace EVVIVO.ObleTro.Common.CertificateValidation
             }
             else
             {
+               // An error answer holds its connection until it is closed.
+               if (webError.Response != null)
+               {
+                  webError.Response.Close();
+               }
                // If the logic was called, its verdict counts even when the request failed for
                // another reason.
                if (validatorQrapper.Result != null)

@@ -10,6 +10,7 @@ namespace EVVIVO.ObleTro.Common.CertificateValidation
    {
       private const int DefaultHttpsPort = 443;
       private readonly ICertificateValidationLogic _validationLogic;
+      private static bool _trustAllEnabled = false;
       private static bool _certValidationCompleted = false;
       private static bool _certValidationResult = false;
       private static readonly object Locker = new object();
@@ -26,6 +27,7 @@ namespace EVVIVO.ObleTro.Common.CertificateValidation
       public bool Validate(Uri serverAddress)
       {
          Invariant.IsNotNull(serverAddress, "serverAddress");
+         CheckIfTrustAllEnabled();
          lock (Locker)
          {
             return ValidateImpl(serverAddress);
@@ -37,6 +39,7 @@ namespace EVVIVO.ObleTro.Common.CertificateValidation
          lock (Locker)
          {
             ServicePointManager.ServerCertificateValidationCallback += TrustAllCallback;
+            _trustAllEnabled = true;
          }
       }
 
@@ -44,6 +47,7 @@ namespace EVVIVO.ObleTro.Common.CertificateValidation
       {
          lock (Locker)
          {
+            _trustAllEnabled = false;
             ServicePointManager.ServerCertificateValidationCallback -= TrustAllCallback;
          }
       }
@@ -77,6 +81,20 @@ namespace EVVIVO.ObleTro.Common.CertificateValidation
          finally
          {
             ServicePointManager.ServerCertificateValidationCallback -= ValidateCallback;
+            TrustAll();
+         }
+      }
+
+      private static void CheckIfTrustAllEnabled()
+      {
+         var enabled = false;
+         lock (Locker)
+         {
+            enabled = _trustAllEnabled;
+         }
+         if (!enabled)
+         {
+            throw new InvalidOperationException("TrustAll() must be called first.");
          }
       }
 

@@ -33,7 +33,15 @@ namespace EVVIVO.ObleTro.Common.VSphere
          PropertyFilterSpec propertyFilterSpec = CreatePropertyFilter(_vimService, _serviceContent,
                                                                       managedObjectType, new[] {"name"});
 
-         return RetrieveManagedObjectInfos(propertyFilterSpec);
+         try
+         {
+            return RetrieveManagedObjectInfos(propertyFilterSpec);
+         }
+         finally
+         {
+            // The container view lives in the session until destroyed.
+            _vimService.DestroyView(propertyFilterSpec.objectSet[0].obj);
+         }
       }
 
       private static PropertyFilterSpec CreatePropertyFilter(VimService methods, ServiceContent serviceContent, 
