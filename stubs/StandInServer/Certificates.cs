@@ -40,11 +40,7 @@ namespace StandInServer
                 var san = "subjectAltName=" + (IPAddress.TryParse(address, out _) ? "IP:" : "DNS:") + address;
                 if (caSigned)
                 {
-                    Run("openssl", "req", "-new", "-newkey", "rsa:2048", "-nodes", "-keyout", name + ".key", "-out", name + ".csr",
-                        "-subj", "/CN=" + address);
-                    File.WriteAllText(name + ".ext", san + "\nbasicConstraints=CA:FALSE\nextendedKeyUsage=serverAuth\n");
-                    Run("openssl", "x509", "-req", "-in", name + ".csr", "-CA", CaPem, "-CAkey", CaKey, "-CAcreateserial", "-days", "3650",
-                        "-extfile", name + ".ext", "-out", name + ".pem");
+                    SignByCa(name, address, san + "\nbasicConstraints=CA:FALSE\nextendedKeyUsage=serverAuth\n");
                 }
                 else
                 {
@@ -59,25 +55,32 @@ namespace StandInServer
         }
 
         /// <summary>
-        /// A code-signing certificate of the given subject in the state folder, made once and signed by
-        /// the local CA, as the maker's is signed by a CA that Windows trusts. Returns its PEM file.
+        /// A code-signing certificate of the given subject, name.pem in the state folder, made once and
+        /// signed by the local CA, as the maker's is signed by a CA that Windows trusts. Returns its file.
         /// </summary>
-        public string CodeSigning(string file, string subject)
+        public string CodeSigning(string name, string subject)
         {
-            var pem = Path.Combine(_dir, file);
+            name = Path.Combine(_dir, name);
             lock (this)
             {
                 EnsureCa();
-                if (!File.Exists(pem) || File.GetLastWriteTimeUtc(pem) < File.GetLastWriteTimeUtc(CaPem))
+                if (!File.Exists(name + ".pem") || File.GetLastWriteTimeUtc(name + ".pem") < File.GetLastWriteTimeUtc(CaPem))
                 {
-                    Run("openssl", "req", "-new", "-newkey", "rsa:2048", "-nodes", "-keyout", pem + ".key", "-out", pem + ".csr",
-                        "-subj", "/CN=" + subject);
-                    Run("openssl", "x509", "-req", "-in", pem + ".csr", "-CA", CaPem, "-CAkey", CaKey, "-CAcreateserial", "-days", "3650",
-                        "-out", pem);
-                    Program.Log("Made the code-signing certificate {0} (signed by the local CA)", pem);
+                    SignByCa(name, subject, "basicConstraints=CA:FALSE\nextendedKeyUsage=codeSigning\n");
+                    Program.Log("Made the code-signing certificate {0}.pem (signed by the local CA)", name);
                 }
             }
-            return pem;
+            return name + ".pem";
+        }
+
+        /// <summary>Makes name.key and name.pem for the subject, signed by the local CA with the given extensions.</summary>
+        private void SignByCa(string name, string subject, string extensions)
+        {
+            Run("openssl", "req", "-new", "-newkey", "rsa:2048", "-nodes", "-keyout", name + ".key", "-out", name + ".csr",
+                "-subj", "/CN=" + subject);
+            File.WriteAllText(name + ".ext", extensions);
+            Run("openssl", "x509", "-req", "-in", name + ".csr", "-CA", CaPem, "-CAkey", CaKey, "-CAcreateserial", "-days", "3650",
+                "-extfile", name + ".ext", "-out", name + ".pem");
         }
 
         private void EnsureCa()

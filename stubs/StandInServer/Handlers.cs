@@ -122,7 +122,7 @@ namespace StandInServer
         public HttpResponse Handle(HttpRequest request)
         {
             var path = System.Uri.UnescapeDataString(request.Path).TrimStart('/');
-            var file = path == Certificate ? _certificates.CodeSigning(Certificate, "Daldario Lab Stand-in") : Path.Combine(_dir, path);
+            var file = path == Certificate ? _certificates.CodeSigning("network-agent", "Daldario Lab Stand-in") : Path.Combine(_dir, path);
             if (request.Method != "GET" || path.Split('/').Contains("..") || !File.Exists(file))
             {
                 return new HttpResponse(404, "text/plain", "Not found\n");
