@@ -5,7 +5,7 @@
 # Arguments are passed on (e.g. /srv:<address> /ssl:<port>).
 set -e
 cd "$(dirname "$0")"
-EXE=003_EVVIVOObleTroGui/bin/Debug/net48/EVVIVO.ObleTro.Gui.exe
+EXE=src/EVVIVO.ObleTro.Gui/bin/Debug/net48/EVVIVO.ObleTro.Gui.exe
 [ -f "$EXE" ] || dotnet build EVVIVO.ObleTro.sln -nologo -v q
 scripts/seed-host-state.sh
 stubs/svm/pack.sh var/svm/packages
