@@ -58,10 +58,7 @@ namespace EVVIVO.ObleTro.Deployment
                 deploymentOption = String.Empty
             };
 
-            VimApi.OvfValidateHostResult parseResult =
-                _service.ValidateHost(_serviceContent.ovfManager, _ovfXml, host, parseParams);
-
-            return parseResult;
+            return _service.ValidateHost(_serviceContent.ovfManager, _ovfXml, host, parseParams);
         }
 
         public VimApi.HttpNfcLeaseInfo Import(UserInputParams userParameters)
@@ -76,8 +73,7 @@ namespace EVVIVO.ObleTro.Deployment
             VimApi.ManagedObjectReference vmFolder = resourcePoolInteraction.GetVmFolder();
             VimApi.ManagedObjectReference nfcLease = _service.ImportVApp(resourcePool, importSpec, vmFolder, hostMor);
 
-            VimApi.HttpNfcLeaseInfo progressInfo = WaitForImportComplete(nfcLease);
-            return progressInfo;
+            return WaitForImportComplete(nfcLease);
         }
 
         /// <summary>
