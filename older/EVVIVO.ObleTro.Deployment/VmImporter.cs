@@ -81,9 +81,7 @@ namespace EVVIVO.ObleTro.Deployment
 		{
 			var prm = new OvfValidateHostParams { locale = this._language, deploymentOption = string.Empty };
 
-			var result = this._service.ValidateHost(this._serviceContent.ovfManager, this._ovfXml, host, prm);
-
-			return result;
+			return this._service.ValidateHost(this._serviceContent.ovfManager, this._ovfXml, host, prm);
 		}
 
 		/// <summary>
