@@ -117,19 +117,19 @@ namespace EVVIVO.ObleTro.Deployment
             {
                 stateTracer.InitializeFilter();
 
-                VimApi.HttpNfcLeaseInfo progressInfo;
+                VimApi.HttpNfcLeaseInfo leaseInfo;
 
                 do
                 {
                     stateTracer.WaitNextChange();
                     System.Xml.XmlNode[] nodes = stateTracer.GetProperty<System.Xml.XmlNode[]>("state");
-                    string result = nodes[1].InnerText;
-                    if (result == "ready")
+                    string stateValue = nodes[1].InnerText;
+                    if (stateValue == "ready")
                     {
-                        progressInfo = stateTracer.GetProperty<VimApi.HttpNfcLeaseInfo>("info");
+                        leaseInfo = stateTracer.GetProperty<VimApi.HttpNfcLeaseInfo>("info");
                         break;
                     }
-                    if (result == "error")
+                    if (stateValue == "error")
                     {
                         var ex = new LocalizedFaultException(ErrorImportingMsg);
                         var fault = stateTracer.GetProperty<VimApi.LocalizedMethodFault>("error");
@@ -139,7 +139,7 @@ namespace EVVIVO.ObleTro.Deployment
                 }
                 while (true);
 
-                return progressInfo;
+                return leaseInfo;
             }
         } 
     }
