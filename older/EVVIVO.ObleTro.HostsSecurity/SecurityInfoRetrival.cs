@@ -96,27 +96,27 @@ namespace EVVIVO.ObleTro.HostsSecurity
 
             tSpec.selectSet = new SelectionSpec[] { hostTSpec };
 
-            var pSpec1 = new PropertySpec
+            var hostPropertiesSpec = new PropertySpec
                              {
                                  type = HostType,
                                  all = false
                              };
 
-            pSpec1.pathSet = new[] { "name" };
+            hostPropertiesSpec.pathSet = new[] { "name" };
 
-            var pSpec2 = new PropertySpec
+            var vmPropertiesSpec = new PropertySpec
                              {
                                  type = VirtualMachineType,
                                  all = false
                              };
 
             // runtime.host supplies the host moid that ties a security VM back to its host.
-            pSpec2.pathSet = new[] { "name", "config.vAppConfig.product", "runtime.host" };
+            vmPropertiesSpec.pathSet = new[] { "name", "config.vAppConfig.product", "runtime.host" };
 
             var pfSpec = new PropertyFilterSpec();
 
             pfSpec.objectSet = new[] { oSpec };
-            pfSpec.propSet = new[] { pSpec1, pSpec2 };
+            pfSpec.propSet = new[] { hostPropertiesSpec, vmPropertiesSpec };
 
             return pfSpec;
         }
