@@ -124,9 +124,7 @@ namespace EVVIVO.ObleTro.MachineConfiguration
       propLoader.LoadAll();
 
       var autostartManagerProps = propLoader.GetObject(autostartManager);
-      var config = autostartManagerProps.GetProperty<HostAutoStartManagerConfig>("config");
-
-      return config;
+      return autostartManagerProps.GetProperty<HostAutoStartManagerConfig>("config");
     }
   }
 }

@@ -453,7 +453,6 @@ namespace EVVIVO.ObleTro.MachineConfiguration
 
       answer = answer.Replace("\n", "\r\n"); // NORVEVEL returns not normalized 'newline' sequence
 
-      const string successOutput = CommandSuccess;
       int resultPosition = answer.IndexOf(ResultPrefix, StringComparison.Ordinal);
       if (resultPosition == -1)
       {
@@ -463,7 +462,7 @@ namespace EVVIVO.ObleTro.MachineConfiguration
       output = answer.Substring(0, resultPosition);
       string result = answer.Substring(resultPosition + ResultPrefix.Length);
 
-      if (result.StartsWith(successOutput))
+      if (result.StartsWith(CommandSuccess))
       {
         return;
       }
