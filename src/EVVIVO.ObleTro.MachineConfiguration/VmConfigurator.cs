@@ -376,7 +376,7 @@ namespace EVVIVO.ObleTro.MachineConfiguration
     /// </summary>
     private static string EscapeParamStr(string param, int? protocolVersion)
     {
-      if (protocolVersion.HasValue && protocolVersion >= 1)
+      if (protocolVersion.HasValue && protocolVersion >= CurrentVersion)
       {
         // NORVEVEL>=3.1
         if (string.IsNullOrEmpty(param))
