@@ -272,8 +272,8 @@ namespace EVVIVO.ObleTro.MachineConfiguration
      string dstPassword,
      string[] files)
     {
-      var backupMigrationException = new List<Exception>();
-      Exception exhandler = null;
+      var backupMigrationExceptions = new List<Exception>();
+      Exception fileException = null;
 
       using (SshClient srcSsh = new SshClient(srcHost, srcLogin, srcPassword))
       using (ScpClient srcScp = new ScpClient(srcHost, srcLogin, srcPassword))
@@ -317,18 +317,18 @@ namespace EVVIVO.ObleTro.MachineConfiguration
 
           catch (Exception inner)
           {
-            exhandler = inner;
+            fileException = inner;
           }
 
-          backupMigrationException.Add(exhandler);
-          exhandler = null;
+          backupMigrationExceptions.Add(fileException);
+          fileException = null;
         }
         srcSsh.Disconnect();
         dstScp.Disconnect();
         srcScp.Disconnect();
       }
 
-      return backupMigrationException;
+      return backupMigrationExceptions;
     }
 
     public void UpdateBases(TimeSpan timeout, TimeSpan checkPeriod)
