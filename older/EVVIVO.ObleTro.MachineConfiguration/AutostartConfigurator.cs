@@ -158,9 +158,9 @@ namespace EVVIVO.ObleTro.MachineConfiguration
             // Only the "config" property of the manager is loaded.
             loader.LoadAll();
 
-            var autoStartPropertyCollector = loader.GetObject(autostartManager);
+            var autostartManagerProps = loader.GetObject(autostartManager);
 
-            return autoStartPropertyCollector.GetProperty<HostAutoStartManagerConfig>("config");
+            return autostartManagerProps.GetProperty<HostAutoStartManagerConfig>("config");
         }
     }
 }

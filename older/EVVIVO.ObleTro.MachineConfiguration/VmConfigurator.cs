@@ -206,9 +206,9 @@ namespace EVVIVO.ObleTro.MachineConfiguration
         /// <param name="password">New vCenter password</param>
         public void ReconfigureNorvevel(string vcenterAddress, string login, string password)
         {
-            var notifyCommand = CreateCommand(NorvevelReconfigureCommand, vcenterAddress, login, password);
+            var reconfigureCommand = CreateCommand(NorvevelReconfigureCommand, vcenterAddress, login, password);
 
-            RunCommand(notifyCommand);
+            RunCommand(reconfigureCommand);
         }
 
         /// <summary>
@@ -241,9 +241,9 @@ namespace EVVIVO.ObleTro.MachineConfiguration
         /// <param name="tzid">Olson's tzid of timezone (Europe/Moscow)</param>
         public void ConfigureTimezone(string tzid)
         {
-            var connectorCommand = CreateCommand(TimezoneCommand, tzid);
+            var timezoneCommand = CreateCommand(TimezoneCommand, tzid);
 
-            RunCommand(connectorCommand);
+            RunCommand(timezoneCommand);
         }
 
         /// <summary>
