@@ -272,8 +272,8 @@ namespace EVVIVO.ObleTro.MachineConfiguration
      string dstPassword,
      string[] files)
     {
-      var backupMigrationException = new List<Exception>();
-      Exception exhandler = null;
+      var backupMigrationExceptions = new List<Exception>();
+      Exception fileException = null;
 
       using (SshClient srcSsh = new SshClient(srcHost, srcLogin, srcPassword))
       using (ScpClient srcScp = new ScpClient(srcHost, srcLogin, srcPassword))
@@ -317,18 +317,18 @@ namespace EVVIVO.ObleTro.MachineConfiguration
 
           catch (Exception inner)
           {
-            exhandler = inner;
+            fileException = inner;
           }
 
-          backupMigrationException.Add(exhandler);
-          exhandler = null;
+          backupMigrationExceptions.Add(fileException);
+          fileException = null;
         }
         srcSsh.Disconnect();
         dstScp.Disconnect();
         srcScp.Disconnect();
       }
 
-      return backupMigrationException;
+      return backupMigrationExceptions;
     }
 
     public void UpdateBases(TimeSpan timeout, TimeSpan checkPeriod)
@@ -376,7 +376,7 @@ namespace EVVIVO.ObleTro.MachineConfiguration
     /// </summary>
     private static string EscapeParamStr(string param, int? protocolVersion)
     {
-      if (protocolVersion.HasValue && protocolVersion >= 1)
+      if (protocolVersion.HasValue && protocolVersion >= CurrentVersion)
       {
         // NORVEVEL>=3.1
         if (string.IsNullOrEmpty(param))
@@ -453,7 +453,6 @@ namespace EVVIVO.ObleTro.MachineConfiguration
 
       answer = answer.Replace("\n", "\r\n"); // NORVEVEL returns not normalized 'newline' sequence
 
-      const string successOutput = CommandSuccess;
       int resultPosition = answer.IndexOf(ResultPrefix, StringComparison.Ordinal);
       if (resultPosition == -1)
       {
@@ -463,7 +462,7 @@ namespace EVVIVO.ObleTro.MachineConfiguration
       output = answer.Substring(0, resultPosition);
       string result = answer.Substring(resultPosition + ResultPrefix.Length);
 
-      if (result.StartsWith(successOutput))
+      if (result.StartsWith(CommandSuccess))
       {
         return;
       }
