@@ -77,8 +77,7 @@ namespace EVVIVO.ObleTro.Gui.DeployProcess
         {
             StageCommonContext context = CreateStageCommonContext(host);
             IEnumerable<DeployStage> stages = GetDeployStageSequence(_communicationObject.Action, context);
-            CumulativeStageResult result = ExecuteSequence(stages);
-            return result;
+            return ExecuteSequence(stages);
         }
 
         /// <summary>
@@ -91,8 +90,7 @@ namespace EVVIVO.ObleTro.Gui.DeployProcess
                                                      {
                                                          ExecuteInUiThread(() => HostProgressChanged.Invoke(host, descr));
                                                      };
-            StageCommonContext context = new StageCommonContext(_communicationObject, host.Name, progressionCallback);
-            return context;
+            return new StageCommonContext(_communicationObject, host.Name, progressionCallback);
         }
 
         #region HostProcessing Callback functions
@@ -212,7 +210,7 @@ namespace EVVIVO.ObleTro.Gui.DeployProcess
         /// </summary>
         private static IEnumerable<DeployStage> GetInstallSequence(StageCommonContext context)
         {
-            DeployStage[] sequence = new DeployStage[]
+            return new DeployStage[]
                                          {
                                              new ImportingStage(context, "importLease", "machineToInstall"),
                                              new UploadingStage(context, "importLease"),
@@ -228,7 +226,6 @@ namespace EVVIVO.ObleTro.Gui.DeployProcess
                                                  "vmConfigurator"),
                                              new RegisterStage(context, "machineToInstall")
                                          };
-            return sequence;
         }
 
         /// <summary>
@@ -240,23 +237,21 @@ namespace EVVIVO.ObleTro.Gui.DeployProcess
             VimApi.ManagedObjectReference machineToUninstall = context.DeployInfo.MachineChanges[context.Host].ServerObject;
             context.SetProperty("machineToUninstall", machineToUninstall);
 
-            DeployStage[] sequence = new DeployStage[]
+            return new DeployStage[]
                                          {
                                              new UnregisterStage(context, "machineToUninstall"),
                                              new PoweringOffStage(context, "machineToUninstall"),
                                              new RemovingStage(context, "machineToUninstall")
                                          };
-            return sequence;
         }
 
         private static IEnumerable<DeployStage> GetReconfigureSequence(StageCommonContext context)
         {
             VimApi.ManagedObjectReference configuredMachine = context.DeployInfo.MachineChanges[context.Host].ServerObject;
-            DeployStage[] sequence = new DeployStage[]
+            return new DeployStage[]
                                          {
                                              new ReconfigureStage(context, configuredMachine)
                                          };
-            return sequence;
         }
 
         /// <summary>
@@ -271,7 +266,7 @@ namespace EVVIVO.ObleTro.Gui.DeployProcess
 
             // The rollback entries restore the old machine in reverse order: reconnect it to
             // vShield, re-register it, then power off and remove the imported machine.
-            DeployStage[] sequence = new DeployStage[]
+            return new DeployStage[]
                                          {
                                              new PrepareUpdateStage(context, "originalSvmName"),
                                              new ImportingStage(context, "importLease", "importedMachine"),
@@ -302,7 +297,6 @@ namespace EVVIVO.ObleTro.Gui.DeployProcess
                                              new RemovingStage(context, "machineToUpdate") { IsCriticalStage = false },
                                              new CompleteUpdateStage(context, "importedMachine", "originalSvmName") { IsCriticalStage = false }
                                          };
-            return sequence;
         }
         #endregion
     }

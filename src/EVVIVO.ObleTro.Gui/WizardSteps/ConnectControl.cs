@@ -256,8 +256,7 @@ namespace EVVIVO.ObleTro.Gui.WizardSteps
 
             if (requireSolvenoAddress && !IsSolvenoAddressOk())
             {
-                var next = NextStep;
-                NextStep = new SolvenoAddressControl(CommunicationObject, this, next);
+                NextStep = new SolvenoAddressControl(CommunicationObject, this, NextStep);
             }
 
             ClearErrors();

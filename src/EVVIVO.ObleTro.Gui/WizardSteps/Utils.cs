@@ -183,8 +183,7 @@ namespace EVVIVO.ObleTro.Gui.WizardSteps
 
 		public static Uri AddressToHttpsUri(string address)
 		{
-			UriBuilder builder = AddressToHttpsUriBuilder(address);
-			return builder.Uri;
+			return AddressToHttpsUriBuilder(address).Uri;
 		}
 
 		public static UriBuilder AddressToHttpsUriBuilder(string address)
@@ -193,23 +192,20 @@ namespace EVVIVO.ObleTro.Gui.WizardSteps
 				// Add scheme only if scheme is missing
 				address = "https://" + address;
 
-			UriBuilder builder = new UriBuilder(address); // must throw exceptions on invalid address
-			return builder;
+			return new UriBuilder(address); // must throw exceptions on invalid address
 		}
 
 		public static string CreateSdkUrl(string address)
 		{
 			UriBuilder builder = AddressToHttpsUriBuilder(address);
 			builder.Path = "/sdk";
-			Uri uri = builder.Uri;
-			return uri.ToString();
+			return builder.Uri.ToString();
 		}
 
 		public static Uri CreateSdkUrl(Uri address)
 		{
 			var builder = new UriBuilder(address) { Path = "/sdk" };
-			Uri uri = builder.Uri;
-			return uri;
+			return builder.Uri;
 		}
 
 		public static string GetFaultType(SoapException err)

@@ -81,12 +81,11 @@ namespace EVVIVO.ObleTro.Gui.WizardSteps
             string schema = string.Empty, host = string.Empty;
             int? port = null;
             ParseAddress(address, ref schema, ref host, ref port);
-            var uri = new UriBuilder(
+            return new UriBuilder(
                 string.IsNullOrEmpty(schema) ? Uri.UriSchemeHttps : schema,
                 host,
                 port ?? defaultVimsPort
                 ).Uri;
-            return uri;
         }
 
         /// <summary>

@@ -221,8 +221,7 @@ namespace EVVIVO.ObleTro.Gui.WizardSteps
             // text.
             Program.Log.WriteException(exception, null);
 
-            var err = ExceptionLocalizer.Localize(exception);
-            DisplayError(err);
+            DisplayError(ExceptionLocalizer.Localize(exception));
         }
 
         /// <summary>

@@ -35,13 +35,11 @@ namespace EVVIVO.ObleTro.Gui.DeployProcess.Stages
             
             try
             {
-                StageResult result = WaitChanges();
-                return result;
+                return WaitChanges();
             }
             catch (Exception ex)
             {
-                StageResult result = new StageResult(ex);
-                return result;
+                return new StageResult(ex);
             }
         }
 

@@ -55,9 +55,8 @@ namespace EVVIVO.ObleTro.Gui.WizardSteps.SvmList
 
             foreach (var host in allHosts)
             {
-                const string noVersion = NoVersion;
-                string epSecVersion = noVersion;
-                string netExtVersion = noVersion;
+                string epSecVersion = NoVersion;
+                string netExtVersion = NoVersion;
 
                 if (hostsSecurityInfo.IsEpSecSvmInstalled(host))
                 {
@@ -77,7 +76,7 @@ namespace EVVIVO.ObleTro.Gui.WizardSteps.SvmList
 
                 // A host without either appliance is left out. If every host is left out, the
                 // table stays empty and the "no SVM found" label is shown.
-                bool rowIsNeeded = (epSecVersion != noVersion) || (netExtVersion != noVersion);
+                bool rowIsNeeded = (epSecVersion != NoVersion) || (netExtVersion != NoVersion);
 
                 if (rowIsNeeded)
                 {
