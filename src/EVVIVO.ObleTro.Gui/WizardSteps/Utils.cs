@@ -49,12 +49,12 @@ namespace EVVIVO.ObleTro.Gui.WizardSteps
 			byte[] byteIp = IPAddress.Parse(mask).GetAddressBytes();
 			// Packs the four bytes big-endian into one 32-bit value, with the first octet in the
 			// top bits.
-			uint allOnes = (uint)byteIp[0] << 24 | (uint)byteIp[1] << 16 | (uint)byteIp[2] << 8 | (uint)byteIp[3];
-			while ((allOnes & 0x80000000) != 0)
+			uint maskBits = (uint)byteIp[0] << 24 | (uint)byteIp[1] << 16 | (uint)byteIp[2] << 8 | (uint)byteIp[3];
+			while ((maskBits & 0x80000000) != 0)
 			{
-				allOnes <<= 1;
+				maskBits <<= 1;
 			}
-			return (allOnes == 0);
+			return (maskBits == 0);
 		}
 
 		public static bool CheckPort(string portStr)

@@ -46,8 +46,8 @@ namespace EVVIVO.ObleTro.Gui.DeployProcess.Stages
 
             try
             {
-                var m = string.Format("Configuring timezone. TZID:{0}", Program.TzId);
-                Program.Log.WriteMessage(m, TraceLevel.Debug);
+                var message = string.Format("Configuring timezone. TZID:{0}", Program.TzId);
+                Program.Log.WriteMessage(message, TraceLevel.Debug);
 
                 configurator.ConfigureTimezone(Program.TzId);
 
