@@ -49,12 +49,12 @@ namespace EVVIVO.ObleTro.Gui.WizardSteps
 			byte[] byteIp = IPAddress.Parse(mask).GetAddressBytes();
 			// Packs the four bytes big-endian into one 32-bit value, with the first octet in the
 			// top bits.
-			uint allOnes = (uint)byteIp[0] << 24 | (uint)byteIp[1] << 16 | (uint)byteIp[2] << 8 | (uint)byteIp[3];
-			while ((allOnes & 0x80000000) != 0)
+			uint maskBits = (uint)byteIp[0] << 24 | (uint)byteIp[1] << 16 | (uint)byteIp[2] << 8 | (uint)byteIp[3];
+			while ((maskBits & 0x80000000) != 0)
 			{
-				allOnes <<= 1;
+				maskBits <<= 1;
 			}
-			return (allOnes == 0);
+			return (maskBits == 0);
 		}
 
 		public static bool CheckPort(string portStr)
@@ -183,8 +183,7 @@ namespace EVVIVO.ObleTro.Gui.WizardSteps
 
 		public static Uri AddressToHttpsUri(string address)
 		{
-			UriBuilder builder = AddressToHttpsUriBuilder(address);
-			return builder.Uri;
+			return AddressToHttpsUriBuilder(address).Uri;
 		}
 
 		public static UriBuilder AddressToHttpsUriBuilder(string address)
@@ -193,23 +192,20 @@ namespace EVVIVO.ObleTro.Gui.WizardSteps
 				// Add scheme only if scheme is missing
 				address = "https://" + address;
 
-			UriBuilder builder = new UriBuilder(address); // must throw exceptions on invalid address
-			return builder;
+			return new UriBuilder(address); // must throw exceptions on invalid address
 		}
 
 		public static string CreateSdkUrl(string address)
 		{
 			UriBuilder builder = AddressToHttpsUriBuilder(address);
 			builder.Path = "/sdk";
-			Uri uri = builder.Uri;
-			return uri.ToString();
+			return builder.Uri.ToString();
 		}
 
 		public static Uri CreateSdkUrl(Uri address)
 		{
 			var builder = new UriBuilder(address) { Path = "/sdk" };
-			Uri uri = builder.Uri;
-			return uri;
+			return builder.Uri;
 		}
 
 		public static string GetFaultType(SoapException err)
