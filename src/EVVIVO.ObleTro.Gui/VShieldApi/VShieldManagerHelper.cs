@@ -50,7 +50,7 @@ namespace EVVIVO.ObleTro.Gui.VShieldApi
         public VShieldManagerClient Client { get; private set; }
 
         /// <summary>
-        /// Issue 6129: Gets information about Vendor registered in VShieldManager server.
+        /// Gets information about Vendor registered in VShieldManager server.
         /// </summary>
         /// <value>The vendor information.</value>
         public VendorInfo Vendor
@@ -61,7 +61,7 @@ namespace EVVIVO.ObleTro.Gui.VShieldApi
         }
 
         /// <summary>
-        /// Issue 6129: Gets information about Solution registered in VShieldManager server.
+        /// Gets information about Solution registered in VShieldManager server.
         /// </summary>
         /// <value>The solution information.</value>
         public SolutionInfo Solution
