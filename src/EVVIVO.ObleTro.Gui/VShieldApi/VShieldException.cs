@@ -227,7 +227,7 @@ namespace EVVIVO.ObleTro.Gui.VShieldApi
 
             // A 404 means the host has no endpoint status and is reported as not installed. Any
             // other error status throws.
-            if (res.resultCode == 404)
+            if (res.resultCode == (int)EndpointResult.Code.NotFound)
             {
                 // at least one host is not in vShield cluster
                 return false;
@@ -295,8 +295,8 @@ namespace EVVIVO.ObleTro.Gui.VShieldApi
             // Execute replaces a 400 status with the errorCode from the body. A code arrives here
             // as 400 only when the body itself says 400, and codes such as 609 are thrown by
             // CheckResult.
-            if (res.resultCode == 404 ||
-                res.resultCode == 400)
+            if (res.resultCode == (int)EndpointResult.Code.NotFound ||
+                res.resultCode == (int)EndpointResult.Code.BadRequest)
             {
                 // no info available
                 return null;
@@ -472,7 +472,7 @@ namespace EVVIVO.ObleTro.Gui.VShieldApi
             // For a 400, the result code becomes the body's errorCode, e.g. 603, and the message
             // becomes "SolutionIsAlreadyRegistered (details)". A body without an errorCode makes
             // int.Parse throw a FormatException out of Execute.
-            if (res.resultCode == 400)
+            if (res.resultCode == (int)EndpointResult.Code.BadRequest)
             {
                 // interpret vShield EP API 2.0 error message
 

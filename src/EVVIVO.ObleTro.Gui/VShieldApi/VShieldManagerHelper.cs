@@ -96,7 +96,7 @@ namespace EVVIVO.ObleTro.Gui.VShieldApi
             {
                 // A 404 becomes ServiceNotFoundException wrapping the REST exception's inner
                 // exception, not the REST exception itself.
-                if (ex.Response.resultCode == 404) // Not found
+                if (ex.Response.resultCode == (int)EndpointResult.Code.NotFound) // Not found
                 {
                     throw new ServiceNotFoundException(ex.InnerException);
                 }
@@ -134,7 +134,7 @@ namespace EVVIVO.ObleTro.Gui.VShieldApi
                         return true;
                     }
 
-                    if (result.resultCode == 403)
+                    if (result.resultCode == (int)EndpointResult.Code.Forbidden)
                     {
                         // User don't have a permission.
                         return false;
@@ -142,7 +142,7 @@ namespace EVVIVO.ObleTro.Gui.VShieldApi
 
                     // 601 means the dummy vendor is left over. It is removed and registration is
                     // retried once, at tries 0 and 1. Two 601 replies in a row return false.
-                    if (result.resultCode != 601) // Vendor is already registered
+                    if (result.resultCode != (int)EndpointResult.Code.VendorIsAlreadyRegistered) // Vendor is already registered
                     {
                         // We have reached unexpected code: throw exception.
                         throw new VShieldRestException(result);
@@ -205,7 +205,7 @@ namespace EVVIVO.ObleTro.Gui.VShieldApi
                 // A 617 with ignoreLocationConflicts returns quietly but leaves
                 // IsVendorAndSolutionRegistered false, so a later RegisterSvm throws
                 // InvalidOperationException.
-                if (ignoreLocationConflicts && ex.Response.resultCode == 617) // Location conflict
+                if (ignoreLocationConflicts && ex.Response.resultCode == (int)EndpointResult.Code.IpAndPortAlreadyInUse) // Location conflict
                 {
                     return; // Apparently vShield is already registered. For now we are able to ignore it.
                 }
@@ -235,7 +235,7 @@ namespace EVVIVO.ObleTro.Gui.VShieldApi
             catch (VShieldRestException ex)
             {
                 // 616 counts as success. Every other REST code is converted and thrown.
-                if (ex.Response.resultCode != 616) // Already Protected. We are ready to ignore this error - it's ok.
+                if (ex.Response.resultCode != (int)EndpointResult.Code.SolutionIsAlreadyActivated) // Already Protected. We are ready to ignore this error - it's ok.
                 {
                     ConvertAndThrowException(ex);
                 }
@@ -347,18 +347,18 @@ namespace EVVIVO.ObleTro.Gui.VShieldApi
             {
                 switch (e.Response.resultCode)
                 {
-                    case 401: // User has not been logged in
-                    case 403: // The user has no privilege
+                    case (int)EndpointResult.Code.Unauthorized: // User has not been logged in
+                    case (int)EndpointResult.Code.Forbidden: // The user has no privilege
                         throw new InvalidCredentialsException();
 
-                    case 601:
+                    case (int)EndpointResult.Code.VendorIsAlreadyRegistered:
                     	throw new RegistrationConflictException(e.Message, e);
 
-                    case 603:
-                    case 608:
+                    case (int)EndpointResult.Code.SolutionIsAlreadyRegistered:
+                    case (int)EndpointResult.Code.LocationInformationIsAlreadySet:
                     	throw new RegistrationConflictException(e.Message, e);
 
-                    case 617:
+                    case (int)EndpointResult.Code.IpAndPortAlreadyInUse:
                     	throw new RegistrationConflictException(e.Message, e);
 
                     default:

@@ -109,7 +109,7 @@ namespace EVVIVO.ObleTro.Gui.VShieldApi.NetExt {
                 } catch (NetExtException e) {
                     // Only error code 1802 with more than one host version triggers the retry with
                     // fewer host versions; any other failure goes straight to the rollback.
-                    if (e.ErrorCode == 1802 && SupportedHostVersions.Length > 1) {
+                    if (e.ErrorCode == (int)NetExtErrorCode.SpecifiedVersionInVersionedDeploymentSpecIsNotSupported && SupportedHostVersions.Length > 1) {
                         Program.Log.WriteMessage("Trying to repair versioned deployment specs and install service", Logging.TraceLevel.Warning);
                         RepairVersionedDeploymentSpecsAndInstallService(ovfUrl, SupportedHostVersions, service);
                     } else {
@@ -163,7 +163,7 @@ namespace EVVIVO.ObleTro.Gui.VShieldApi.NetExt {
                 } catch (NetExtException e) {
                     // The error is rethrown once only one version is left, or when the error code
                     // is anything other than 1802.
-                    if (versions.Count <= 1 || e.ErrorCode != 1802) {
+                    if (versions.Count <= 1 || e.ErrorCode != (int)NetExtErrorCode.SpecifiedVersionInVersionedDeploymentSpecIsNotSupported) {
                         throw;
                     }
                 }
