@@ -28,18 +28,18 @@ namespace EVVIVO.ObleTro.Gui
         {
             UiLanguage = ConfigurationManager.AppSettings[LanguageKey];
             Invariant.IsValidString(UiLanguage, LanguageKey);
-            String waitPolicyTimeoutStr = ConfigurationManager.AppSettings[WaitPolicyTimeoutKey];
+            String timeoutMinutesStr = ConfigurationManager.AppSettings[WaitPolicyTimeoutKey];
             // A missing key falls back to the default, but a present value that is not a number
             // makes Double.Parse throw. The dot separates decimals in every culture, e.g. "1.5"
             // gives 90 seconds.
-            WaitPolicyTimeout = (waitPolicyTimeoutStr == null ? DefaultWaitPolicyTimeout : TimeSpan.FromMinutes(Double.Parse(waitPolicyTimeoutStr, CultureInfo.InvariantCulture)));
+            WaitPolicyTimeout = (timeoutMinutesStr == null ? DefaultWaitPolicyTimeout : TimeSpan.FromMinutes(Double.Parse(timeoutMinutesStr, CultureInfo.InvariantCulture)));
             // Zero or negative minutes is rejected rather than clamped.
             Invariant.IsTrue(WaitPolicyTimeout.TotalMinutes > 0, "Invalid WaitPolicyTimeoutMinutes value: " + WaitPolicyTimeout);
-            waitPolicyTimeoutStr = ConfigurationManager.AppSettings[WaitStartupTimeoutKey];
-            WaitStartupTimeout = (waitPolicyTimeoutStr == null ? DefaultWaitStartupTimeout : TimeSpan.FromMinutes(Double.Parse(waitPolicyTimeoutStr, CultureInfo.InvariantCulture)));
+            timeoutMinutesStr = ConfigurationManager.AppSettings[WaitStartupTimeoutKey];
+            WaitStartupTimeout = (timeoutMinutesStr == null ? DefaultWaitStartupTimeout : TimeSpan.FromMinutes(Double.Parse(timeoutMinutesStr, CultureInfo.InvariantCulture)));
             Invariant.IsTrue(WaitStartupTimeout.TotalMinutes > 0, "Invalid WaitStartupTimeout value: " + WaitStartupTimeout);
-            waitPolicyTimeoutStr = ConfigurationManager.AppSettings[WaitBasesUpdateTimeoutKey];
-            WaitBasesUpdateTimeout = (waitPolicyTimeoutStr == null ? DefaultWaitBasesUpdateTimeout : TimeSpan.FromMinutes(Double.Parse(waitPolicyTimeoutStr, CultureInfo.InvariantCulture)));
+            timeoutMinutesStr = ConfigurationManager.AppSettings[WaitBasesUpdateTimeoutKey];
+            WaitBasesUpdateTimeout = (timeoutMinutesStr == null ? DefaultWaitBasesUpdateTimeout : TimeSpan.FromMinutes(Double.Parse(timeoutMinutesStr, CultureInfo.InvariantCulture)));
             Invariant.IsTrue(WaitBasesUpdateTimeout.TotalMinutes > 0, "Invalid WaitBasesUpdateTimeout value: " + WaitBasesUpdateTimeout);
             bool rollbackOnError;
             // Anything other than "true" or "false", including a missing key, leaves rollback on.

@@ -57,7 +57,7 @@ namespace EVVIVO.ObleTro.Gui
         {
             // Codes are tried in list order, and the first one with an installed related product
             // wins.
-            string[] norvevelOldProductCode = 
+            string[] norvevelProductCodes = 
                                          {
                                              //OLD NORVEVEL product Entry: {99B86DBB-CDFF-4768-94A5-44A2208F05B6}
                                              "{99B86DBB-CDFF-4768-94A5-44A2208F05B6}",
@@ -69,7 +69,7 @@ namespace EVVIVO.ObleTro.Gui
                                              //NEW NORVEVEL product Entry: {89B744A3-85D5-4DD9-AA0E-C6941EAEC18A}
                                              "{89B744A3-85D5-4DD9-AA0E-C6941EAEC18A}"
                                          };
-            return GetProductInfo(installer, norvevelOldProductCode);
+            return GetProductInfo(installer, norvevelProductCodes);
         }
 
         /// <summary>

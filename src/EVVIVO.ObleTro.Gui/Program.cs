@@ -103,10 +103,10 @@ namespace EVVIVO.ObleTro.Gui
 
         private static void LogSystemInfo()
         {
-            var consoleInfoProvider = new ProductInfoProvider();
-            var consoleInfo = consoleInfoProvider.GetInstalledSolvenoConsoleInfo();
-            var norvevelServerInfo = consoleInfoProvider.GetInstalledSolvenoServerInfo();
-            var norvevelPluginInfo = consoleInfoProvider.GetInstalledNorvevelPluginInfo();
+            var productInfoProvider = new ProductInfoProvider();
+            var consoleInfo = productInfoProvider.GetInstalledSolvenoConsoleInfo();
+            var solvenoServerInfo = productInfoProvider.GetInstalledSolvenoServerInfo();
+            var norvevelPluginInfo = productInfoProvider.GetInstalledNorvevelPluginInfo();
 
             var str = new StringBuilder();
             str.AppendLine("OS version: "+Environment.OSVersion.VersionString);
@@ -115,7 +115,7 @@ namespace EVVIVO.ObleTro.Gui
             str.AppendLine(string.Join(Environment.NewLine, DotNetFrameworkVersionProvider.InstalledVersions.Select(s => "   " + s).ToArray()));
             str.AppendLine("Installed UI culture: " + CultureInfo.InstalledUICulture.DisplayName);
 
-            str.AppendLine("SC Server info: " + (norvevelServerInfo ?? (object)"NO INFO"));
+            str.AppendLine("SC Server info: " + (solvenoServerInfo ?? (object)"NO INFO"));
             str.AppendLine("SC Console info: " + (consoleInfo ?? (object)"NO INFO"));
             str.AppendLine("NORVEVEL plugin info: " + (norvevelPluginInfo ?? (object)"NO INFO"));
 

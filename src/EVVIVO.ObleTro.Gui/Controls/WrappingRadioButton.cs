@@ -13,8 +13,8 @@ namespace EVVIVO.ObleTro.Gui.Controls
         public override Size GetPreferredSize(Size proposedSize)
         {
             int width = proposedSize.Width > CheckMarkWidth && proposedSize.Width < int.MaxValue ? proposedSize.Width : Width;
-            Size text = TextRenderer.MeasureText(Text, Font, new Size(width - CheckMarkWidth - Padding.Horizontal, 0), TextFormatFlags.WordBreak);
-            return new Size(width, text.Height + Padding.Vertical + 4);
+            Size textSize = TextRenderer.MeasureText(Text, Font, new Size(width - CheckMarkWidth - Padding.Horizontal, 0), TextFormatFlags.WordBreak);
+            return new Size(width, textSize.Height + Padding.Vertical + 4);
         }
     }
 }

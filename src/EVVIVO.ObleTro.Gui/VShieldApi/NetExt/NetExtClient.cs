@@ -594,8 +594,8 @@ namespace EVVIVO.ObleTro.Gui.VShieldApi.NetExt
         static string GetServiceInsertionXPathQuery()
         {
             var moduleName = "ServiceInsertion";
-            var xxpathPattern = "//versions/version/module[@name='{0}' and @baseUri='{1}' and @version='{2}']";
-            return string.Format(xxpathPattern, moduleName, "/api/2.0/si", "2.0");
+            var xpathPattern = "//versions/version/module[@name='{0}' and @baseUri='{1}' and @version='{2}']";
+            return string.Format(xpathPattern, moduleName, "/api/2.0/si", "2.0");
         }
         #endregion
     }

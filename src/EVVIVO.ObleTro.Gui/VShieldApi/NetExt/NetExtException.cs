@@ -20,10 +20,10 @@ namespace EVVIVO.ObleTro.Gui.VShieldApi.NetExt
 
             try
             {
-                var email = ex.ResponseBody;
+                var responseBody = ex.ResponseBody;
                 var doc = new XmlDocument();
                 doc.XmlResolver = null;
-                doc.LoadXml(email);
+                doc.LoadXml(responseBody);
 
                 var codeStr = doc.SelectSingleNode("error/errorCode").InnerText;
                 var details = doc.SelectSingleNode("error/details").InnerText;
@@ -33,9 +33,9 @@ namespace EVVIVO.ObleTro.Gui.VShieldApi.NetExt
 
                 return true;
             }
-            catch (Exception ex2)
+            catch (Exception parseError)
             {
-                Program.Log.WriteException(ex2);
+                Program.Log.WriteException(parseError);
                 return false;
             }
         }

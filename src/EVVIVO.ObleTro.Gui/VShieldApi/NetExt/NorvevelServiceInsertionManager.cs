@@ -211,8 +211,8 @@ namespace EVVIVO.ObleTro.Gui.VShieldApi.NetExt {
             try {
                 VendorTemplate norvevelVendorTemplate = norvevelService.VendorTemplates.FirstOrDefault(vt => vt.IdFromVendor == VendorId);
                 if (norvevelVendorTemplate != null) {
-                    string vendorId = norvevelVendorTemplate.Id;
-                    _netExtClient.DeleteVendorTemplate(norvevelServiceId, vendorId);
+                    string vendorTemplateId = norvevelVendorTemplate.Id;
+                    _netExtClient.DeleteVendorTemplate(norvevelServiceId, vendorTemplateId);
                 } else {
                     Program.Log.WriteMessage("VendorTemplate not found.", Logging.TraceLevel.Error);
                     // DEBUG is defined at the top of this file, so this assert fires in every
@@ -550,9 +550,9 @@ namespace EVVIVO.ObleTro.Gui.VShieldApi.NetExt {
         /// <summary>
         /// The spec always has VmciEnabled set to "true".
         /// </summary>
-        private VersionedDeploymentSpec CreateVersionedDeploymentSpec(string ovfUrl, string HostVersion, Service service) {
+        private VersionedDeploymentSpec CreateVersionedDeploymentSpec(string ovfUrl, string hostVersion, Service service) {
             var versionedDeploymentSpec = new VersionedDeploymentSpec {
-                HostVersion = HostVersion,
+                HostVersion = hostVersion,
                 VmciEnabled = "true",
                 OvfUrl = ovfUrl
             };
