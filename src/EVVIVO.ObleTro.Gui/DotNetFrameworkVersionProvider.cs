@@ -52,9 +52,7 @@ namespace EVVIVO.ObleTro.Gui
             {
                 foreach (string versionKeyName in ndpKey.GetSubKeyNames())
                 {
-                    string subKeyName = versionKeyName;
-
-                    using (RegistryKey versionKey = ndpKey.OpenSubKey(subKeyName))
+                    using (RegistryKey versionKey = ndpKey.OpenSubKey(versionKeyName))
                     {
                         string version = GetVersion(versionKey);
 
@@ -62,7 +60,7 @@ namespace EVVIVO.ObleTro.Gui
                         // one line, prefixed with the key name.
                         if (version != null)
                         {
-                            yield return subKeyName + ": " + version;
+                            yield return versionKeyName + ": " + version;
                         }
                         else
                         {
@@ -84,7 +82,7 @@ namespace EVVIVO.ObleTro.Gui
                                         continue;
                                     }
 
-                                    yield return subKeyName + " " + subVersion + ": " + version;
+                                    yield return versionKeyName + " " + subVersion + ": " + version;
                                 }
                             }
                         }

@@ -33,11 +33,9 @@ namespace EVVIVO.ObleTro.Gui.Certificates
 
 
             string path = ConstructPath(address);
-            var res = CheckThumbprint(path, certificateValidationInfo.Certificate) && 
+            return CheckThumbprint(path, certificateValidationInfo.Certificate) && 
                       CheckSslPolicyErrors(path, certificateValidationInfo.SslPolicyErrors) && 
                       CheckChainStatus(path, certificateValidationInfo.IntegratedChainStatusFlags);
-
-            return res;
         }
 
         public void Install(Uri address, CertificateInfo certificateValidationInfo)

@@ -434,8 +434,7 @@ namespace EVVIVO.ObleTro.Gui.VShieldApi.NetExt
             {
                 // A null object sends no body at all, which the action URIs rely on.
                 var xml = dataObject != null ? Serialize(dataObject) : null;
-                var response = _restClient.ExecutePostRequest(uri, xml);
-                return response;
+                return _restClient.ExecutePostRequest(uri, xml);
             }
             catch (SimpleRestException err)
             {

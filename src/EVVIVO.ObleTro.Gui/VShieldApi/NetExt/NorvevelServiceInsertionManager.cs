@@ -441,9 +441,7 @@ namespace EVVIVO.ObleTro.Gui.VShieldApi.NetExt {
             string norvevelServiceId = GetNorvevelServiceId();
             ServiceProfiles serviceProfiles = _netExtClient.GetAllServiceProfiles();
             // First throws InvalidOperationException when the service has no profile.
-            ServiceProfile serviceProfile = serviceProfiles.ProfileCollection.First(profile => profile.Service.ObjectId == norvevelServiceId);
-
-            return serviceProfile;
+            return serviceProfiles.ProfileCollection.First(profile => profile.Service.ObjectId == norvevelServiceId);
         }
 
         private string GetNorvevelServiceId() {
