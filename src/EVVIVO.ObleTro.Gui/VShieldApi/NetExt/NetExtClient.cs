@@ -105,7 +105,7 @@ namespace EVVIVO.ObleTro.Gui.VShieldApi.NetExt
         /// </returns>
         public string CreateService(Service service)
         {
-            Invariant.IsNotNull(service, "service");;
+            Invariant.IsNotNull(service, "service");
             return PostRequestAndGetResponse(CreateServiceUri, service);
         }
 
