@@ -105,7 +105,7 @@ namespace EVVIVO.ObleTro.Gui.VShieldApi.NetExt
         /// </returns>
         public string CreateService(Service service)
         {
-            Invariant.IsNotNull(service, "service");;
+            Invariant.IsNotNull(service, "service");
             return PostRequestAndGetResponse(CreateServiceUri, service);
         }
 
@@ -434,8 +434,7 @@ namespace EVVIVO.ObleTro.Gui.VShieldApi.NetExt
             {
                 // A null object sends no body at all, which the action URIs rely on.
                 var xml = dataObject != null ? Serialize(dataObject) : null;
-                var response = _restClient.ExecutePostRequest(uri, xml);
-                return response;
+                return _restClient.ExecutePostRequest(uri, xml);
             }
             catch (SimpleRestException err)
             {
@@ -594,8 +593,8 @@ namespace EVVIVO.ObleTro.Gui.VShieldApi.NetExt
         static string GetServiceInsertionXPathQuery()
         {
             var moduleName = "ServiceInsertion";
-            var xxpathPattern = "//versions/version/module[@name='{0}' and @baseUri='{1}' and @version='{2}']";
-            return string.Format(xxpathPattern, moduleName, "/api/2.0/si", "2.0");
+            var xpathPattern = "//versions/version/module[@name='{0}' and @baseUri='{1}' and @version='{2}']";
+            return string.Format(xpathPattern, moduleName, "/api/2.0/si", "2.0");
         }
         #endregion
     }

@@ -109,7 +109,7 @@ namespace EVVIVO.ObleTro.Gui.VShieldApi.NetExt {
                 } catch (NetExtException e) {
                     // Only error code 1802 with more than one host version triggers the retry with
                     // fewer host versions; any other failure goes straight to the rollback.
-                    if (e.ErrorCode == 1802 && SupportedHostVersions.Length > 1) {
+                    if (e.ErrorCode == (int)NetExtErrorCode.SpecifiedVersionInVersionedDeploymentSpecIsNotSupported && SupportedHostVersions.Length > 1) {
                         Program.Log.WriteMessage("Trying to repair versioned deployment specs and install service", Logging.TraceLevel.Warning);
                         RepairVersionedDeploymentSpecsAndInstallService(ovfUrl, SupportedHostVersions, service);
                     } else {
@@ -163,7 +163,7 @@ namespace EVVIVO.ObleTro.Gui.VShieldApi.NetExt {
                 } catch (NetExtException e) {
                     // The error is rethrown once only one version is left, or when the error code
                     // is anything other than 1802.
-                    if (versions.Count <= 1 || e.ErrorCode != 1802) {
+                    if (versions.Count <= 1 || e.ErrorCode != (int)NetExtErrorCode.SpecifiedVersionInVersionedDeploymentSpecIsNotSupported) {
                         throw;
                     }
                 }
@@ -211,8 +211,8 @@ namespace EVVIVO.ObleTro.Gui.VShieldApi.NetExt {
             try {
                 VendorTemplate norvevelVendorTemplate = norvevelService.VendorTemplates.FirstOrDefault(vt => vt.IdFromVendor == VendorId);
                 if (norvevelVendorTemplate != null) {
-                    string vendorId = norvevelVendorTemplate.Id;
-                    _netExtClient.DeleteVendorTemplate(norvevelServiceId, vendorId);
+                    string vendorTemplateId = norvevelVendorTemplate.Id;
+                    _netExtClient.DeleteVendorTemplate(norvevelServiceId, vendorTemplateId);
                 } else {
                     Program.Log.WriteMessage("VendorTemplate not found.", Logging.TraceLevel.Error);
                     // DEBUG is defined at the top of this file, so this assert fires in every
@@ -441,9 +441,7 @@ namespace EVVIVO.ObleTro.Gui.VShieldApi.NetExt {
             string norvevelServiceId = GetNorvevelServiceId();
             ServiceProfiles serviceProfiles = _netExtClient.GetAllServiceProfiles();
             // First throws InvalidOperationException when the service has no profile.
-            ServiceProfile serviceProfile = serviceProfiles.ProfileCollection.First(profile => profile.Service.ObjectId == norvevelServiceId);
-
-            return serviceProfile;
+            return serviceProfiles.ProfileCollection.First(profile => profile.Service.ObjectId == norvevelServiceId);
         }
 
         private string GetNorvevelServiceId() {
@@ -550,9 +548,9 @@ namespace EVVIVO.ObleTro.Gui.VShieldApi.NetExt {
         /// <summary>
         /// The spec always has VmciEnabled set to "true".
         /// </summary>
-        private VersionedDeploymentSpec CreateVersionedDeploymentSpec(string ovfUrl, string HostVersion, Service service) {
+        private VersionedDeploymentSpec CreateVersionedDeploymentSpec(string ovfUrl, string hostVersion, Service service) {
             var versionedDeploymentSpec = new VersionedDeploymentSpec {
-                HostVersion = HostVersion,
+                HostVersion = hostVersion,
                 VmciEnabled = "true",
                 OvfUrl = ovfUrl
             };
