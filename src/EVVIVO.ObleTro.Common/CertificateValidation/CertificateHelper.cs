@@ -85,14 +85,14 @@ namespace EVVIVO.ObleTro.Common.CertificateValidation
 
          // A real request is sent just to run the TLS handshake and so reach the callback.
          var request = (HttpWebRequest)WebRequest.Create(serverAddress);
-         ValidatorWrapper validatorQrapper = new ValidatorWrapper(validationLogic);
+         ValidatorWrapper validatorWrapper = new ValidatorWrapper(validationLogic);
          try
          {
             lock (Locker)
             {
                // Logic is keyed by host and port, so two parallel Validate calls to the same
                // endpoint overwrite each other.
-               _validationLogic[hostPortAdress] = validatorQrapper;
+               _validationLogic[hostPortAdress] = validatorWrapper;
             }
 
             request.GetResponse().Close();
@@ -116,9 +116,9 @@ namespace EVVIVO.ObleTro.Common.CertificateValidation
                }
                // If the logic was called, its verdict counts even when the request failed for
                // another reason.
-               if (validatorQrapper.Result != null)
+               if (validatorWrapper.Result != null)
                {
-                  return (bool)validatorQrapper.Result;
+                  return (bool)validatorWrapper.Result;
                }
                // An HTTP error status means the handshake succeeded, so the certificate was
                // accepted.

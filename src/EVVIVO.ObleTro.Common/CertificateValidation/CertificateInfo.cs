@@ -45,13 +45,13 @@ namespace EVVIVO.ObleTro.Common.CertificateValidation
 
                 // ORs the flags of every status, so any element's problem appears in the result;
                 // no statuses gives NoError.
-                var spf = X509ChainStatusFlags.NoError;
+                var flags = X509ChainStatusFlags.NoError;
                 foreach (var chainStatus in ChainStatus)
                 {
-                    spf |= chainStatus.Status;
+                    flags |= chainStatus.Status;
                 }
 
-                return spf;
+                return flags;
             }
         }
 

@@ -79,16 +79,16 @@ namespace EVVIVO.ObleTro.Common.CertificateValidation
 
             // PEM body lines are 64 characters wide: a 1500-character Base64 body gives 23 full
             // lines plus one 28-character line.
-            const int publicKeyWidth = 64;
-            var encodedPublicKey = Convert.ToBase64String(certificate.RawData);
-            var publicKeyLength = encodedPublicKey.Length;
-            var keyStart = 0;
+            const int lineWidth = 64;
+            var encodedCertificate = Convert.ToBase64String(certificate.RawData);
+            var encodedLength = encodedCertificate.Length;
+            var lineStart = 0;
             // The do loop always writes at least one body line, even for an empty encoding.
             do
             {
-                strings.AppendLine(encodedPublicKey.Substring(keyStart, Math.Min(publicKeyWidth, publicKeyLength - keyStart)));
-                keyStart += publicKeyWidth;
-            } while (keyStart < publicKeyLength);
+                strings.AppendLine(encodedCertificate.Substring(lineStart, Math.Min(lineWidth, encodedLength - lineStart)));
+                lineStart += lineWidth;
+            } while (lineStart < encodedLength);
 
             strings.AppendLine("-----END CERTIFICATE-----");
         }

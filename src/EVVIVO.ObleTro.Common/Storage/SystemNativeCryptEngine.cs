@@ -53,10 +53,10 @@ namespace EVVIVO.ObleTro.Common.Storage
 
         public void Decrypt(byte[] data, out string result)
         {
-            byte[] result2;
-            this.Decrypt(data, out result2);
+            byte[] bytes;
+            this.Decrypt(data, out bytes);
             // A null result becomes an empty string rather than null.
-            result = ((result2 != null) ? Encoding.Unicode.GetString(result2) : string.Empty);
+            result = ((bytes != null) ? Encoding.Unicode.GetString(bytes) : string.Empty);
         }
 
         #region private methods

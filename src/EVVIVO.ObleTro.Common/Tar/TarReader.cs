@@ -114,23 +114,23 @@ namespace EVVIVO.ObleTro.Common.Tar
             Invariant.IsTrue(_nestedFiles.Count == 0, "nestedFiles expected to be empty");
 
             // Offsets are int, so archives beyond 2 GB overflow this arithmetic.
-            var header = 0; // header == headerOffset
+            var headerOffset = 0;
             
-            var isEndOfTar = IsEndOfTar(header);
+            var isEndOfTar = IsEndOfTar(headerOffset);
             while (!isEndOfTar)
             {
-                ValidateCheckSum(header);
-                ValidateTypeFlag(header);
-                var fileInfo = ReadNestedFileInfo(header);
+                ValidateCheckSum(headerOffset);
+                ValidateTypeFlag(headerOffset);
+                var fileInfo = ReadNestedFileInfo(headerOffset);
                 _nestedFiles.Add(fileInfo);
 
                 // Moves to the next header. For example, a 1000-byte file at offset 0 puts the
                 // next header at 512 + 1024 = 1536.
-                header += HeaderLength + MakeMultipleOf512(fileInfo.SizeInBytes);
+                headerOffset += HeaderLength + MakeMultipleOf512(fileInfo.SizeInBytes);
 
                 // The loop stops at the first header whose leading byte is NUL, which is the start
                 // of the zero end blocks.
-                isEndOfTar = IsEndOfTar(header);
+                isEndOfTar = IsEndOfTar(headerOffset);
             }
 
             if (_nestedFiles.Count == 0)
@@ -266,7 +266,7 @@ namespace EVVIVO.ObleTro.Common.Tar
             }
 
             _fileStream.Position = offset;
-            var totalByteReaded = 0;
+            var bytesRead = 0;
             var bufferOffset = 0;
 
             // The underlying System.IO.FileStream.Read(byte [], int, int) will block until the 
@@ -276,12 +276,12 @@ namespace EVVIVO.ObleTro.Common.Tar
             // In order to prevent it read until stream end or until length of bytes are 0 while n != `byteToRead`
             do
             {
-                count -= totalByteReaded;
+                count -= bytesRead;
                 // Each pass writes after the bytes that the passes before it read.
-                bufferOffset += totalByteReaded;
-                totalByteReaded = _fileStream.Read(buffer, bufferOffset, count);
+                bufferOffset += bytesRead;
+                bytesRead = _fileStream.Read(buffer, bufferOffset, count);
             }
-            while (totalByteReaded < count && _fileStream.Position != _fileStream.Length);
+            while (bytesRead < count && _fileStream.Position != _fileStream.Length);
         }
 
         private static string ConvertToString(byte[] bytes)
