@@ -61,14 +61,14 @@ namespace EVVIVO.ObleTro.Common
             var oSpec = CreateStartObjectSpec();
 
             // traversal from host to datastores collection
-            var networkSpec = new VimApi.TraversalSpec
+            var datastoreSpec = new VimApi.TraversalSpec
                                   {
                                       type = HostObjectType,
                                       path = "datastore",
                                       skip = true
                                   };
 
-            oSpec.selectSet = new VimApi.SelectionSpec[] { networkSpec };
+            oSpec.selectSet = new VimApi.SelectionSpec[] { datastoreSpec };
 
             // property specification to retrieve datastore properties
 
@@ -101,30 +101,30 @@ namespace EVVIVO.ObleTro.Common
             var oSpec = CreateStartObjectSpec();
 
             // traversal host to parent
-            var networkSpec = new VimApi.TraversalSpec
+            var parentSpec = new VimApi.TraversalSpec
                                   {
                                       type = HostObjectType,
                                       path = "parent",
                                       skip = true
                                   };
 
-            oSpec.selectSet = new VimApi.SelectionSpec[] { networkSpec };
+            oSpec.selectSet = new VimApi.SelectionSpec[] { parentSpec };
 
             // property specification to retrieve resource pool of compute resource
 
-            var propSpec = new VimApi.PropertySpec
+            var computeResourcePropSpec = new VimApi.PropertySpec
                                {
                                    type = "ComputeResource",
                                    pathSet = new[] { "resourcePool" } // name of include properties
                                };
 
-            var propSpec1 = new VimApi.PropertySpec
+            var clusterPropSpec = new VimApi.PropertySpec
                                 {
                                     type = "ClusterComputeResource",
                                     pathSet = new[] { "resourcePool" }      // name of include properties
                                 };
 
-            var loader = CreatePropertyLoader(oSpec, propSpec, propSpec1);
+            var loader = CreatePropertyLoader(oSpec, computeResourcePropSpec, clusterPropSpec);
             loader.LoadAll();
 
             if (loader.Objects.Count == 0)

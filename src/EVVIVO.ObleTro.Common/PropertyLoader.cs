@@ -57,16 +57,16 @@ namespace EVVIVO.ObleTro.Common
 
         public bool LoadChunk()
         {
-            // Captured before the dictionary is created, because after line 57 the null test can
+            // Captured before the dictionary is created, because after that the null test can
             // no longer detect the first call.
-            var collectResults = _objects == null;
+            var isFirstCall = _objects == null;
             if (_objects == null)
             {
                 // first call 
                 _objects = new Dictionary<string, ObjectProps>();
             }
 
-            if (collectResults)
+            if (isFirstCall)
             {
                 // perform first call retrieving
                 _result = _service.RetrievePropertiesEx(_content.propertyCollector, _filterSpec, new VimApi.RetrieveOptions());

@@ -77,14 +77,14 @@ namespace EVVIVO.ObleTro.Common
 
             // Only the update for this tracer's own filter is used; First throws when no update
             // matches.
-            PropertyFilterUpdate fu = updateSet.filterSet.First(pfu => (pfu.filter.type == _changesFilter.type)
+            PropertyFilterUpdate filterUpdate = updateSet.filterSet.First(pfu => (pfu.filter.type == _changesFilter.type)
                                                                     && (pfu.filter.Value == _changesFilter.Value));
-            if (fu == null || fu.objectSet == null || fu.objectSet.Length == 0)
+            if (filterUpdate == null || filterUpdate.objectSet == null || filterUpdate.objectSet.Length == 0)
             {
                 return;
             }
 
-            ObjectUpdate objectUpdate = fu.objectSet[0];
+            ObjectUpdate objectUpdate = filterUpdate.objectSet[0];
             // A leave update means the object left the filter's scope and carries no property
             // values.
             if (objectUpdate.kind == ObjectUpdateKind.leave)
@@ -111,9 +111,9 @@ namespace EVVIVO.ObleTro.Common
             // A null result means the timeout passed with no change.
             if (updateSet == null) return false;
 
-            PropertyFilterUpdate fu = updateSet.filterSet.First(pfu => (pfu.filter.type == _changesFilter.type)
+            PropertyFilterUpdate filterUpdate = updateSet.filterSet.First(pfu => (pfu.filter.type == _changesFilter.type)
                                                                     && (pfu.filter.Value == _changesFilter.Value));
-            _propertyChanges = fu.objectSet[0].changeSet;
+            _propertyChanges = filterUpdate.objectSet[0].changeSet;
             return true;
         }
 
@@ -131,14 +131,14 @@ namespace EVVIVO.ObleTro.Common
             }
 
             // Null when the name is absent from the change set.
-            PropertyChange pc = _propertyChanges.FirstOrDefault(pch => pch.name == propertyName);
+            PropertyChange propertyChange = _propertyChanges.FirstOrDefault(pch => pch.name == propertyName);
 
-            if (pc == null)
+            if (propertyChange == null)
             {
                 return null;
             }
 
-            return (T)pc.val;
+            return (T)propertyChange.val;
         }
 
         /// <summary>

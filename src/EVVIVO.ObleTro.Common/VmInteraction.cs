@@ -53,7 +53,7 @@ namespace EVVIVO.ObleTro.Common
         {
             // Start of the overall deadline; each wait below may take up to the full timeout, so
             // the total time can exceed timeoutMinutes by about one wait.
-            DateTime curTime = DateTime.Now;
+            DateTime startTime = DateTime.Now;
 
             var guestPropSpec = new PropertySpec
             {
@@ -73,7 +73,7 @@ namespace EVVIVO.ObleTro.Common
                 {
                     // The guest property can change many times before an IPv4 address appears, so
                     // the loop checks the deadline on every pass.
-                    if ((DateTime.Now - curTime).TotalMinutes > timeoutMinutes)
+                    if ((DateTime.Now - startTime).TotalMinutes > timeoutMinutes)
                     {
                         return string.Empty;
                     }

@@ -44,11 +44,11 @@ namespace EVVIVO.ObleTro.Common.VSphere
          }
       }
 
-      private static PropertyFilterSpec CreatePropertyFilter(VimService methods, ServiceContent serviceContent, 
+      private static PropertyFilterSpec CreatePropertyFilter(VimService vimService, ServiceContent serviceContent, 
          string managedObjectType, string[] properties)
       {
          // Recursive container view from the root folder, so objects at any depth are found.
-         ManagedObjectReference viewMor = methods.CreateContainerView(serviceContent.viewManager, 
+         ManagedObjectReference viewMor = vimService.CreateContainerView(serviceContent.viewManager, 
             serviceContent.rootFolder, new[] {managedObjectType}, true);
 
          // The view itself is skipped; only the objects reached through its "view" property are
@@ -59,14 +59,14 @@ namespace EVVIVO.ObleTro.Common.VSphere
                skip = true
             };
 
-         var testTravspec = new TraversalSpec
+         var viewTraversalSpec = new TraversalSpec
             {
                type = "ContainerView",
                path = "view",
                skip = false
             };
 
-         objSpec.selectSet = new SelectionSpec[] {testTravspec};
+         objSpec.selectSet = new SelectionSpec[] {viewTraversalSpec};
          var spec = new PropertySpec
             {
                type = managedObjectType,
@@ -97,9 +97,9 @@ namespace EVVIVO.ObleTro.Common.VSphere
             retrieveResult.objects
                .Where(obj => obj.propSet != null)
                .SelectMany(obj => obj.propSet, (obj, prop) => new {obj, prop})
-               .Where(b => b.prop.name == "name")
-               .Select(b => new {b, value = (string) b.prop.val})
-               .Select(b => new ManagedObjectInfo(b.b.obj.obj, b.value, LoadManagedObjectPath(b.b.obj.obj))));
+               .Where(pair => pair.prop.name == "name")
+               .Select(pair => new {pair, value = (string) pair.prop.val})
+               .Select(named => new ManagedObjectInfo(named.pair.obj.obj, named.value, LoadManagedObjectPath(named.pair.obj.obj))));
          // Results come in pages; the token is followed until the server stops returning one.
          while (retrieveResult.token != null)
          {
@@ -109,9 +109,9 @@ namespace EVVIVO.ObleTro.Common.VSphere
                retrieveResult.objects
                   .Where(obj => obj.propSet != null)
                   .SelectMany(obj => obj.propSet, (obj, prop) => new {obj, prop})
-                  .Where(b => b.prop.name == "name")
-                  .Select(b => new {b, value = (string) b.prop.val})
-                  .Select(b => new ManagedObjectInfo(b.b.obj.obj, b.value, LoadManagedObjectPath(b.b.obj.obj))));
+                  .Where(pair => pair.prop.name == "name")
+                  .Select(pair => new {pair, value = (string) pair.prop.val})
+                  .Select(named => new ManagedObjectInfo(named.pair.obj.obj, named.value, LoadManagedObjectPath(named.pair.obj.obj))));
          }
          return result.AsReadOnly();
       }
@@ -150,7 +150,7 @@ namespace EVVIVO.ObleTro.Common.VSphere
             };
 
 
-         TraversalSpec traversalSpec2 = new TraversalSpec()
+         TraversalSpec firstStepSpec = new TraversalSpec()
             {
                name = "traversal",
                type = mor.type,
@@ -166,10 +166,10 @@ namespace EVVIVO.ObleTro.Common.VSphere
          // instead of its parent.
          if (mor.type == "DistributedVirtualPortgroup")
          {
-            traversalSpec2.path = "config.distributedVirtualSwitch";
+            firstStepSpec.path = "config.distributedVirtualSwitch";
          }
 
-         objSpec.selectSet = new SelectionSpec[] { traversalSpec2 };
+         objSpec.selectSet = new SelectionSpec[] { firstStepSpec };
 
          var spec = new PropertySpec
          {
