@@ -98,13 +98,11 @@ namespace EVVIVO.ObleTro.Common
 
         private static PropertySpec ConstructPropertySpec(string property)
         {
-            var propertySpec = new PropertySpec
+            return new PropertySpec
             {
                 type = HostObjectType,
                 pathSet = new[] {property}
             };
-
-            return propertySpec;
         }
     }
 }

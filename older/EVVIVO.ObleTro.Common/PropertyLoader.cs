@@ -213,8 +213,7 @@ namespace EVVIVO.ObleTro.Common
             var os = new ObjectSpec { obj = moid, skip = false };
             var ps = new PropertySpec { type = moid.type, pathSet = properties };
 
-            var pfs = new PropertyFilterSpec { objectSet = new[] { os }, propSet = new[] { ps } };
-            return pfs;
+            return new PropertyFilterSpec { objectSet = new[] { os }, propSet = new[] { ps } };
         }
 
     }

@@ -62,8 +62,7 @@ namespace EVVIVO.ObleTro.Common
 
             // The loader is returned without loading; the caller must call LoadAll before reading
             // objects.
-            var propertyLoader = new PropertyLoader(Service, ServiceContent, filterSpec);
-            return propertyLoader;
+            return new PropertyLoader(Service, ServiceContent, filterSpec);
         }
     }
 }

@@ -102,13 +102,12 @@ namespace EVVIVO.ObleTro.Common
 
         private ObjectSpec ConstructObjectSpec()
         {
-            var objectSpec = new ObjectSpec
+            return new ObjectSpec
             {
                 obj = ServerObject,
                 skip = false,
                 selectSet = new SelectionSpec[] { }
             };
-            return objectSpec;
         }
 
         /// <summary>
@@ -116,12 +115,11 @@ namespace EVVIVO.ObleTro.Common
         /// </summary>
         private static PropertySpec ConstructPropertySpec(string property)
         {
-            var propertySpec = new PropertySpec
+            return new PropertySpec
             {
                 type = HostObjectType,
                 pathSet = new[] { property }
             };
-            return propertySpec;
         }
     }
 }

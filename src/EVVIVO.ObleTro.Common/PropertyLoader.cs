@@ -165,12 +165,11 @@ namespace EVVIVO.ObleTro.Common
                                    pathSet = properties
                                };
 
-            var res = new VimApi.PropertyFilterSpec
+            return new VimApi.PropertyFilterSpec
                           {
                               objectSet = new[] { objSpec },
                               propSet = new[] { propSpec }
                           };
-            return res;
         }
 
         public class ObjectProps

@@ -15,7 +15,7 @@ namespace EVVIVO.ObleTro.Common.CertificateValidation
         {
             // Copies the certificate and the chain data so the result stays valid after the
             // callback's chain is disposed.
-            var result = new CertificateInfo
+            return new CertificateInfo
                              {
                                  Certificate = new X509Certificate2(certificate),
                                  ChainElements = chain != null && chain.ChainElements != null
@@ -28,8 +28,6 @@ namespace EVVIVO.ObleTro.Common.CertificateValidation
                                          : null,
                                  SslPolicyErrors = sslPolicyErrors
                              };
-
-            return result;
         }
 
         private CertificateInfo() {}

@@ -149,12 +149,11 @@ namespace EVVIVO.ObleTro.Common.VSphere
                 pathSet = new[] { NamePropertyName }
             };
 
-            var filterSpec = new PropertyFilterSpec
+            return new PropertyFilterSpec
             {
                 objectSet = new[] { objectSpec },
                 propSet = new[] { propSpec }
             };
-            return filterSpec;
         }
     }
 }

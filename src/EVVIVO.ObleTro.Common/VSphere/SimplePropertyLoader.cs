@@ -91,8 +91,7 @@ namespace EVVIVO.ObleTro.Common.VSphere
             // resolve the path.
             var propertySpec = new PropertySpec{  type = managedObjectReference.type, pathSet = new[] { propertyName } };
 
-            var propertyFilterSpec = new PropertyFilterSpec {objectSet = new[] {objectSpec}, propSet = new[] {propertySpec}};
-            return propertyFilterSpec;
+            return new PropertyFilterSpec {objectSet = new[] {objectSpec}, propSet = new[] {propertySpec}};
         }
     }
 }
