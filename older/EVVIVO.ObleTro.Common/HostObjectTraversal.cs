@@ -83,8 +83,8 @@ namespace EVVIVO.ObleTro.Common
         /// </summary>
         public ManagedObjectReference FindMachine(string machineName)
         {
-            var resourcePoolIntercation = new ResourcePoolInteraction(GetRootResourcePool(), Service, ServiceContent);
-            ManagedObjectReference vmFolder = resourcePoolIntercation.GetVmFolder();
+            var resourcePoolInteraction = new ResourcePoolInteraction(GetRootResourcePool(), Service, ServiceContent);
+            ManagedObjectReference vmFolder = resourcePoolInteraction.GetVmFolder();
 
             return Service.FindChild(ServiceContent.searchIndex, vmFolder, machineName);
         }

@@ -54,17 +54,17 @@ namespace EVVIVO.ObleTro.Common
 
         public String[] GetEffectivePrivileges(ManagedObjectReference obj)
         {
-            PropertyLoader propertyLoader = 
+            PropertyLoader effectiveRolePackLoader = 
                 LoadProperty(PropertyLoader.CreateSimpleFilter(obj, "effectiveRole"));
             // Role ids granted to the current session on this entity.
-            var roleIds = propertyLoader.GetObject(obj).GetProperty<int[]>("effectiveRole");
+            var roleIds = effectiveRolePackLoader.GetObject(obj).GetProperty<int[]>("effectiveRole");
 
-            PropertyLoader propertyLoader2 = 
+            PropertyLoader roleListLoader = 
                 LoadProperty(PropertyLoader.CreateSimpleFilter(_content.authorizationManager, "roleList"));
             // LoadProperty has already loaded everything, so this further call finds no token and
             // returns at once.
-            propertyLoader2.LoadAll();
-            AuthorizationRole[] roles = propertyLoader2.Objects.First().GetProperty<AuthorizationRole[]>("roleList");
+            roleListLoader.LoadAll();
+            AuthorizationRole[] roles = roleListLoader.Objects.First().GetProperty<AuthorizationRole[]>("roleList");
 
             // The dictionary is used as a set, so a privilege shared by several roles appears
             // once.

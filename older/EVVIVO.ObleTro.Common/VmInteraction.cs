@@ -33,7 +33,7 @@ namespace EVVIVO.ObleTro.Common
         /// <returns>IP-адрес ВМ</returns>
         public string WaitIP(int timeoutMinutes)
         {
-            DateTime dt = DateTime.Now;
+            DateTime startTime = DateTime.Now;
             var ps = new VimApi.PropertySpec()
             {
                 type = ObjectType,
@@ -53,7 +53,7 @@ namespace EVVIVO.ObleTro.Common
                     // Elapsed time is checked before each wait, so with timeoutMinutes 5 a change
                     // arriving every minute keeps looping until the sixth check after five
                     // minutes.
-                    if((DateTime.Now - dt).TotalMinutes > timeoutMinutes)
+                    if((DateTime.Now - startTime).TotalMinutes > timeoutMinutes)
                     {
                         return String.Empty;
                     }
