@@ -41,17 +41,17 @@ namespace EVVIVO.ObleTro.Common.VSphere
         {
             var retVal = new System.Collections.Generic.List<T>();
             var propertyCollector = _serviceContent.propertyCollector;
-            var objects = _vimService.RetrievePropertiesEx(propertyCollector, new[] { propertyFilterSpec }, new RetrieveOptions());
-            if (objects == null)
+            var retrieveResult = _vimService.RetrievePropertiesEx(propertyCollector, new[] { propertyFilterSpec }, new RetrieveOptions());
+            if (retrieveResult == null)
                 return retVal.AsReadOnly();
                 
-            retVal.AddRange(ReadRetrieveResult<T>(objects, propertyString));
+            retVal.AddRange(ReadRetrieveResult<T>(retrieveResult, propertyString));
             // The server pages large results; a non-null token means more pages remain and must be
             // fetched with it.
-            while (objects.token != null)
+            while (retrieveResult.token != null)
             {
-                objects = _vimService.ContinueRetrievePropertiesEx(propertyCollector, objects.token);
-                retVal.AddRange(ReadRetrieveResult<T>(objects, propertyString));
+                retrieveResult = _vimService.ContinueRetrievePropertiesEx(propertyCollector, retrieveResult.token);
+                retVal.AddRange(ReadRetrieveResult<T>(retrieveResult, propertyString));
             }
             return retVal.AsReadOnly();
         }
