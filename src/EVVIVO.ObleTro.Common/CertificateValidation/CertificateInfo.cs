@@ -15,7 +15,7 @@ namespace EVVIVO.ObleTro.Common.CertificateValidation
         {
             // Copies the certificate and the chain data so the result stays valid after the
             // callback's chain is disposed.
-            var result = new CertificateInfo
+            return new CertificateInfo
                              {
                                  Certificate = new X509Certificate2(certificate),
                                  ChainElements = chain != null && chain.ChainElements != null
@@ -28,8 +28,6 @@ namespace EVVIVO.ObleTro.Common.CertificateValidation
                                          : null,
                                  SslPolicyErrors = sslPolicyErrors
                              };
-
-            return result;
         }
 
         private CertificateInfo() {}
@@ -45,13 +43,13 @@ namespace EVVIVO.ObleTro.Common.CertificateValidation
 
                 // ORs the flags of every status, so any element's problem appears in the result;
                 // no statuses gives NoError.
-                var spf = X509ChainStatusFlags.NoError;
+                var flags = X509ChainStatusFlags.NoError;
                 foreach (var chainStatus in ChainStatus)
                 {
-                    spf |= chainStatus.Status;
+                    flags |= chainStatus.Status;
                 }
 
-                return spf;
+                return flags;
             }
         }
 
