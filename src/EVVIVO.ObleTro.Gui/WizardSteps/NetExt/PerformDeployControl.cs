@@ -101,12 +101,12 @@ namespace EVVIVO.ObleTro.Gui.WizardSteps.NetExt
 
 			Dictionary<string, string> additionalSettings = new Dictionary<string, string>
 			                                                {
-			                                                	{ "scServer", scConfig.SecurityCenterIp },
-																{ "scPort", scConfig.SslPort.ToString() },
-			                                                	{ "lang", Program.Language },
-			                                                	{ "clusterUUID", clusterUuid },
-			                                                	{ "clusterName", clusterName },
-			                                                	{ "timezone", Program.TzId }
+			                                                	{ NetExtAttributeKeys.SecurityCenterIp, scConfig.SecurityCenterIp },
+																{ NetExtAttributeKeys.SecurityCenterPort, scConfig.SslPort.ToString() },
+			                                                	{ NetExtAttributeKeys.Language, Program.Language },
+			                                                	{ NetExtAttributeKeys.ClusterId, clusterUuid },
+			                                                	{ NetExtAttributeKeys.ClusterName, clusterName },
+			                                                	{ NetExtAttributeKeys.Timezone, Program.TzId }
 			                                                };
 
 			// Registration sends the complete after sets, not the differences shown in the
@@ -146,7 +146,7 @@ namespace EVVIVO.ObleTro.Gui.WizardSteps.NetExt
 				{
 					// Only error 1802 gets the reduced-version retry; every other NetExtException
 					// reaches the caller unchanged.
-					if (exception.ErrorCode == 1802)
+					if (exception.ErrorCode == (int)NetExtErrorCode.SpecifiedVersionInVersionedDeploymentSpecIsNotSupported)
 					{
 						Program.Log.WriteMessage("Trying to repair VersionedDeploymentSpecs", Logging.TraceLevel.Warning);
 						RepairVersionedDeploymentSpecs(netExtConfig.OvfUrlAfter, serviceInsertionManager);
@@ -195,7 +195,7 @@ namespace EVVIVO.ObleTro.Gui.WizardSteps.NetExt
 				{
 					// Error 1802 with one version left is rethrown; on any other error, or once
 					// Update succeeds, no further versions are dropped.
-					if (supportedHostVersions.Count > 1 && exception.ErrorCode == 1802)
+					if (supportedHostVersions.Count > 1 && exception.ErrorCode == (int)NetExtErrorCode.SpecifiedVersionInVersionedDeploymentSpecIsNotSupported)
 					{
 						continue;
 					}
