@@ -129,7 +129,7 @@ namespace EVVIVO.ObleTro.Gui.WizardSteps.Removal
                     // The time zone is passed only when one is set; otherwise the property is left
                     // out.
                     if (!string.IsNullOrEmpty(Program.TzId))
-                        item.CustomProperties.Add("vamitimezone", Program.TzId);
+                        item.CustomProperties.Add(StepsCommunicationObject.TimezoneProperty, Program.TzId);
 
                     // Add throws on a repeated host name, unlike the indexer in HandleInput.
                     CommunicationObject.DeployParameters.Add(hostInfo.Name, item);

@@ -135,13 +135,13 @@ namespace EVVIVO.ObleTro.Gui.WizardSteps.Removal
 
             var helper = new VShieldManagerHelper(_serverAddress, _userName, _password) 
             {
-                Vendor = new VendorInfo() { Id = "Daldario", Title = "Daldario Lab", Description = "Daldario Lab" },
+                Vendor = new VendorInfo() { Id = WizardSteps.Deploy.SvmConfiguration.VShieldConfig.VendorId, Title = WizardSteps.Deploy.SvmConfiguration.VShieldConfig.VendorTitle, Description = WizardSteps.Deploy.SvmConfiguration.VShieldConfig.VendorDescription },
                 Solution = new SolutionInfo()
                 {
                     Id = "7498071167106809856",
                     Title = WizardSteps.Deploy.SvmConfiguration.VShieldConfig.SolutionTitle,
                     Description = WizardSteps.Deploy.SvmConfiguration.VShieldConfig.SolutionDescription,
-                    Location = new IPEndPoint(IPAddress.Parse("169.254.1.60"), 48651)
+                    Location = new IPEndPoint(IPAddress.Parse(WizardSteps.Deploy.SvmConfiguration.VShieldConfig.LocationIP), WizardSteps.Deploy.SvmConfiguration.VShieldConfig.LocationPort)
                 }
             };
 

@@ -79,14 +79,14 @@ namespace EVVIVO.ObleTro.Gui.WizardSteps.Repair
             // any exception thrown from it.
             Thread.CurrentThread.CurrentUICulture = CultureInfo.GetCultureInfo(Program.Language);
 
-            const string vendorName = "Daldario";
-            const int solutionPort = 48651;
-            IPAddress solutionAddress = IPAddress.Parse("169.254.1.60");
+            const string vendorName = VShieldConfig.VendorId;
+            const int solutionPort = VShieldConfig.LocationPort;
+            IPAddress solutionAddress = IPAddress.Parse(VShieldConfig.LocationIP);
 
             // The vShield Manager is reached on port 443 with the credentials entered on this
             // step.
             VShieldManagerHelper manager = new VShieldManagerHelper(_ipInput.Text, 443, _loginInput.Text, _passwordInput.Text);
-            manager.Vendor = new VendorInfo() { Id = vendorName, Title = "Daldario Lab" };
+            manager.Vendor = new VendorInfo() { Id = vendorName, Title = VShieldConfig.VendorTitle };
             manager.Solution = new SolutionInfo() {Id = "7498071167106809856",
                 Title = VShieldConfig.SolutionTitle, Location = new IPEndPoint(solutionAddress, solutionPort) };
 
