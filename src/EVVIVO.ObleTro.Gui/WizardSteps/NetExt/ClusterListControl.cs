@@ -55,8 +55,7 @@ namespace EVVIVO.ObleTro.Gui.WizardSteps.NetExt
             // The object's MOID string is matched by exact string equality. For example, a cluster
             // whose Reference.Value is in the protected list starts checked and shows the
             // protected status.
-            var isProtected = protectedClusters.Contains(managedObjectInfo.Reference.Value);
-            return isProtected;
+            return protectedClusters.Contains(managedObjectInfo.Reference.Value);
         }
 
         /// <summary>
@@ -66,11 +65,9 @@ namespace EVVIVO.ObleTro.Gui.WizardSteps.NetExt
         /// <returns>String wiht state name.</returns>
         override protected String GetCheckStateString(Boolean checkState)
         {
-            var checkStateString = checkState
+            return checkState
                 ? Properties.Resources.ProtectedState
                 : Properties.Resources.UnprotectedState;
-            
-            return checkStateString;
         }
 
         /// <summary>

@@ -661,7 +661,7 @@ namespace EVVIVO.ObleTro.Gui.WizardSteps.Reconfigure
 
 		private Deploy.SvmConfiguration.VCenterConfig ConstructVCenterConfig()
 		{
-			var uc = new Deploy.SvmConfiguration.VCenterConfig()
+			return new Deploy.SvmConfiguration.VCenterConfig()
 			{
 				Uri = _useVims
 					? VimsUtils.AddressToHttpsUri(_enteredServerAddress)
@@ -674,8 +674,6 @@ namespace EVVIVO.ObleTro.Gui.WizardSteps.Reconfigure
 				CertificateInfo = _certificateInfo,
 				SslErrorsStrategy = _sslErrorsStrategy
 			};
-
-			return uc;
 		}
 	}
 }

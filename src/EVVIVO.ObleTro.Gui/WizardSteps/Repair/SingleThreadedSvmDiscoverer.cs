@@ -60,7 +60,6 @@ namespace EVVIVO.ObleTro.Gui.WizardSteps.Repair
             System.Threading.Thread.CurrentThread.CurrentUICulture = System.Globalization.CultureInfo.GetCultureInfo(Program.Language);
             var bw = sender as BackgroundWorker;
 
-            var m = _data.commObject.VCenter;
             VShieldManagerClient vsManager = _data.commObject.VShieldManager.Client.Clone();
             string vendorId = "Daldario";
             string solutionId = "<vshield-solution-id>";

@@ -128,12 +128,11 @@ namespace EVVIVO.ObleTro.Gui.WizardSteps.Repair
                                                                                                       }
                                };
 
-            var fs = new VimApi.PropertyFilterSpec
+            return new VimApi.PropertyFilterSpec
                          {
                              objectSet = new[]{objSpec},
                              propSet = new[]{propSpec},
                          };
-            return fs;
         }
 
         /// <summary>
