@@ -223,7 +223,7 @@ namespace EVVIVO.ObleTro.Gui.WizardSteps.NetExt
                 // This is called once per displayed object, on the UI thread.
                 var checkState = GetCheckState(managedObjectInfo);
                 var checkStateString = GetCheckStateString(checkState);
-                var name = managedObjectInfo.Path;
+                var inventoryPath = managedObjectInfo.Path;
 
                 // The ManagedObjectInfo is stored as a cell value for HandleInput; Path is stored
                 // separately as text.
@@ -231,7 +231,7 @@ namespace EVVIVO.ObleTro.Gui.WizardSteps.NetExt
                 {
                     checkState,
                     managedObjectInfo,
-                    name,
+                    inventoryPath,
                     checkStateString
                 });
 

@@ -51,8 +51,8 @@ namespace EVVIVO.ObleTro.Gui.WizardSteps.Reconfigure
             // so the wizard moves to the no-parameters step instead.
             if (CommunicationObject.VCenterConfig == null)
             {
-                var pm = CommunicationObject.Passwords;
-                if (pm == null || string.IsNullOrEmpty(pm.NewKlconfigPassword))
+                var passwords = CommunicationObject.Passwords;
+                if (passwords == null || string.IsNullOrEmpty(passwords.NewKlconfigPassword))
                 {
                     NextStep = new NoParametersControl(this);
                     return true;

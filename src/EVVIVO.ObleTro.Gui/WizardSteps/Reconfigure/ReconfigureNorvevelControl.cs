@@ -384,10 +384,10 @@ namespace EVVIVO.ObleTro.Gui.WizardSteps.Reconfigure
 
 		private static bool? IsOldVersionSvm(VirtualMachine vm)
 		{
-			VimApi.VAppProductInfo prductInfo = vm.InstalledProducts.FirstOrDefault(ProductSecurityChecker.IsEpSecProductInfo);
-			if (prductInfo != null)
+			VimApi.VAppProductInfo productInfo = vm.InstalledProducts.FirstOrDefault(ProductSecurityChecker.IsEpSecProductInfo);
+			if (productInfo != null)
             {
-				return IsOldProductVersion(prductInfo.fullVersion);
+				return IsOldProductVersion(productInfo.fullVersion);
             }
 			return null;
 		}
@@ -492,12 +492,12 @@ namespace EVVIVO.ObleTro.Gui.WizardSteps.Reconfigure
 
 		private bool HandleVcenterCreds()
 		{
-			string def1 = string.Empty;
+			string warning = string.Empty;
 
-			// On failure, def1 holds the message to display.
-			if (!Utils.ExtractHttpsServerCreds(_addressInput, _loginInput, _passwordInput, ref _serverAddress, ref _userName, ref _password, ref def1, true))
+			// On failure, warning holds the message to display.
+			if (!Utils.ExtractHttpsServerCreds(_addressInput, _loginInput, _passwordInput, ref _serverAddress, ref _userName, ref _password, ref warning, true))
 			{
-				DisplayError(def1);
+				DisplayError(warning);
 				return false;
 			}
 
@@ -516,31 +516,31 @@ namespace EVVIVO.ObleTro.Gui.WizardSteps.Reconfigure
 		/// </summary>
 		protected override void OnDoWorkCore(object sender, DoWorkEventArgs e)
 		{
-			var uplArgs = (Deploy.SvmConfiguration.VCenterConfig)e.Argument;
+			var config = (Deploy.SvmConfiguration.VCenterConfig)e.Argument;
 
-			if (uplArgs.UseVims)
+			if (config.UseVims)
 			{
-				if (!_certificateValidator.Validate(uplArgs.Uri, this))
+				if (!_certificateValidator.Validate(config.Uri, this))
 				{
 					e.Cancel = true;
 					return;
 				}
 
-				VimsUtils.CheckVimsConnection(uplArgs);
+				VimsUtils.CheckVimsConnection(config);
 
 				e.Result = new VimsWorkerResult() { certificateInfo = _certificateValidator.CertificateInfo };
 			}
 			else
 			{
-				if (!_certificateValidator.Validate(uplArgs.Uri, this))
+				if (!_certificateValidator.Validate(config.Uri, this))
 				{
 					e.Cancel = true;
 					return;
 				}
 
-				using (var vc = new VCenterConnection(Utils.CreateSdkUrl(uplArgs.Address), Program.Language))
+				using (var vc = new VCenterConnection(Utils.CreateSdkUrl(config.Address), Program.Language))
 				{
-					vc.Login(uplArgs.Login, uplArgs.Password);
+					vc.Login(config.Login, config.Password);
 
 					var pc = new PrivilegeChecker(vc.Service, vc.ServiceContent);
 					var pcr = pc.CheckPrivileges(vc.ServiceContent.rootFolder, Privileges.ForSvm);

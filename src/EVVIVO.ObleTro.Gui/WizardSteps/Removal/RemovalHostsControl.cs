@@ -204,12 +204,12 @@ namespace EVVIVO.ObleTro.Gui.WizardSteps.Removal
                 
                 VmState state = new VmStateChecker(interaction.GetRuntimeInfo()).GetState();
 
-                int n = _hostsView.Rows.Add(false, host.Name, GetProductVersionName(productInfo), GetStateName(state));
+                int rowIndex = _hostsView.Rows.Add(false, host.Name, GetProductVersionName(productInfo), GetStateName(state));
                 // Hosts in a state or with a product the current action cannot handle stay visible
                 // but cannot be checked.
                 if (!IsPermissibleState(state) || !IsPermissibleProduct(productInfo))
                 {
-                    _hostsView.DisableRow(n);
+                    _hostsView.DisableRow(rowIndex);
                 }
             }
 

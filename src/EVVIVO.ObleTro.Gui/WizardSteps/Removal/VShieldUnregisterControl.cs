@@ -67,8 +67,8 @@ namespace EVVIVO.ObleTro.Gui.WizardSteps.Removal
         public override bool HandleInput()
         {
             string msg = string.Empty;
-            var isVCenter = Utils.ExtractHttpsServerCreds(_ipInput, _loginInput, _passwordInput, ref _serverAddress, ref _userName, ref _password, ref msg, true);
-            if (!isVCenter)
+            var credentialsExtracted = Utils.ExtractHttpsServerCreds(_ipInput, _loginInput, _passwordInput, ref _serverAddress, ref _userName, ref _password, ref msg, true);
+            if (!credentialsExtracted)
             {
                 RaiseNavigationEvent(true, false, true);
                 DisplayError(msg);

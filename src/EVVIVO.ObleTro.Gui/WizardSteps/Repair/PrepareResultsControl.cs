@@ -76,12 +76,12 @@ namespace EVVIVO.ObleTro.Gui.WizardSteps.Repair
 
         private void CreateSubtree(TreeView tree, string rootName, string rootText, IEnumerable<RepairTask> subnodes, bool checkedValue)
         {
-            var myTreeNode = tree.Nodes.Add(rootName, rootText);
+            var rootNode = tree.Nodes.Add(rootName, rootText);
 
-            myTreeNode.Checked = checkedValue;
+            rootNode.Checked = checkedValue;
             foreach (var task in subnodes)
             {
-                myTreeNode.Nodes.Add(CreateTreeNode(task, checkedValue));
+                rootNode.Nodes.Add(CreateTreeNode(task, checkedValue));
             }
         }
 

@@ -67,10 +67,10 @@ namespace EVVIVO.ObleTro.Gui.WizardSteps.Repair
             RaiseNavigationEvent(false, false);
             RaiseLongLoadStarted();
 
-            BackgroundWorker nw = new BackgroundWorker();
-            nw.DoWork += CheckVshield;
-            nw.RunWorkerCompleted += EndCheckVShield;
-            nw.RunWorkerAsync();
+            BackgroundWorker worker = new BackgroundWorker();
+            worker.DoWork += CheckVshield;
+            worker.RunWorkerCompleted += EndCheckVShield;
+            worker.RunWorkerAsync();
         }
 
         private void CheckVshield(object sender, DoWorkEventArgs arg)
