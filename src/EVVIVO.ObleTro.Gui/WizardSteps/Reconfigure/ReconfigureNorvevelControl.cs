@@ -407,11 +407,11 @@ namespace EVVIVO.ObleTro.Gui.WizardSteps.Reconfigure
 					// The query is lazy, so it runs once for Any and again for the log line below.
 					var oldSvms = CommunicationObject.MachineChanges.Values.Where((VirtualMachine vm) =>
                                                                                   {
-                                                                                      bool? b = IsOldVersionSvm(vm);
+                                                                                      bool? isOld = IsOldVersionSvm(vm);
                                                                                       // An unknown or unparseable version yields null and
                                                                                       // does not block the connection; only a version
                                                                                       // known to be older does.
-                                                                                      return (b.GetValueOrDefault() && b.HasValue);
+                                                                                      return isOld == true;
                                                                                   });
 
 					if (oldSvms.Any())
@@ -506,9 +506,9 @@ namespace EVVIVO.ObleTro.Gui.WizardSteps.Reconfigure
 			_enteredServerAddress = _addressInput.Text;
 
 			return true;
-	#endregion
-
 		}
+
+		#endregion
 
 		/// <summary>
 		/// Runs on the background worker. A rejected certificate cancels the work. Connection and
