@@ -61,7 +61,7 @@ namespace EVVIVO.ObleTro.Gui.WizardSteps.Repair
             var bw = sender as BackgroundWorker;
 
             VShieldManagerClient vsManager = _data.commObject.VShieldManager.Client.Clone();
-            string vendorId = "Daldario";
+            string vendorId = Deploy.SvmConfiguration.VShieldConfig.VendorId;
             string solutionId = "<vshield-solution-id>";
             for (uint vmId = 0; vmId < MaxVmIdLimit; vmId++)
             {
