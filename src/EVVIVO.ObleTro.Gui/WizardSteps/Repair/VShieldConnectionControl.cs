@@ -4,7 +4,7 @@ using System.Globalization;
 using System.Linq;
 using System.Net;
 using System.Windows.Forms;
-using s=EVVIVO.ObleTro.Gui.Properties.Messages;
+using Messages=EVVIVO.ObleTro.Gui.Properties.Messages;
 using System.Threading;
 using EVVIVO.ObleTro.Common;
 using EVVIVO.ObleTro.Gui.VShieldApi;
@@ -46,7 +46,7 @@ namespace EVVIVO.ObleTro.Gui.WizardSteps.Repair
             if (emptyControl != null)
             {
                 emptyControl.Focus();
-                error = s.MustSpecifyValue;
+                error = Messages.MustSpecifyValue;
             }
 
             _errorMessage.Text = error;
@@ -94,7 +94,7 @@ namespace EVVIVO.ObleTro.Gui.WizardSteps.Repair
             // the step shows it like a connection failure.
             if (!manager.CheckWriteAccess())
             {
-                throw new VCenterException(s.NotEnoughPrivileges);
+                throw new VCenterException(Messages.NotEnoughPrivileges);
             }
 
             // The configuration is stored only once the access check has passed, so failed
