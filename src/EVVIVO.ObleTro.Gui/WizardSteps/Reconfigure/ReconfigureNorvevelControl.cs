@@ -384,10 +384,10 @@ namespace EVVIVO.ObleTro.Gui.WizardSteps.Reconfigure
 
 		private static bool? IsOldVersionSvm(VirtualMachine vm)
 		{
-			VimApi.VAppProductInfo prductInfo = vm.InstalledProducts.FirstOrDefault(ProductSecurityChecker.IsEpSecProductInfo);
-			if (prductInfo != null)
+			VimApi.VAppProductInfo productInfo = vm.InstalledProducts.FirstOrDefault(ProductSecurityChecker.IsEpSecProductInfo);
+			if (productInfo != null)
             {
-				return IsOldProductVersion(prductInfo.fullVersion);
+				return IsOldProductVersion(productInfo.fullVersion);
             }
 			return null;
 		}
@@ -407,11 +407,11 @@ namespace EVVIVO.ObleTro.Gui.WizardSteps.Reconfigure
 					// The query is lazy, so it runs once for Any and again for the log line below.
 					var oldSvms = CommunicationObject.MachineChanges.Values.Where((VirtualMachine vm) =>
                                                                                   {
-                                                                                      bool? b = IsOldVersionSvm(vm);
+                                                                                      bool? isOld = IsOldVersionSvm(vm);
                                                                                       // An unknown or unparseable version yields null and
                                                                                       // does not block the connection; only a version
                                                                                       // known to be older does.
-                                                                                      return (b.GetValueOrDefault() && b.HasValue);
+                                                                                      return isOld == true;
                                                                                   });
 
 					if (oldSvms.Any())
@@ -492,12 +492,12 @@ namespace EVVIVO.ObleTro.Gui.WizardSteps.Reconfigure
 
 		private bool HandleVcenterCreds()
 		{
-			string def1 = string.Empty;
+			string warning = string.Empty;
 
-			// On failure, def1 holds the message to display.
-			if (!Utils.ExtractHttpsServerCreds(_addressInput, _loginInput, _passwordInput, ref _serverAddress, ref _userName, ref _password, ref def1, true))
+			// On failure, warning holds the message to display.
+			if (!Utils.ExtractHttpsServerCreds(_addressInput, _loginInput, _passwordInput, ref _serverAddress, ref _userName, ref _password, ref warning, true))
 			{
-				DisplayError(def1);
+				DisplayError(warning);
 				return false;
 			}
 
@@ -506,9 +506,9 @@ namespace EVVIVO.ObleTro.Gui.WizardSteps.Reconfigure
 			_enteredServerAddress = _addressInput.Text;
 
 			return true;
-	#endregion
-
 		}
+
+		#endregion
 
 		/// <summary>
 		/// Runs on the background worker. A rejected certificate cancels the work. Connection and
@@ -516,31 +516,31 @@ namespace EVVIVO.ObleTro.Gui.WizardSteps.Reconfigure
 		/// </summary>
 		protected override void OnDoWorkCore(object sender, DoWorkEventArgs e)
 		{
-			var uplArgs = (Deploy.SvmConfiguration.VCenterConfig)e.Argument;
+			var config = (Deploy.SvmConfiguration.VCenterConfig)e.Argument;
 
-			if (uplArgs.UseVims)
+			if (config.UseVims)
 			{
-				if (!_certificateValidator.Validate(uplArgs.Uri, this))
+				if (!_certificateValidator.Validate(config.Uri, this))
 				{
 					e.Cancel = true;
 					return;
 				}
 
-				VimsUtils.CheckVimsConnection(uplArgs);
+				VimsUtils.CheckVimsConnection(config);
 
 				e.Result = new VimsWorkerResult() { certificateInfo = _certificateValidator.CertificateInfo };
 			}
 			else
 			{
-				if (!_certificateValidator.Validate(uplArgs.Uri, this))
+				if (!_certificateValidator.Validate(config.Uri, this))
 				{
 					e.Cancel = true;
 					return;
 				}
 
-				using (var vc = new VCenterConnection(Utils.CreateSdkUrl(uplArgs.Address), Program.Language))
+				using (var vc = new VCenterConnection(Utils.CreateSdkUrl(config.Address), Program.Language))
 				{
-					vc.Login(uplArgs.Login, uplArgs.Password);
+					vc.Login(config.Login, config.Password);
 
 					var pc = new PrivilegeChecker(vc.Service, vc.ServiceContent);
 					var pcr = pc.CheckPrivileges(vc.ServiceContent.rootFolder, Privileges.ForSvm);
@@ -661,7 +661,7 @@ namespace EVVIVO.ObleTro.Gui.WizardSteps.Reconfigure
 
 		private Deploy.SvmConfiguration.VCenterConfig ConstructVCenterConfig()
 		{
-			var uc = new Deploy.SvmConfiguration.VCenterConfig()
+			return new Deploy.SvmConfiguration.VCenterConfig()
 			{
 				Uri = _useVims
 					? VimsUtils.AddressToHttpsUri(_enteredServerAddress)
@@ -674,8 +674,6 @@ namespace EVVIVO.ObleTro.Gui.WizardSteps.Reconfigure
 				CertificateInfo = _certificateInfo,
 				SslErrorsStrategy = _sslErrorsStrategy
 			};
-
-			return uc;
 		}
 	}
 }

@@ -129,7 +129,7 @@ namespace EVVIVO.ObleTro.Gui.WizardSteps.Removal
                     // The time zone is passed only when one is set; otherwise the property is left
                     // out.
                     if (!string.IsNullOrEmpty(Program.TzId))
-                        item.CustomProperties.Add("vamitimezone", Program.TzId);
+                        item.CustomProperties.Add(StepsCommunicationObject.TimezoneProperty, Program.TzId);
 
                     // Add throws on a repeated host name, unlike the indexer in HandleInput.
                     CommunicationObject.DeployParameters.Add(hostInfo.Name, item);
@@ -204,12 +204,12 @@ namespace EVVIVO.ObleTro.Gui.WizardSteps.Removal
                 
                 VmState state = new VmStateChecker(interaction.GetRuntimeInfo()).GetState();
 
-                int n = _hostsView.Rows.Add(false, host.Name, GetProductVersionName(productInfo), GetStateName(state));
+                int rowIndex = _hostsView.Rows.Add(false, host.Name, GetProductVersionName(productInfo), GetStateName(state));
                 // Hosts in a state or with a product the current action cannot handle stay visible
                 // but cannot be checked.
                 if (!IsPermissibleState(state) || !IsPermissibleProduct(productInfo))
                 {
-                    _hostsView.DisableRow(n);
+                    _hostsView.DisableRow(rowIndex);
                 }
             }
 

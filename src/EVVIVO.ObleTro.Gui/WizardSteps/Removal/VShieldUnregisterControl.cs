@@ -67,8 +67,8 @@ namespace EVVIVO.ObleTro.Gui.WizardSteps.Removal
         public override bool HandleInput()
         {
             string msg = string.Empty;
-            var isVCenter = Utils.ExtractHttpsServerCreds(_ipInput, _loginInput, _passwordInput, ref _serverAddress, ref _userName, ref _password, ref msg, true);
-            if (!isVCenter)
+            var credentialsExtracted = Utils.ExtractHttpsServerCreds(_ipInput, _loginInput, _passwordInput, ref _serverAddress, ref _userName, ref _password, ref msg, true);
+            if (!credentialsExtracted)
             {
                 RaiseNavigationEvent(true, false, true);
                 DisplayError(msg);
@@ -135,13 +135,13 @@ namespace EVVIVO.ObleTro.Gui.WizardSteps.Removal
 
             var helper = new VShieldManagerHelper(_serverAddress, _userName, _password) 
             {
-                Vendor = new VendorInfo() { Id = "Daldario", Title = "Daldario Lab", Description = "Daldario Lab" },
+                Vendor = new VendorInfo() { Id = WizardSteps.Deploy.SvmConfiguration.VShieldConfig.VendorId, Title = WizardSteps.Deploy.SvmConfiguration.VShieldConfig.VendorTitle, Description = WizardSteps.Deploy.SvmConfiguration.VShieldConfig.VendorDescription },
                 Solution = new SolutionInfo()
                 {
                     Id = "7498071167106809856",
                     Title = WizardSteps.Deploy.SvmConfiguration.VShieldConfig.SolutionTitle,
                     Description = WizardSteps.Deploy.SvmConfiguration.VShieldConfig.SolutionDescription,
-                    Location = new IPEndPoint(IPAddress.Parse("169.254.1.60"), 48651)
+                    Location = new IPEndPoint(IPAddress.Parse(WizardSteps.Deploy.SvmConfiguration.VShieldConfig.LocationIP), WizardSteps.Deploy.SvmConfiguration.VShieldConfig.LocationPort)
                 }
             };
 

@@ -60,9 +60,8 @@ namespace EVVIVO.ObleTro.Gui.WizardSteps.Repair
             System.Threading.Thread.CurrentThread.CurrentUICulture = System.Globalization.CultureInfo.GetCultureInfo(Program.Language);
             var bw = sender as BackgroundWorker;
 
-            var m = _data.commObject.VCenter;
             VShieldManagerClient vsManager = _data.commObject.VShieldManager.Client.Clone();
-            string vendorId = "Daldario";
+            string vendorId = Deploy.SvmConfiguration.VShieldConfig.VendorId;
             string solutionId = "<vshield-solution-id>";
             for (uint vmId = 0; vmId < MaxVmIdLimit; vmId++)
             {

@@ -4,7 +4,7 @@ using System.Globalization;
 using System.Linq;
 using System.Net;
 using System.Windows.Forms;
-using s=EVVIVO.ObleTro.Gui.Properties.Messages;
+using Messages=EVVIVO.ObleTro.Gui.Properties.Messages;
 using System.Threading;
 using EVVIVO.ObleTro.Common;
 using EVVIVO.ObleTro.Gui.VShieldApi;
@@ -46,7 +46,7 @@ namespace EVVIVO.ObleTro.Gui.WizardSteps.Repair
             if (emptyControl != null)
             {
                 emptyControl.Focus();
-                error = s.MustSpecifyValue;
+                error = Messages.MustSpecifyValue;
             }
 
             _errorMessage.Text = error;
@@ -67,10 +67,10 @@ namespace EVVIVO.ObleTro.Gui.WizardSteps.Repair
             RaiseNavigationEvent(false, false);
             RaiseLongLoadStarted();
 
-            BackgroundWorker nw = new BackgroundWorker();
-            nw.DoWork += CheckVshield;
-            nw.RunWorkerCompleted += EndCheckVShield;
-            nw.RunWorkerAsync();
+            BackgroundWorker worker = new BackgroundWorker();
+            worker.DoWork += CheckVshield;
+            worker.RunWorkerCompleted += EndCheckVShield;
+            worker.RunWorkerAsync();
         }
 
         private void CheckVshield(object sender, DoWorkEventArgs arg)
@@ -79,14 +79,14 @@ namespace EVVIVO.ObleTro.Gui.WizardSteps.Repair
             // any exception thrown from it.
             Thread.CurrentThread.CurrentUICulture = CultureInfo.GetCultureInfo(Program.Language);
 
-            const string vendorName = "Daldario";
-            const int solutionPort = 48651;
-            IPAddress solutionAddress = IPAddress.Parse("169.254.1.60");
+            const string vendorName = VShieldConfig.VendorId;
+            const int solutionPort = VShieldConfig.LocationPort;
+            IPAddress solutionAddress = IPAddress.Parse(VShieldConfig.LocationIP);
 
             // The vShield Manager is reached on port 443 with the credentials entered on this
             // step.
             VShieldManagerHelper manager = new VShieldManagerHelper(_ipInput.Text, 443, _loginInput.Text, _passwordInput.Text);
-            manager.Vendor = new VendorInfo() { Id = vendorName, Title = "Daldario Lab" };
+            manager.Vendor = new VendorInfo() { Id = vendorName, Title = VShieldConfig.VendorTitle };
             manager.Solution = new SolutionInfo() {Id = "7498071167106809856",
                 Title = VShieldConfig.SolutionTitle, Location = new IPEndPoint(solutionAddress, solutionPort) };
 
@@ -94,7 +94,7 @@ namespace EVVIVO.ObleTro.Gui.WizardSteps.Repair
             // the step shows it like a connection failure.
             if (!manager.CheckWriteAccess())
             {
-                throw new VCenterException(s.NotEnoughPrivileges);
+                throw new VCenterException(Messages.NotEnoughPrivileges);
             }
 
             // The configuration is stored only once the access check has passed, so failed
