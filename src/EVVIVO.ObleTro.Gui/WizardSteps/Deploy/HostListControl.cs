@@ -175,7 +175,7 @@ namespace EVVIVO.ObleTro.Gui.WizardSteps.Deploy
 					                       	};
 					if(!string.IsNullOrEmpty(Program.TzId))
 					{
-						deployParameters.CustomProperties.Add("vamitimezone", Program.TzId);
+						deployParameters.CustomProperties.Add(StepsCommunicationObject.TimezoneProperty, Program.TzId);
 					}
 					// Keyed by host name. Dictionary.Add throws if two selected rows resolve to
 					// the same name.

@@ -76,12 +76,12 @@ namespace EVVIVO.ObleTro.Gui.WizardSteps.Deploy
                     {
                         return false;
                     }
-                    inputParams.CustomProperties["vami.gateway.Daldario_Security_for_Virtualization"] = _gatewayInput.Text;
-                    inputParams.CustomProperties["vami.DNS.Daldario_Security_for_Virtualization"] = _dnsInput.Text;
-                    inputParams.CustomProperties["vami.netmask0.Daldario_Security_for_Virtualization"] = _netmaskInput.Text;
+                    inputParams.CustomProperties[StepsCommunicationObject.GatewayProperty] = _gatewayInput.Text;
+                    inputParams.CustomProperties[StepsCommunicationObject.DnsProperty] = _dnsInput.Text;
+                    inputParams.CustomProperties[StepsCommunicationObject.NetmaskProperty] = _netmaskInput.Text;
                     // The per-machine address is left empty, while gateway, DNS and mask are
                     // shared by all machines.
-                    inputParams.CustomProperties["vami.ip0.Daldario_Security_for_Virtualization"] = string.Empty;
+                    inputParams.CustomProperties[StepsCommunicationObject.IpProperty] = string.Empty;
                 }
                 else
                 {

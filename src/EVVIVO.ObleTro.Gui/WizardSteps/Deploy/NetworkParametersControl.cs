@@ -49,10 +49,10 @@ namespace EVVIVO.ObleTro.Gui.WizardSteps.Deploy {
                 // ControlParentChanged, so this lookup matches it.
                 var value = (string)row.Cells[_hostColumn.Index].Value;
                 UserInputParams mainParams = CommunicationObject.DeployParameters[value];
-                mainParams.CustomProperties["vami.ip0.Daldario_Security_for_Virtualization"] = (string)row.Cells[_ipColumn.Index].FormattedValue;
-                mainParams.CustomProperties["vami.netmask0.Daldario_Security_for_Virtualization"] = (string)row.Cells[_netmaskColumn.Index].FormattedValue;
-                mainParams.CustomProperties["vami.gateway.Daldario_Security_for_Virtualization"] = (string)row.Cells[_gatewayColumn.Index].FormattedValue;
-                mainParams.CustomProperties["vami.DNS.Daldario_Security_for_Virtualization"] = (string)row.Cells[_dnsColumn.Index].FormattedValue;
+                mainParams.CustomProperties[StepsCommunicationObject.IpProperty] = (string)row.Cells[_ipColumn.Index].FormattedValue;
+                mainParams.CustomProperties[StepsCommunicationObject.NetmaskProperty] = (string)row.Cells[_netmaskColumn.Index].FormattedValue;
+                mainParams.CustomProperties[StepsCommunicationObject.GatewayProperty] = (string)row.Cells[_gatewayColumn.Index].FormattedValue;
+                mainParams.CustomProperties[StepsCommunicationObject.DnsProperty] = (string)row.Cells[_dnsColumn.Index].FormattedValue;
                 stringBuilder.AppendLine(String.Concat(
                     "   Host ",
                     mainParams.Host.Name,
@@ -83,7 +83,7 @@ namespace EVVIVO.ObleTro.Gui.WizardSteps.Deploy {
                 string hostName = hostVmParams.Key;
                 UserInputParams mainParams = hostVmParams.Value;
                 ManagedObjectReference hostMoid = mainParams.Host.ServerObjectReference;
-                string ip = mainParams.CustomProperties["vami.ip0.Daldario_Security_for_Virtualization"];
+                string ip = mainParams.CustomProperties[StepsCommunicationObject.IpProperty];
                 ManagedObjectInfo datacenterInfo = navigator.FindParentByType(hostMoid, "Datacenter");
                 // The final true makes vSphere search virtual machines rather than hosts. A null
                 // result means no machine uses the address.
@@ -171,10 +171,10 @@ namespace EVVIVO.ObleTro.Gui.WizardSteps.Deploy {
                 var customProperties = CommunicationObject.DeployParameters[host].CustomProperties;
                 _settingsGrid.Rows.Add(
                     host,
-                    customProperties["vami.ip0.Daldario_Security_for_Virtualization"],
-                    customProperties["vami.netmask0.Daldario_Security_for_Virtualization"],
-                    customProperties["vami.gateway.Daldario_Security_for_Virtualization"],
-                    customProperties["vami.DNS.Daldario_Security_for_Virtualization"]);
+                    customProperties[StepsCommunicationObject.IpProperty],
+                    customProperties[StepsCommunicationObject.NetmaskProperty],
+                    customProperties[StepsCommunicationObject.GatewayProperty],
+                    customProperties[StepsCommunicationObject.DnsProperty]);
             }
         }
 

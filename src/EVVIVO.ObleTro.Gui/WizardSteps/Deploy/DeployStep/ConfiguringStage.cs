@@ -165,13 +165,13 @@ namespace EVVIVO.ObleTro.Gui.WizardSteps.Deploy.DeployStep
                         SvmConfiguration.VShieldConfig info = DeployInfo.VShieldConfig;
                         DeployInfo.VShieldManager = new VShieldManagerHelper(info.IP, 443, info.Login, info.Password)
                         {
-                            Vendor = new VendorInfo { Id = "Daldario", Title = "Daldario Lab", Description = "Daldario Lab" },
+                            Vendor = new VendorInfo { Id = SvmConfiguration.VShieldConfig.VendorId, Title = SvmConfiguration.VShieldConfig.VendorTitle, Description = SvmConfiguration.VShieldConfig.VendorDescription },
                             Solution = new SolutionInfo
                             {
                                 Id = "<vshield-solution-id>",
                                 Title = SvmConfiguration.VShieldConfig.SolutionTitle,
                                 Description = SvmConfiguration.VShieldConfig.SolutionDescription,
-                                Location = new System.Net.IPEndPoint(System.Net.IPAddress.Parse("169.254.1.60"), 48651)
+                                Location = new System.Net.IPEndPoint(System.Net.IPAddress.Parse(SvmConfiguration.VShieldConfig.LocationIP), SvmConfiguration.VShieldConfig.LocationPort)
                             }
                         };
 

@@ -274,16 +274,16 @@ namespace EVVIVO.ObleTro.Gui.WizardSteps.Deploy.SvmConfiguration
             {
                 Vendor = new VendorInfo
                 {
-                    Id = "Daldario",
-                    Title = "Daldario Lab",
-                    Description = "Daldario Lab"
+                    Id = VShieldConfig.VendorId,
+                    Title = VShieldConfig.VendorTitle,
+                    Description = VShieldConfig.VendorDescription
                 },
                 Solution = new SolutionInfo
                 {
                     Id = "SOLUTION_ID_PLACEHOLDER",
                     Title = VShieldConfig.SolutionTitle,
                     Description = VShieldConfig.SolutionDescription,
-                    Location = new IPEndPoint(IPAddress.Parse("169.254.1.60"), 48651)
+                    Location = new IPEndPoint(IPAddress.Parse(VShieldConfig.LocationIP), VShieldConfig.LocationPort)
                 }
             };
         }
