@@ -277,7 +277,7 @@ namespace EVVIVO.ObleTro.Gui.WizardSteps.Deploy
             var networks = (System.Collections.Generic.IEnumerable<NetworkDescription>)((DataGridViewComboBoxCell)otherCell).DataSource;
             // Picks the first network that differs from the new value. With only one network there
             // is none.
-            var enabledNet = networks.FirstOrDefault(n => (object)n.ServerObject != changedCell.Value);
+            var enabledNet = networks.FirstOrDefault(n => n.ServerObject != changedCell.Value);
 
             if (enabledNet != null)
             {

@@ -166,16 +166,14 @@ namespace EVVIVO.ObleTro.Gui.WizardSteps.Deploy.DeployStep
             DataGridViewRow hostRow = _stateGrid.Rows.Cast<DataGridViewRow>().Single(
                     r => r.Cells[_hostColumn.Name].Value == host);
 
-            int index = _stateGrid.Rows.IndexOf(hostRow);
-            return index;
+            return _stateGrid.Rows.IndexOf(hostRow);
         }
 
         private HostInfo FindHostByRowIndex(int index)
         {
             DataGridViewRow row = _stateGrid.Rows[index];
 
-            var host = (HostInfo) row.Cells[_hostColumn.Name].Value;
-            return host;
+            return (HostInfo) row.Cells[_hostColumn.Name].Value;
         }
 
         private void OnHostProgressChanged(HostInfo host, string progressDescription)

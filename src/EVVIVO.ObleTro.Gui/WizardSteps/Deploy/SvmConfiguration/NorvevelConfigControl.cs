@@ -430,7 +430,7 @@ namespace EVVIVO.ObleTro.Gui.WizardSteps.Deploy.SvmConfiguration
             // For VIMS the Uri is built from the raw text, and for vCenter the parsed address is
             // used. UUID is read from CommunicationObject.VCenter in both cases, so that must be
             // set before this runs.
-            var config = new VCenterConfig
+            return new VCenterConfig
             {
                 Uri = _useVims ? VimsUtils.AddressToHttpsUri(_enteredServerAddress) : _serverAddress,
                 Login = _userName,
@@ -441,7 +441,6 @@ namespace EVVIVO.ObleTro.Gui.WizardSteps.Deploy.SvmConfiguration
                 CertificateInfo = _certificateInfo,
                 SslErrorsStrategy = _sslErrorsStrategy
             };
-            return config;
         }
 
         private void SetNextStep()
@@ -500,7 +499,7 @@ namespace EVVIVO.ObleTro.Gui.WizardSteps.Deploy.SvmConfiguration
 
             foreach (var item in senderComboBox.Items)
             {
-                string s = ((ComboBox)sender).GetItemText(item);
+                string s = senderComboBox.GetItemText(item);
                 int newWidth = (int)g.MeasureString(s, font).Width + vertScrollBarWidth;
                 if (width < newWidth)
                 {
