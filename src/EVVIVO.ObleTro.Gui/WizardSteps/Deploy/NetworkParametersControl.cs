@@ -47,8 +47,8 @@ namespace EVVIVO.ObleTro.Gui.WizardSteps.Deploy {
             foreach (DataGridViewRow row in _settingsGrid.Rows) {
                 // The host cell holds the DeployParameters key the row was built from in
                 // ControlParentChanged, so this lookup matches it.
-                var value = (string)row.Cells[_hostColumn.Index].Value;
-                UserInputParams mainParams = CommunicationObject.DeployParameters[value];
+                var host = (string)row.Cells[_hostColumn.Index].Value;
+                UserInputParams mainParams = CommunicationObject.DeployParameters[host];
                 mainParams.CustomProperties[StepsCommunicationObject.IpProperty] = (string)row.Cells[_ipColumn.Index].FormattedValue;
                 mainParams.CustomProperties[StepsCommunicationObject.NetmaskProperty] = (string)row.Cells[_netmaskColumn.Index].FormattedValue;
                 mainParams.CustomProperties[StepsCommunicationObject.GatewayProperty] = (string)row.Cells[_gatewayColumn.Index].FormattedValue;

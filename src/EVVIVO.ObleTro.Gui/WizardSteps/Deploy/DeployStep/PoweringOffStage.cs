@@ -32,12 +32,12 @@ namespace EVVIVO.ObleTro.Gui.WizardSteps.Deploy.DeployStep
                 DeployInfo.VCenter.ServiceContent,
                 info.ServerObject);
 
-            VirtualMachineRuntimeInfo r_info = interaction.GetRuntimeInfo();
+            VirtualMachineRuntimeInfo runtimeInfo = interaction.GetRuntimeInfo();
 
-            VmStateChecker state = new VmStateChecker(r_info);
+            VmStateChecker stateChecker = new VmStateChecker(runtimeInfo);
 
             // A VM that is already off skips the power-off task and goes straight to removal.
-            if (state.GetState() != VmState.PoweredOff)
+            if (stateChecker.GetState() != VmState.PoweredOff)
             {
                 ManagedObjectReference powerOffTask = taskClient.StartPowerOff(info.ServerObject);
 
