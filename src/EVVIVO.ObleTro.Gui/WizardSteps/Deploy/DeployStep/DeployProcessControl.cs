@@ -17,12 +17,12 @@ namespace EVVIVO.ObleTro.Gui.WizardSteps.Deploy.DeployStep
 {
     public partial class DeployProcessControl : WizardStepControl
     {
+        private readonly WizardActionPerformer _wizardActionPerformer;
+        private readonly WorkParallelizer _workParallelizer;
         /// <summary>
         /// Hosts whose processing has not finished yet. It is incremented once per grid row on load
         /// and decremented once per completion; navigation is re-enabled only when it reaches zero.
         /// </summary>
-        private readonly WizardActionPerformer _wizardActionPerformer;
-        private readonly WorkParallelizer _workParallelizer;
         private int _workItemsCount;
 
 
