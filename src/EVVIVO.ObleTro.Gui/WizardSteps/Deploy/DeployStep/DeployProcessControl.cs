@@ -17,12 +17,12 @@ namespace EVVIVO.ObleTro.Gui.WizardSteps.Deploy.DeployStep
 {
     public partial class DeployProcessControl : WizardStepControl
     {
+        private readonly WizardActionPerformer _wizardActionPerformer;
+        private readonly WorkParallelizer _workParallelizer;
         /// <summary>
         /// Hosts whose processing has not finished yet. It is incremented once per grid row on load
         /// and decremented once per completion; navigation is re-enabled only when it reaches zero.
         /// </summary>
-        private readonly WizardActionPerformer _wizardActionPerformer;
-        private readonly WorkParallelizer _workParallelizer;
         private int _workItemsCount;
 
 
@@ -166,16 +166,14 @@ namespace EVVIVO.ObleTro.Gui.WizardSteps.Deploy.DeployStep
             DataGridViewRow hostRow = _stateGrid.Rows.Cast<DataGridViewRow>().Single(
                     r => r.Cells[_hostColumn.Name].Value == host);
 
-            int index = _stateGrid.Rows.IndexOf(hostRow);
-            return index;
+            return _stateGrid.Rows.IndexOf(hostRow);
         }
 
         private HostInfo FindHostByRowIndex(int index)
         {
             DataGridViewRow row = _stateGrid.Rows[index];
 
-            var host = (HostInfo) row.Cells[_hostColumn.Name].Value;
-            return host;
+            return (HostInfo) row.Cells[_hostColumn.Name].Value;
         }
 
         private void OnHostProgressChanged(HostInfo host, string progressDescription)
